@@ -1,0 +1,14 @@
+using UnityEngine;
+using GameResources;
+using ExpressionEngine;
+using SL.Navigation;
+
+namespace CardEngine.CardEffect {
+    /// <summary>
+    /// 导航位置表达式（用于表达一个导航节点）
+    /// </summary>
+    [System.Serializable]
+    internal class INavigationNodeExpression<TContext> : ValueExpression<TContext, NavigationNode>
+        where TContext : ExpressionContextBase {
+    }
+}

@@ -1,0 +1,40 @@
+using Cysharp.Threading.Tasks;
+using GameplayAttributes;
+using System.Threading;
+using UnityEngine;
+
+namespace CardEngine.CardEffect
+{
+    /// <summary>
+    /// Kills the card user and then fires the take-damage and die triggers in that order, as a kill
+    /// through damage would.
+    /// </summary>
+    [System.Serializable]
+    public class KillCardUser : CardEffectBase, IMonsterEffect
+    {
+        public override bool SupportPreview => true;
+
+        protected override async UniTask OnApplyEffect(CardEffectContext effectContext, PreviewContext previewContext, CancellationToken cancellationToken = default)
+        {
+            var damageContext = effectContext.CardUser.LifeComponent.Kill(effectContext.CardUser);
+
+            // Triggered effects only get a preview context when the preview asks for effects;
+            // otherwise they run without one.
+            PreviewContext previewEffectRange = null;
+            if(previewContext != null && previewContext.PreviewEffect)
+            {
+                previewEffectRange = previewContext;
+            }
+
+            var takeDamageTrigger = Triggers.TriggerPool.Acquire<Triggers.OnCharacterTakeDamage>().Init(effectContext.CardUser, damageContext, killed: true);
+            await effectContext.BattleManager.ApplyTriggeredEffects(takeDamageTrigger, effectContext, cancellationToken, previewEffectRange);
+            // Each trigger is released only after its effects finish awaiting, since those effects
+            // may still read it.
+            Triggers.TriggerPool.Release(takeDamageTrigger);
+
+            var dieTrigger = Triggers.TriggerPool.Acquire<Triggers.OnCharacterDie>().Init(effectContext.CardUser, damageContext);
+            await effectContext.BattleManager.ApplyTriggeredEffects(dieTrigger, effectContext, cancellationToken, previewEffectRange);
+            Triggers.TriggerPool.Release(dieTrigger);
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace EVROLIN.GPE {
+    using global::GameUI;
+    using UnityEngine;
+
+    [RequireComponent(typeof(PopupOpener))]
+    public class CharacterGPEPopupOpener : CharacterGPEBase {
+        protected override void OnStartInteraction(GameObject gao) {
+            base.GetComponent<global::GameUI.PopupOpener>().OpenPopup();
+        }
+
+    }
+}

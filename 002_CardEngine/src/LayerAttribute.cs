@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Marks a field to be drawn as a layer picker.
+/// </summary>
+public class LayerAttribute : PropertyAttribute
+{
+}
