@@ -190,6 +190,9 @@ namespace ExpressionEngine
 				
 				//reset lexer/parser state
 				lexer.Reset();
+				// Drops the tokens the first pass buffered, which the restarted lexer would
+				// otherwise append a second time.
+				tokens.SetTokenSource(lexer);
 				// Both resets rewind to the start of the input, so the second pass reparses the
 				// whole text.
 				parser.Reset();

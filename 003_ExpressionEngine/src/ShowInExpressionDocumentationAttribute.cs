@@ -16,7 +16,7 @@ namespace ExpressionEngine
         public string comments;
         public bool mathFunctions;
         public bool showInDocumentation = true;
-        public ShowInExpressionDocumentationAttribute(string comments = null, bool mathFunctions = false, bool showInDocumentation = true)
+        public ShowInExpressionDocumentationAttribute(string comments = null, bool mathFunctions = false, bool showInDocumentation = true, bool reactToActiveChange = false, bool showError = false)
         {
             this.comments = comments;
             this.mathFunctions = mathFunctions;

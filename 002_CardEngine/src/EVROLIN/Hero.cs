@@ -1,0 +1,42 @@
+using CardEngine;
+using UnityEngine;
+
+namespace EVROLIN
+{
+    /// <summary>
+    /// A character of the player's group: it plays the cards of its own deck with its weapons.
+    /// </summary>
+    public class Hero : Character
+    {
+        [SerializeField] private HeroWeapon leftHandWeapon;
+        [SerializeField] private HeroWeapon rightHandWeapon;
+
+        public DeckID DeckID { get; set; }
+
+        public IWeapon LeftHandWeapon => leftHandWeapon;
+
+        public IWeapon RightHandWeapon => rightHandWeapon;
+
+        public override bool MatchFilter(CharacterFilter filter) => (filter & CharacterFilter.Hero) != 0;
+
+        /// <summary>
+        /// The right hand attacks first, the left hand defends first.
+        /// </summary>
+        public override IWeapon GetAttackWeapon(HeroWeapon.CategoryFlags filter) => FirstMatching(filter, rightHandWeapon, leftHandWeapon);
+
+        public override IWeapon GetDefendWeapon(HeroWeapon.CategoryFlags filter) => FirstMatching(filter, leftHandWeapon, rightHandWeapon);
+
+        private static IWeapon FirstMatching(HeroWeapon.CategoryFlags filter, HeroWeapon first, HeroWeapon second)
+        {
+            if (first != null && first.MatchFilter(filter))
+            {
+                return first;
+            }
+            if (second != null && second.MatchFilter(filter))
+            {
+                return second;
+            }
+            return null;
+        }
+    }
+}

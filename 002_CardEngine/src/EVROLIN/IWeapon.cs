@@ -1,0 +1,11 @@
+using GameplayAttributes;
+
+namespace EVROLIN
+{
+    public interface IWeapon
+    {
+        IAttributesComponent AttributesComponent { get; }
+
+        bool MatchFilter(HeroWeapon.CategoryFlags filter);
+    }
+}

@@ -1,0 +1,13 @@
+namespace Helpers
+{
+    public static class Random
+    {
+        /// <summary>
+        /// True with the given chance, from 0 (never) to 1 (always).
+        /// </summary>
+        public static bool Chances(System.Random random, float chance)
+        {
+            return random.NextDouble() < chance;
+        }
+    }
+}

@@ -1,0 +1,4 @@
+namespace ExpressionEngine
+{
+	public delegate TContext ContextAllocator<TContext>();
+}

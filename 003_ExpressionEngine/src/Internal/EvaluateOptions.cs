@@ -1,0 +1,7 @@
+namespace ExpressionEngine.Internal
+{
+	public enum EvaluateOptions
+	{
+		None
+	}
+}

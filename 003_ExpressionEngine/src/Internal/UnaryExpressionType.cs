@@ -1,0 +1,8 @@
+namespace ExpressionEngine.Internal
+{
+	public enum UnaryExpressionType
+	{
+		Not,
+		Negate
+	}
+}
