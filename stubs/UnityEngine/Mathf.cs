@@ -37,5 +37,13 @@ namespace UnityEngine
 		public static float Sin(float f) => (float)Math.Sin(f);
 		public static float Cos(float f) => (float)Math.Cos(f);
 		public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
+		public static float Tan(float f) => (float)Math.Tan(f);
+
+		public static float LerpAngle(float a, float b, float t)
+		{
+			float delta = (b - a) - Floor((b - a) / 360f) * 360f;
+			if (delta > 180f) delta -= 360f;
+			return a + delta * Clamp01(t);
+		}
 	}
 }

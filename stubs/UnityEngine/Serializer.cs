@@ -74,9 +74,9 @@ namespace UnityEngine
 				{
 					f.SetValue(target, Read(token, f.FieldType, resolve));
 				}
-				else if (f.GetValue(target) == null)
+				else
 				{
-					f.SetValue(target, DefaultOf(f, 0));
+					Complete(target, f, 0);
 				}
 			}
 			(target as ISerializationCallbackReceiver)?.OnAfterDeserialize();
@@ -87,7 +87,21 @@ namespace UnityEngine
 		{
 			foreach (FieldInfo f in SerializedFields(target.GetType()))
 			{
-				if (f.GetValue(target) == null) f.SetValue(target, DefaultOf(f, depth));
+				Complete(target, f, depth);
+			}
+		}
+
+		/// <summary>A field the data leaves out: a missing value gets Unity's default, and a [Serializable] value made by an initializer is completed.</summary>
+		private static void Complete(object target, FieldInfo f, int depth)
+		{
+			object value = f.GetValue(target);
+			if (value == null)
+			{
+				f.SetValue(target, DefaultOf(f, depth));
+			}
+			else if (depth < 7 && f.FieldType.IsClass && f.FieldType.IsSerializable && !(value is Object) && !(value is string) && !(value is IEnumerable))
+			{
+				Construct(value, depth + 1);
 			}
 		}
 

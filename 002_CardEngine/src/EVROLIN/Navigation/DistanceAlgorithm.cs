@@ -1,0 +1,9 @@
+namespace EVROLIN.Navigation
+{
+    //--------------------------------------------------------------------------------------------------
+    public enum DistanceAlgorithm
+    {
+        ManhatanDistance,
+        ChessBoardDistance,
+    }
+}

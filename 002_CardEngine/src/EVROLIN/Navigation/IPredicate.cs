@@ -1,0 +1,8 @@
+namespace EVROLIN.Navigation
+{
+    //--------------------------------------------------------------------------------------------------
+    public interface IPredicate<T>
+    {
+        bool Invoke(T value);
+    }
+}

@@ -1,0 +1,161 @@
+using System;
+using System.Collections.Generic;
+
+namespace GameplayAttributes
+{
+    /// <summary>
+    /// The attributes of one owner: base values from data, and the modifiers that change them.
+    /// Used by AttributesComponent, and directly by owners that are not GameObjects, e.g. cards.
+    /// </summary>
+    public class AttributesCollection : IAttributesComponent
+    {
+        private readonly Dictionary<AttributeDescriptor, GenericValue> baseValues = new Dictionary<AttributeDescriptor, GenericValue>();
+        private readonly List<Modifier> modifiers = new List<Modifier>();
+        private readonly Dictionary<AttributeDescriptor, Action<AttributeDescriptor>> baseValueChangedListeners = new Dictionary<AttributeDescriptor, Action<AttributeDescriptor>>();
+        private readonly Dictionary<AttributeDescriptor, Action<AttributeDescriptor>> currentValueChangedListeners = new Dictionary<AttributeDescriptor, Action<AttributeDescriptor>>();
+        private Action<AttributeDescriptor> anyBaseValueChanged;
+        private Action<AttributeDescriptor> anyCurrentValueChanged;
+
+        public AttributesCollection(IEnumerable<AttributeBaseValue> attributes)
+        {
+            foreach (AttributeBaseValue entry in attributes)
+            {
+                baseValues[entry.attribute] = entry.baseValue;
+            }
+        }
+
+        public bool HasAttribute(AttributeDescriptor attribute)
+        {
+            return baseValues.ContainsKey(attribute);
+        }
+
+        public GenericValue GetBaseValue(AttributeDescriptor attribute)
+        {
+            if (!baseValues.TryGetValue(attribute, out GenericValue value))
+            {
+                value = attribute.GetDefaultValue();
+            }
+            return ApplyModifiers(attribute, Modifier.Target.BaseValue, value);
+        }
+
+        public GenericValue GetCurrentValue(AttributeDescriptor attribute)
+        {
+            return ApplyModifiers(attribute, Modifier.Target.CurrentValue, GetBaseValue(attribute));
+        }
+
+        public T GetBaseValue<T>(AttributeDescriptor<T> attribute)
+        {
+            return GetBaseValue((AttributeDescriptor)attribute).GetValue<T>();
+        }
+
+        public T GetCurrentValue<T>(AttributeDescriptor<T> attribute)
+        {
+            return GetCurrentValue((AttributeDescriptor)attribute).GetValue<T>();
+        }
+
+        public void AddModifier(Modifier modifier, bool notify = true, string source = null)
+        {
+            modifier.source = source;
+            ChangeModifiers(modifier, notify, () => modifiers.Add(modifier));
+        }
+
+        public void OnBattleEnd()
+        {
+            foreach (Modifier modifier in modifiers.ToArray())
+            {
+                if (modifier.lifeSpan == LifeSpan.NumberOfBattles && --modifier.battlesLeft <= 0)
+                {
+                    ChangeModifiers(modifier, true, () => modifiers.Remove(modifier));
+                }
+            }
+        }
+
+        public void AddBaseValueChangedListener(AttributeDescriptor attribute, Action<AttributeDescriptor> listener)
+        {
+            baseValueChangedListeners.TryGetValue(attribute, out Action<AttributeDescriptor> listeners);
+            baseValueChangedListeners[attribute] = listeners + listener;
+        }
+
+        public void RemoveBaseValueChangedListener(AttributeDescriptor attribute, Action<AttributeDescriptor> listener)
+        {
+            if (baseValueChangedListeners.TryGetValue(attribute, out Action<AttributeDescriptor> listeners))
+            {
+                baseValueChangedListeners[attribute] = listeners - listener;
+            }
+        }
+
+        public void AddBaseValueChangedListener(Action<AttributeDescriptor> listener)
+        {
+            anyBaseValueChanged += listener;
+        }
+
+        public void RemoveBaseValueChangedListener(Action<AttributeDescriptor> listener)
+        {
+            anyBaseValueChanged -= listener;
+        }
+
+        public void AddCurrentValueChangedListener(AttributeDescriptor attribute, Action<AttributeDescriptor> listener)
+        {
+            currentValueChangedListeners.TryGetValue(attribute, out Action<AttributeDescriptor> listeners);
+            currentValueChangedListeners[attribute] = listeners + listener;
+        }
+
+        public void RemoveCurrentValueChangedListener(AttributeDescriptor attribute, Action<AttributeDescriptor> listener)
+        {
+            if (currentValueChangedListeners.TryGetValue(attribute, out Action<AttributeDescriptor> listeners))
+            {
+                currentValueChangedListeners[attribute] = listeners - listener;
+            }
+        }
+
+        public void AddCurrentValueChangedListener(Action<AttributeDescriptor> listener)
+        {
+            anyCurrentValueChanged += listener;
+        }
+
+        public void RemoveCurrentValueChangedListener(Action<AttributeDescriptor> listener)
+        {
+            anyCurrentValueChanged -= listener;
+        }
+
+        /// <summary>
+        /// Modifiers apply in the order they were added.
+        /// </summary>
+        private GenericValue ApplyModifiers(AttributeDescriptor attribute, Modifier.Target target, GenericValue value)
+        {
+            foreach (Modifier modifier in modifiers)
+            {
+                if (modifier.attribute == attribute && modifier.target == target)
+                {
+                    value = modifier.Apply(value);
+                }
+            }
+            return value;
+        }
+
+        /// <summary>
+        /// Listeners are told only about values that the change actually moved.
+        /// </summary>
+        private void ChangeModifiers(Modifier modifier, bool notify, Action change)
+        {
+            AttributeDescriptor attribute = modifier.attribute;
+            GenericValue baseValue = GetBaseValue(attribute);
+            GenericValue currentValue = GetCurrentValue(attribute);
+            change();
+            if (!notify)
+            {
+                return;
+            }
+            if (GetBaseValue(attribute) != baseValue)
+            {
+                baseValueChangedListeners.GetValueOrDefault(attribute)?.Invoke(attribute);
+                anyBaseValueChanged?.Invoke(attribute);
+            }
+            if (GetCurrentValue(attribute) != currentValue)
+            {
+                currentValueChangedListeners.GetValueOrDefault(attribute)?.Invoke(attribute);
+                anyCurrentValueChanged?.Invoke(attribute);
+            }
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using EVROLIN;
+
+namespace GameplayAttributes
+{
+    public class DamageTypeAttribute : AttributeDescriptor<DamageType>
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace GameplayAttributes
+{
+    public class FloatAttribute : ValueAttribute<float>
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace GameplayAttributes
+{
+    public interface IAttributesProvider
+    {
+        IAttributesComponent AttributesComponent { get; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace GameplayAttributes
+{
+    public class IntAttribute : ValueAttribute<int>
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace GameplayAttributes
+{
+    public enum LifeSpan
+    {
+        Permanent,
+        NumberOfBattles
+    }
+}
