@@ -1,3 +1,4 @@
+using EVROLIN.GameUI;
 using GameplayAttributes;
 using UnityEngine;
 
@@ -7,6 +8,9 @@ using UnityEngine;
 public static class GlobalSettings
 {
     private static GameplayAttributesSettings gameplayAttributes;
+    private static HelpSettings helpSettings;
 
     public static GameplayAttributesSettings GameplayAttributes => gameplayAttributes ??= Resources.Load<GameplayAttributesSettings>("Settings/GameplayAttributes");
+
+    public static HelpSettings HelpSettings => helpSettings ??= Resources.Load<HelpSettings>("Settings/HelpSettings");
 }

@@ -7,7 +7,7 @@ namespace EVROLIN
     {
         public int damageValue;
         public ICharacter damageDealer;
-        public IWeapon weapon;
+        public IWeapon damageWeapon;
         public DamageType damageType;
         public bool dodged;
 
@@ -15,7 +15,7 @@ namespace EVROLIN
         {
             this.damageValue = damageValue;
             this.damageDealer = damageDealer;
-            this.weapon = weapon;
+            damageWeapon = weapon;
             this.damageType = damageType;
             dodged = false;
         }

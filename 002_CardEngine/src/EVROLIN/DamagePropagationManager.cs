@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using DigitalRuby.ThunderAndLightning;
 using UnityEngine;
 using UnityEngine.Pool;
-using SL.Navigation;
+using EVROLIN.Navigation;
 
 namespace EVROLIN
 {

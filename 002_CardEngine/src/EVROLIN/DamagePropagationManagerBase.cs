@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using SL.Navigation;
+using EVROLIN.Navigation;
 using UnityEngine.Pool;
 
 namespace EVROLIN
@@ -184,7 +184,7 @@ namespace EVROLIN
         /// <summary>
         /// Flood fill goes only into water cells.
         /// </summary>
-        class CanCrossPredicate : AStar.ICanCrossPredicate
+        class CanCrossPredicate : Navigation.AStar.ICanCrossPredicate
         {
             NavigationGridComponentBase navigationGridComponent;
 

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using CardEngine.CardEffect;
 using GameplayAttributes;
 using UnityEngine;
 
@@ -24,10 +26,13 @@ namespace EVROLIN
         [SerializeField] private CategoryFlags category;
         [SerializeField] private int weaponDamage;
         [SerializeField] private int magicDamage;
+        [SerializeField] private List<WeaponTriggeredEffectsSO> triggeredEffects = new List<WeaponTriggeredEffectsSO>();
 
         public int WeaponDamage => weaponDamage;
 
         public int MagicDamage => magicDamage;
+
+        public IReadOnlyList<WeaponTriggeredEffectsSO> TriggeredEffects => triggeredEffects;
 
         public IAttributesComponent AttributesComponent => GetComponent<AttributesComponent>();
 

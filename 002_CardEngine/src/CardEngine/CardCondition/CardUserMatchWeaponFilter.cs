@@ -1,6 +1,7 @@
 using System;
 using CardEngine.CardEffect;
 using CardEngine.CardTarget;
+using EVROLIN;
 using UnityEngine;
 namespace CardEngine.CardCondition
 {

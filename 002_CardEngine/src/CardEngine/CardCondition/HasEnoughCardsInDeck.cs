@@ -1,5 +1,6 @@
 using System;
 using CardEngine.CardEffect;
+using EVROLIN;
 using UnityEngine;
 namespace CardEngine.CardCondition
 {

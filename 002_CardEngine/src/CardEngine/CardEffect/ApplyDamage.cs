@@ -1,6 +1,5 @@
 using Cysharp.Threading.Tasks;
 using GameplayAttributes;
-using Proxima.Attributes;
 using EVROLIN;
 using System;
 using System.Collections.Generic;
@@ -289,7 +288,7 @@ namespace CardEngine.CardEffect
                 // The pooled list must be released once per target; the release below is skipped
                 // if an awaited trigger throws or the token is cancelled, so the list is then not
                 // returned to the pool.
-                List<Navigation.NavigationNode> rangeCells = ListPools.navigationCellPool.Get();
+                List<EVROLIN.Navigation.NavigationNode> rangeCells = ListPools.navigationCellPool.Get();
 
                 this.effectRange.ComputeEffectRange(effectContext, target, rangeCells);
 
@@ -672,7 +671,7 @@ namespace CardEngine.CardEffect
             }
         }
 
-        protected override void OnCollectHelpData(GameUI.HelpDataCollection helpDatas)
+        protected override void OnCollectHelpData(EVROLIN.GameUI.HelpDataCollection helpDatas)
         {
             GlobalSettings.HelpSettings.CollectHelpData(this.additionalDamageType, helpDatas);
             if (this.applyWeaponDamage == WeaponDamageType.WeaponDamage)

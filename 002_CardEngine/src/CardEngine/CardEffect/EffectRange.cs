@@ -1,12 +1,10 @@
 using UnityEngine;
 using System.Collections.Generic;
-using DG.Tweening;
 using System.Linq;
 using EVROLIN;
-using SL.Navigation;
-using SL.Navigation.AStar;
+using EVROLIN.Navigation;
+using EVROLIN.Navigation.AStar;
 using Cysharp.Threading.Tasks;
-using Unity.Mathematics;
 
 namespace CardEngine.CardEffect
 {

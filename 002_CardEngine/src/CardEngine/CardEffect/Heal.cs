@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using EVROLIN;
+using EVROLIN.Navigation;
 using UnityEngine.Pool;
 using UnityEngine;
 

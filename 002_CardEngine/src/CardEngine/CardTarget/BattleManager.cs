@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 using Battle;
-using CardEngine.Gameplay;
 using EVROLIN;
-using Dino.Configuration;
-using GameUI;
-using SL.Navigation;
+using EVROLIN.Navigation;
 
 namespace CardEngine.CardTarget
 {

@@ -1,17 +1,13 @@
 using System;
 using System.Collections.Generic;
-using CardEngine.Gameplay;
 using EVROLIN;
 using Battle;
-using Dino.Configuration;
-using GameUI;
-using SL.Navigation;
+using EVROLIN.Navigation;
 using UnityEngine;
 using UnityEngine.Localization;
 using UnityEngine.Serialization;
 using Dino.LocalizationKeyGenerator;
 using Helpers;
-using Sirenix.Serialization;
 
 namespace CardEngine.CardTarget
 {

@@ -1,5 +1,6 @@
 using Battle;
 using CardEngine.CardCondition;
+using EVROLIN;
 
 namespace CardEngine.CardUser
 {

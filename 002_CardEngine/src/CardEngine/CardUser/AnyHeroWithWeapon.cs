@@ -5,13 +5,7 @@ using Helpers;
 using UnityEngine.Localization;
 using EVROLIN;
 using CardEngine;
-using Configuration;
-using Dino.Configuration;
 using ExpressionEngine;
-using SL.ChapterProgression;
-using SL.Sound;
-using Status;
-using UI;
 
 namespace CardEngine.CardUser
 {

@@ -1,6 +1,5 @@
 using Battle;
 using CardEngine.CardCondition;
-using Dino.Configuration;
 using EVROLIN;
 using UnityEngine.Localization;
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Battle;
 using CardEngine.CardCondition;
 using CardEngine.CardEffect;
-using Dino.DependencyInjection;
+using EVROLIN;
 using Helpers;
 using UnityEngine;
 

@@ -1,0 +1,9 @@
+namespace Battle
+{
+    public enum BattleResult
+    {
+        None,
+        HeroesWon,
+        MonstersWon
+    }
+}

@@ -1,0 +1,9 @@
+namespace CardEngine
+{
+    public enum CardCategory
+    {
+        HeroCard,
+        CommandCard,
+        MantraCard
+    }
+}

@@ -1,0 +1,117 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Threading;
+using CardEngine.CardCondition;
+using Cysharp.Threading.Tasks;
+using EVROLIN;
+using EVROLIN.GameUI;
+using UnityEngine;
+
+namespace CardEngine.CardEffect
+{
+    /// <summary>
+    /// One thing a card does. An effect runs only when its effect conditions hold; for a preview
+    /// it runs only if it supports previews, and then only writes its numbers and records what it
+    /// would touch. A subclass does its work in one of OnApplyEffect (awaited),
+    /// OnApplyEffectImmediate (at once) or OnApplyEffectCoroutine (a coroutine).
+    /// </summary>
+    [Serializable]
+    public abstract class CardEffectBase
+    {
+        [SerializeReference]
+        protected List<IEffectCondition> effectConditions = new List<IEffectCondition>();
+
+        public virtual bool SupportPreview => false;
+
+        public virtual bool IsAttackEffect()
+        {
+            return false;
+        }
+
+        /// <summary>
+        /// Adds the weapons the effect attacks or defends with, so their use can be announced
+        /// before the card's effects run and after.
+        /// </summary>
+        public virtual void CollectWeaponsUsed(HashSet<IWeapon> attackWeapons, HashSet<IWeapon> defendWeapons, CardEffectContext effectContext)
+        {
+        }
+
+        /// <summary>
+        /// Writes the effect's numbers into the preview; effectApplied tells whether the effect ran
+        /// before.
+        /// </summary>
+        public virtual void OnPrepareSmartString(CardEffectContext effectContext, PreviewContext previewContext, bool effectApplied)
+        {
+        }
+
+        public void CollectHelpData(HelpDataCollection helpDatas)
+        {
+            OnCollectHelpData(helpDatas);
+        }
+
+        protected virtual void OnCollectHelpData(HelpDataCollection helpDatas)
+        {
+        }
+
+        public async UniTask ApplyEffect(CardEffectContext effectContext, CancellationToken cancellationToken = default, PreviewContext previewContext = null)
+        {
+            effectContext.DebugContext?.LogEffectBegin(this);
+            bool effectApplied = false;
+            if (previewContext == null || SupportPreview)
+            {
+                IEffectCondition failedCondition = effectConditions.Find(condition => !condition.IsFullfill(effectContext));
+                if (failedCondition == null)
+                {
+                    await OnApplyEffect(effectContext, previewContext, cancellationToken);
+                    effectApplied = true;
+                }
+                else
+                {
+                    effectContext.DebugContext?.LogEffectConditionFailed(this, failedCondition.GetType().Name);
+                }
+            }
+            if (previewContext != null)
+            {
+                OnPrepareSmartString(effectContext, previewContext, effectApplied);
+            }
+            effectContext.DebugContext?.LogEffectEnd(this);
+        }
+
+        /// <summary>
+        /// Runs the effect at once, for a preview or a card text: the context should be immediate,
+        /// so that nothing is waited for.
+        /// </summary>
+        public void ApplyEffectImmediate(CardEffectContext effectContext, PreviewContext previewContext)
+        {
+            ApplyEffect(effectContext, default, previewContext).Forget();
+        }
+
+        protected virtual async UniTask OnApplyEffect(CardEffectContext effectContext, PreviewContext previewContext, CancellationToken cancellationToken = default)
+        {
+            OnApplyEffectImmediate(effectContext, previewContext);
+            IEnumerator coroutine = OnApplyEffectCoroutine(effectContext);
+            if (coroutine != null)
+            {
+                UniTaskCompletionSource completion = new UniTaskCompletionSource();
+                effectContext.BattleManager.StartCoroutine(RunToEnd(coroutine, completion));
+                await completion.Task;
+            }
+        }
+
+        protected virtual void OnApplyEffectImmediate(CardEffectContext effectContext, PreviewContext previewContext)
+        {
+        }
+
+        protected virtual IEnumerator OnApplyEffectCoroutine(CardEffectContext effectContext)
+        {
+            return null;
+        }
+
+        private static IEnumerator RunToEnd(IEnumerator coroutine, UniTaskCompletionSource completion)
+        {
+            yield return coroutine;
+            completion.TrySetResult();
+        }
+    }
+}

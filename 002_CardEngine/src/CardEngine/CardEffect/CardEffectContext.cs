@@ -1,0 +1,163 @@
+using System;
+using System.Collections.Generic;
+using Battle;
+using CardEngine.CardEffect.Triggers;
+using CardEngine.Debugging;
+using EVROLIN;
+using ExpressionEngine;
+using UnityEngine.Pool;
+
+namespace CardEngine.CardEffect
+{
+    /// <summary>
+    /// What the effects of one card, or of one triggered reaction, share while they run in order:
+    /// the targets, a blackboard of named values and the damage dealt so far. Contexts are pooled:
+    /// each one made by a Create method goes back with ReleaseContext.
+    /// </summary>
+    public class CardEffectContext : CardEffectContextBase
+    {
+        public class BlackBoardValueNotFoundException : Exception
+        {
+            public BlackBoardValueNotFoundException(string valueName) : base($"No value named '{valueName}' on the blackboard")
+            {
+            }
+        }
+
+        private static readonly ObjectPool<CardEffectContext> pool = new ObjectPool<CardEffectContext>(
+            () => new CardEffectContext(), actionOnRelease: context => context.Reset());
+
+        private readonly Dictionary<string, float> blackBoard = new Dictionary<string, float>();
+        private readonly Dictionary<ICharacter, int> targetDamage = new Dictionary<ICharacter, int>();
+
+        public TargetList targets;
+
+        /// <summary>
+        /// Immediate contexts run their effects at once, for previews and card texts: nothing is
+        /// waited for.
+        /// </summary>
+        public bool immediate;
+
+        public readonly HashSet<ICharacter> characterDamaged = new HashSet<ICharacter>();
+
+        public int extraWeaponDamage;
+
+        public readonly Dictionary<ICharacter, int> targetExtraWeaponDamage = new Dictionary<ICharacter, int>();
+
+        /// <summary>
+        /// When false, the effects of this context fire no triggered effects.
+        /// </summary>
+        public bool QueueEffects { get; private set; }
+
+        public CardEffectDebugContext DebugContext { get; set; }
+
+        public DamagePropagationManagerBase DamagePropagationManager => BattleManager != null ? BattleManager.DamagePropagationManager : null;
+
+        /// <summary>
+        /// The damage the effects computed before looking at their targets.
+        /// </summary>
+        public int BaseDamage { get; private set; }
+
+        public IReadOnlyDictionary<ICharacter, int> TargetDamage => targetDamage;
+
+        private CardEffectContext()
+        {
+        }
+
+        /// <summary>
+        /// The context of a card played by cardUser on targets.
+        /// </summary>
+        public static CardEffectContext CreateCardEffectContext(CardLogic cardLogic, ICharacter cardUser, TargetList targets, BattleManagerBase battleManager, bool immediate = false)
+        {
+            CardEffectContext context = pool.Get();
+            context.Setup(cardUser, cardLogic, battleManager);
+            context.targets = targets;
+            context.immediate = immediate;
+            context.QueueEffects = true;
+            return context;
+        }
+
+        /// <summary>
+        /// The context of the effects a character holds, fired by a trigger record: their formulas
+        /// read the character as Self and the record as Trigger.
+        /// </summary>
+        public static CardEffectContext CreateCharacterTriggeredEffectContext(ICharacter character, CardEffectTriggerBase triggerData,
+            BattleManagerBase battleManager, bool immediate = false, bool queueEffects = true)
+        {
+            CardEffectContext context = pool.Get();
+            context.Setup(character, null, battleManager);
+            context.immediate = immediate;
+            context.QueueEffects = queueEffects;
+            context.AdditionalVariables[TriggeredEffects.TriggerVariableName] = triggerData;
+            context.AdditionalVariables["Self"] = new AdditionalVariablesHolder(typeof(ICharacter), character);
+            return context;
+        }
+
+        /// <summary>
+        /// The context of the effects a weapon holds, fired by a trigger record: their formulas read
+        /// the weapon as Self, its holder as Owner and the record as Trigger.
+        /// </summary>
+        public static CardEffectContext CreateWeaponTriggeredEffectContext(IWeapon weapon, ICharacter owner, CardEffectTriggerBase triggerData,
+            BattleManagerBase battleManager, bool immediate = false, bool queueEffects = true)
+        {
+            CardEffectContext context = pool.Get();
+            context.Setup(owner, null, battleManager);
+            context.Weapon = weapon;
+            context.immediate = immediate;
+            context.QueueEffects = queueEffects;
+            context.AdditionalVariables[TriggeredEffects.TriggerVariableName] = triggerData;
+            context.AdditionalVariables["Self"] = new AdditionalVariablesHolder(typeof(IWeapon), weapon);
+            context.AdditionalVariables["Owner"] = new AdditionalVariablesHolder(typeof(ICharacter), owner);
+            return context;
+        }
+
+        public static void ReleaseContext(CardEffectContext context)
+        {
+            pool.Release(context);
+        }
+
+        public bool HasTargets()
+        {
+            return targets != null && targets.targets.Count > 0;
+        }
+
+        public void AddValueToBlackBoard(string valueName, float value)
+        {
+            blackBoard[valueName] = value;
+        }
+
+        public float GetValueFromBlackBoard(string valueName)
+        {
+            if (blackBoard.TryGetValue(valueName, out float value))
+            {
+                return value;
+            }
+            throw new BlackBoardValueNotFoundException(valueName);
+        }
+
+        public void AddBaseDamage(int damage)
+        {
+            BaseDamage += damage;
+        }
+
+        public void AddTargetDamage(ICharacter character, int damage)
+        {
+            targetDamage.TryGetValue(character, out int total);
+            targetDamage[character] = total + damage;
+        }
+
+        protected override void Reset()
+        {
+            base.Reset();
+            targets = null;
+            immediate = false;
+            QueueEffects = false;
+            DebugContext = null;
+            characterDamaged.Clear();
+            extraWeaponDamage = 0;
+            targetExtraWeaponDamage.Clear();
+            blackBoard.Clear();
+            BaseDamage = 0;
+            targetDamage.Clear();
+        }
+    }
+}

@@ -1,0 +1,62 @@
+using System.Collections.Generic;
+using EVROLIN.Navigation;
+using UnityEngine.Localization;
+
+namespace CardEngine.CardEffect
+{
+    /// <summary>
+    /// Given to effects that run for a preview or a card text: they write the numbers of the text
+    /// as smart-string arguments, and record the cells they would touch. Nothing is drawn here.
+    /// The tooltip flag, the effect context of the text and the localized string are not read yet.
+    /// </summary>
+    public class PreviewContext
+    {
+        private readonly Dictionary<string, string> args;
+        private readonly List<NavigationNode> rangeCells = new List<NavigationNode>();
+        private readonly List<KeyValuePair<NavigationNode, int>> electrocutions = new List<KeyValuePair<NavigationNode, int>>();
+        private readonly List<KeyValuePair<NavigationNode, int>> fires = new List<KeyValuePair<NavigationNode, int>>();
+
+        public PreviewContext(bool previewStatus, bool previewTooltipStatus, CardEffectContext smartStringEffectContext,
+            Dictionary<string, string> args, LocalizedString localizedString = null)
+        {
+            PreviewEffect = previewStatus;
+            this.args = args;
+        }
+
+        /// <summary>
+        /// Whether the effects are previewed on the board, not only described.
+        /// </summary>
+        public bool PreviewEffect { get; }
+
+        public bool PrepareSmartStringArgs => args != null;
+
+        public IReadOnlyList<NavigationNode> RangeCells => rangeCells;
+
+        public IReadOnlyList<KeyValuePair<NavigationNode, int>> Electrocutions => electrocutions;
+
+        public IReadOnlyList<KeyValuePair<NavigationNode, int>> Fires => fires;
+
+        public void SetSmartStringArg<T>(string argName, T value)
+        {
+            if (args != null)
+            {
+                args[argName] = value.ToString();
+            }
+        }
+
+        public void AddRangePreview(List<NavigationNode> cells)
+        {
+            rangeCells.AddRange(cells);
+        }
+
+        public void AddElectrocutionPreview(NavigationNode cell, int damage)
+        {
+            electrocutions.Add(new KeyValuePair<NavigationNode, int>(cell, damage));
+        }
+
+        public void AddFirePreview(NavigationNode cell, int damage)
+        {
+            fires.Add(new KeyValuePair<NavigationNode, int>(cell, damage));
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace CardEngine
+{
+    public enum CardRarity
+    {
+        Common,
+        Rare,
+        Legendary
+    }
+}

@@ -1,0 +1,12 @@
+namespace CardEngine.CardTarget
+{
+	/// <summary>
+	/// What a card is played on.
+	/// </summary>
+	public enum TargetType
+	{
+		NoTarget,
+		Character,
+		Cell
+	}
+}

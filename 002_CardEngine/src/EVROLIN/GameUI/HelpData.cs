@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace EVROLIN.GameUI
+{
+	/// <summary>
+	/// A topic of the help panel; the topics it links to are shown with it.
+	/// </summary>
+	public class HelpData : ScriptableObject
+	{
+		public List<HelpData> linkedHelp = new List<HelpData>();
+	}
+}

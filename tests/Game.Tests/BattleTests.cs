@@ -1,0 +1,167 @@
+using System.Collections.Generic;
+using System.Linq;
+using Battle;
+using CardEngine;
+using Cysharp.Threading.Tasks;
+using EVROLIN;
+using EVROLIN.Navigation;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// A Knight (20 life, 2 armor, a sword of 4) with a deck of Strikes (sword damage on a monster
+    /// next to it) against Goblins (8 life, walk 3 cells, bite 3 next to them; when hit they heal
+    /// 1, when they die they deal 3 around them), on the 6x4 grid of Views/Battle.
+    /// </summary>
+    public class BattleTests
+    {
+        private readonly NavigationGridComponentBase grid;
+        private readonly BattleManager battleManager;
+
+        public BattleTests()
+        {
+            FrameLoop.Reset();
+            var scene = new GameObject("Managers");
+            scene.AddComponent<DecksManager>();
+            scene.AddComponent<CharactersManager>();
+            scene.AddComponent<CollisionManager>();
+            scene.AddComponent<PrefabPools>();
+            grid = Object.Instantiate(Resources.Load<GameObject>("Views/Battle")).GetComponent<NavigationGridComponentBase>();
+            battleManager = grid.GetComponentInChildren<BattleManager>();
+        }
+
+        private T Place<T>(string view, int x, int y) where T : Character
+        {
+            var character = Object.Instantiate(Resources.Load<GameObject>(view)).GetComponent<T>();
+            character.GetComponent<LocomotionComponent>().SnapToCell(Cell(x, y));
+            return character;
+        }
+
+        private Hero PlaceKnight(int x, int y, int strikes = 6)
+        {
+            var knight = Place<Hero>("Views/Knight", x, y);
+            knight.DeckID = DeckID.Generate();
+            for (int i = 0; i < strikes; i++)
+            {
+                GameManagers.GetManager<DecksManager>().AddCardToDeck(knight.DeckID, Resources.Load<CardDescriptor>("Cards/Strike"), CardInstanceType.PermanentCard);
+            }
+            return knight;
+        }
+
+        private NavigationNode Cell(int x, int y) => grid.GetNavigationNode(new GridNodeID(x, y));
+
+        private List<CardInstance> Hand => battleManager.CardsManager.EnumerateCardInHands().ToList();
+
+        private void StartBattle(Hero knight, params Monster[] goblins)
+        {
+            battleManager.StartBattle(new[] { knight }, goblins);
+            Assert.True(FrameLoop.RunUntil(() => battleManager.IsInPhase(TurnPhase.HeroesTurn), 600));
+        }
+
+        private void EndHeroesTurn()
+        {
+            battleManager.RequestEndHeroesTurn();
+            Assert.True(FrameLoop.RunUntil(() => battleManager.IsInPhase(TurnPhase.MonstersTurn), 600));
+            Assert.True(FrameLoop.RunUntil(() => battleManager.IsInPhase(TurnPhase.HeroesTurn), 1200));
+        }
+
+        private bool Play(CardInstance card, ICharacter user, ICharacter target)
+        {
+            UniTask<bool> play = new CardLogic(card).Play(user, target != null ? new TargetList(new Target(target)) : null, battleManager);
+            Assert.True(FrameLoop.RunUntil(() => play.Status != UniTaskStatus.Pending, 600));
+            return play.GetAwaiter().GetResult();
+        }
+
+        [Fact]
+        public void ATurnDrawsWaitsForTheEndOfTheHeroesTurnThenTheMonstersAct()
+        {
+            var knight = PlaceKnight(1, 1);
+            var goblin = Place<Monster>("Views/Goblin", 3, 1);
+
+            StartBattle(knight, goblin);
+            Assert.Equal(5, Hand.Count);
+            Assert.False(new CardLogic(Hand[0]).CanBePlayedBy(knight, battleManager));
+            FrameLoop.RunFrames(60);
+            Assert.True(battleManager.IsInPhase(TurnPhase.HeroesTurn));
+
+            EndHeroesTurn();
+            Assert.Equal(Cell(2, 1), goblin.NavigationAnchor.CurrentCell);
+            Assert.Equal((19, 0), (knight.LifeComponent.Life, knight.LifeComponent.Armor));
+            Assert.Equal(5, Hand.Count);
+            Assert.Single(battleManager.CardsManager.EnumerateCardInDeck());
+            Assert.True(new CardLogic(Hand[0]).CanBePlayedBy(knight, battleManager));
+        }
+
+        [Fact]
+        public void PlayingACardAppliesItsDamageToItsTargetThenDiscardsIt()
+        {
+            var knight = PlaceKnight(1, 1);
+            var goblin = Place<Monster>("Views/Goblin", 2, 1);
+            StartBattle(knight, goblin);
+            var strike = Hand[0];
+
+            Assert.True(Play(strike, knight, goblin));
+
+            Assert.Equal(8 - 4 + 1, goblin.LifeComponent.Life);
+            Assert.Equal(4, Hand.Count);
+            Assert.Contains(strike, battleManager.CardsManager.EnumerateCardInDiscard());
+        }
+
+        [Fact]
+        public void AMonsterWalksTowardTheNearestHeroAndActsOnlyWhenItReachesIt()
+        {
+            var knight = PlaceKnight(0, 1);
+            var goblin = Place<Monster>("Views/Goblin", 5, 1);
+            StartBattle(knight, goblin);
+
+            EndHeroesTurn();
+            Assert.Equal(Cell(2, 1), goblin.NavigationAnchor.CurrentCell);
+            Assert.Equal(20, knight.LifeComponent.Life);
+
+            EndHeroesTurn();
+            Assert.Equal(Cell(1, 1), goblin.NavigationAnchor.CurrentCell);
+            Assert.Equal(19, knight.LifeComponent.Life);
+        }
+
+        [Fact]
+        public void ACardIsRefusedToAUserItsUserKindRejectsAndWithoutAValidTarget()
+        {
+            var knight = PlaceKnight(1, 1);
+            var goblin = Place<Monster>("Views/Goblin", 3, 1);
+            StartBattle(knight, goblin);
+            var strike = Hand[0];
+
+            Assert.False(Play(strike, goblin, goblin));
+            Assert.False(Play(strike, knight, goblin));
+            Assert.False(Play(strike, knight, null));
+
+            Assert.Equal(8, goblin.LifeComponent.Life);
+            Assert.Contains(strike, Hand);
+        }
+
+        [Fact]
+        public void DamageAndDeathAreHandedToTheTriggeredEffectsOfTheCharacters()
+        {
+            var knight = PlaceKnight(1, 1);
+            var goblin = Place<Monster>("Views/Goblin", 2, 1);
+            var results = new List<BattleResult>();
+            battleManager.onBattleEnd.AddListener(results.Add);
+            StartBattle(knight, goblin);
+
+            Assert.True(Play(Hand[0], knight, goblin));
+            Assert.True(Play(Hand[0], knight, goblin));
+            Assert.Equal(2, goblin.LifeComponent.Life);
+            Assert.Equal((20, 2), (knight.LifeComponent.Life, knight.LifeComponent.Armor));
+
+            Assert.True(Play(Hand[0], knight, goblin));
+            Assert.True(goblin.LifeComponent.IsDead());
+            Assert.Equal((19, 0), (knight.LifeComponent.Life, knight.LifeComponent.Armor));
+
+            Assert.True(FrameLoop.RunUntil(() => !battleManager.IsInBattle(), 60));
+            Assert.Equal(BattleResult.HeroesWon, battleManager.Result);
+            Assert.Equal(new[] { BattleResult.HeroesWon }, results);
+        }
+    }
+}
