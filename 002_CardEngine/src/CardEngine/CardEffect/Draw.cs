@@ -2,6 +2,7 @@ using System;
 using Cysharp.Threading.Tasks;
 using ExpressionEngine;
 using GameplayAttributes;
+using EVROLIN;
 using EVROLIN.GameUI;
 using UnityEngine;
 using Random = UnityEngine.Random;

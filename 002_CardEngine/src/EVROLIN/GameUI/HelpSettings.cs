@@ -18,6 +18,8 @@ namespace EVROLIN.GameUI
 
 		public HelpData weaponDamage;
 		public HelpData weaponMagicDamage;
+		public HelpData ephemeral;
+		public HelpData heroesDeck;
 
 		[SerializeField] private List<DamageTypeHelp> damageTypeHelps = new List<DamageTypeHelp>();
 
