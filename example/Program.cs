@@ -10,6 +10,7 @@ using EVROLIN;
 using EVROLIN.Navigation;
 using UnityEngine;
 using Object = UnityEngine.Object;
+using Random = UnityEngine.Random;
 
 public static class Program
 {
@@ -17,6 +18,8 @@ public static class Program
 
 	public static void Main()
 	{
+		// A fixed seed makes the shuffles, and so the run, the same every time.
+		Random.InitState(1);
 		var scene = new GameObject("Managers");
 		var decksManager = scene.AddComponent<DecksManager>();
 		var charactersManager = scene.AddComponent<CharactersManager>();
