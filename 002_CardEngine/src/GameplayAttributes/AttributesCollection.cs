@@ -72,16 +72,12 @@ namespace GameplayAttributes
 
         public void AddBaseValueChangedListener(AttributeDescriptor attribute, Action<AttributeDescriptor> listener)
         {
-            baseValueChangedListeners.TryGetValue(attribute, out Action<AttributeDescriptor> listeners);
-            baseValueChangedListeners[attribute] = listeners + listener;
+            AddListener(baseValueChangedListeners, attribute, listener);
         }
 
         public void RemoveBaseValueChangedListener(AttributeDescriptor attribute, Action<AttributeDescriptor> listener)
         {
-            if (baseValueChangedListeners.TryGetValue(attribute, out Action<AttributeDescriptor> listeners))
-            {
-                baseValueChangedListeners[attribute] = listeners - listener;
-            }
+            RemoveListener(baseValueChangedListeners, attribute, listener);
         }
 
         public void AddBaseValueChangedListener(Action<AttributeDescriptor> listener)
@@ -96,16 +92,12 @@ namespace GameplayAttributes
 
         public void AddCurrentValueChangedListener(AttributeDescriptor attribute, Action<AttributeDescriptor> listener)
         {
-            currentValueChangedListeners.TryGetValue(attribute, out Action<AttributeDescriptor> listeners);
-            currentValueChangedListeners[attribute] = listeners + listener;
+            AddListener(currentValueChangedListeners, attribute, listener);
         }
 
         public void RemoveCurrentValueChangedListener(AttributeDescriptor attribute, Action<AttributeDescriptor> listener)
         {
-            if (currentValueChangedListeners.TryGetValue(attribute, out Action<AttributeDescriptor> listeners))
-            {
-                currentValueChangedListeners[attribute] = listeners - listener;
-            }
+            RemoveListener(currentValueChangedListeners, attribute, listener);
         }
 
         public void AddCurrentValueChangedListener(Action<AttributeDescriptor> listener)
@@ -116,6 +108,20 @@ namespace GameplayAttributes
         public void RemoveCurrentValueChangedListener(Action<AttributeDescriptor> listener)
         {
             anyCurrentValueChanged -= listener;
+        }
+
+        private static void AddListener(Dictionary<AttributeDescriptor, Action<AttributeDescriptor>> listenersByAttribute, AttributeDescriptor attribute, Action<AttributeDescriptor> listener)
+        {
+            listenersByAttribute.TryGetValue(attribute, out Action<AttributeDescriptor> listeners);
+            listenersByAttribute[attribute] = listeners + listener;
+        }
+
+        private static void RemoveListener(Dictionary<AttributeDescriptor, Action<AttributeDescriptor>> listenersByAttribute, AttributeDescriptor attribute, Action<AttributeDescriptor> listener)
+        {
+            if (listenersByAttribute.TryGetValue(attribute, out Action<AttributeDescriptor> listeners))
+            {
+                listenersByAttribute[attribute] = listeners - listener;
+            }
         }
 
         /// <summary>
