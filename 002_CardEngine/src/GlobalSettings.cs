@@ -1,3 +1,4 @@
+using CardEngine;
 using EVROLIN.GameUI;
 using GameplayAttributes;
 using UnityEngine;
@@ -9,8 +10,11 @@ public static class GlobalSettings
 {
     private static GameplayAttributesSettings gameplayAttributes;
     private static HelpSettings helpSettings;
+    private static CardEngineSettings cardEngine;
 
     public static GameplayAttributesSettings GameplayAttributes => gameplayAttributes ??= Resources.Load<GameplayAttributesSettings>("Settings/GameplayAttributes");
 
     public static HelpSettings HelpSettings => helpSettings ??= Resources.Load<HelpSettings>("Settings/HelpSettings");
+
+    public static CardEngineSettings CardEngine => cardEngine ??= Resources.Load<CardEngineSettings>("Settings/CardEngine");
 }

@@ -7,5 +7,9 @@ namespace UnityEngine.Localization
 	[System.Serializable]
 	public class LocalizedString
 	{
+		/// <summary>
+		/// Raised with the text when the string tables give it; no table is shipped, so it is not raised here.
+		/// </summary>
+		public event System.Action<string> StringChanged;
 	}
 }

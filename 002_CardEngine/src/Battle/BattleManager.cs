@@ -17,6 +17,11 @@ namespace Battle
     /// </summary>
     public class BattleManager : BattleManagerBase
     {
+        /// <summary>
+        /// The preview battle that card texts and previews are computed on, when the scene has one.
+        /// </summary>
+        [SerializeField] private PreviewCardsManager battlePreview;
+
         private readonly BattleBrain battleBrain = new BattleBrain();
         private readonly Dictionary<TurnPhase, BattleTask> tasks = new Dictionary<TurnPhase, BattleTask>();
         private BattleTaskHeroesTurn heroesTurn;
@@ -32,6 +37,8 @@ namespace Battle
         public BattleResult Result { get; private set; }
 
         public BattleBrain BattleBrain => battleBrain;
+
+        public PreviewCardsManager BattlePreview => battlePreview;
 
         public CardsManager CardsManager => GetComponent<CardsManager>();
 

@@ -10,8 +10,6 @@ using System.Threading;
 using Battle;
 using UnityEngine;
 using UnityEngine.Localization;
-using UnityEngine.Localization.Components;
-using UnityEngine.Localization.SmartFormat.PersistentVariables;
 
 namespace CardEngine
 {

@@ -1,13 +1,10 @@
 using System;
 using System.Collections.Generic;
-using CheckpointUI;
 using EVROLIN;
-using SL.Sound;
 using GameUI;
 using GameplayAttributes;
 using Arrow;
 using UnityEngine;
-using Effect;
 using Sirenix.OdinInspector;
 using UnityEngine.Localization;
 using UnityEngine.Serialization;

@@ -27,6 +27,11 @@ namespace CardEngine
             CardInstance = cardInstance;
         }
 
+        /// <summary>
+        /// How the preview battle is synchronised before card texts are computed.
+        /// </summary>
+        public static GameplayAttributes.PreviewConfig PreviewConfig { get; } = new GameplayAttributes.PreviewConfig();
+
         public CardDescriptor CardDescriptor { get; }
 
         public CardInstance CardInstance { get; }

@@ -10,12 +10,26 @@ namespace EVROLIN
     {
         [SerializeField] private HeroWeapon leftHandWeapon;
         [SerializeField] private HeroWeapon rightHandWeapon;
+        [SerializeField] private PreviewCharacter mentalRepresentation;
 
         public DeckID DeckID { get; set; }
 
         public IWeapon LeftHandWeapon => leftHandWeapon;
 
         public IWeapon RightHandWeapon => rightHandWeapon;
+
+        /// <summary>
+        /// The preview copy that stands for the hero when card texts are computed.
+        /// </summary>
+        public PreviewCharacter MentalRepresentation => mentalRepresentation;
+
+        private void Awake()
+        {
+            if (mentalRepresentation != null)
+            {
+                mentalRepresentation.Original = this;
+            }
+        }
 
         public override bool MatchFilter(CharacterFilter filter) => (filter & CharacterFilter.Hero) != 0;
 

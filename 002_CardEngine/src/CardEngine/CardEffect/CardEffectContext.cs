@@ -110,6 +110,20 @@ namespace CardEngine.CardEffect
             return context;
         }
 
+        /// <summary>
+        /// The context of the effects an actively discarded card fires on the heroes; a preview
+        /// context runs them at once.
+        /// </summary>
+        public static CardEffectContext CreateActiveDiscardContext(BattleManagerBase battleManager, TargetList heroes, bool preview)
+        {
+            return CreateActiveDiscardContext(battleManager, null, heroes, preview);
+        }
+
+        public static CardEffectContext CreateActiveDiscardContext(BattleManagerBase battleManager, CardLogic cardLogic, TargetList heroes, bool preview)
+        {
+            return CreateCardEffectContext(cardLogic, null, heroes, battleManager, preview);
+        }
+
         public static void ReleaseContext(CardEffectContext context)
         {
             pool.Release(context);
