@@ -12,7 +12,7 @@ using UnityEngine;
 using Object = UnityEngine.Object;
 using Random = UnityEngine.Random;
 
-public static class Program
+public static partial class Program
 {
 	private const int MaxTurns = 20;
 

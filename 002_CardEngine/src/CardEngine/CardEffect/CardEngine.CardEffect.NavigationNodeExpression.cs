@@ -1,14 +1,13 @@
 using UnityEngine;
-using GameResources;
 using ExpressionEngine;
-using SL.Navigation;
+using EVROLIN.Navigation;
 
 namespace CardEngine.CardEffect {
     /// <summary>
     /// 导航位置表达式（用于表达一个导航节点）
     /// </summary>
     [System.Serializable]
-    internal class INavigationNodeExpression<TContext> : ValueExpression<TContext, NavigationNode>
+    internal class NavigationNodeExpression<TContext> : ValueExpression<TContext, NavigationNode>
         where TContext : ExpressionContextBase {
     }
 }
