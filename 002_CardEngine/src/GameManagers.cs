@@ -45,4 +45,9 @@ public static class GameManagers
         }
         return manager;
     }
+
+    /// <summary>
+    /// The world map's object, or null when the scene has none.
+    /// </summary>
+    public static GameObject WorldMap => TryGetManager<EVROLIN.WorldMap.WorldMapComponent>()?.gameObject;
 }

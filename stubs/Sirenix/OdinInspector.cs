@@ -16,4 +16,14 @@ namespace Sirenix.OdinInspector
 	{
 		public FoldoutGroupAttribute(string groupName) { }
 	}
+
+	public enum Units
+	{
+		Degree,
+	}
+
+	public class UnitAttribute : Attribute
+	{
+		public UnitAttribute(Units unit) { }
+	}
 }

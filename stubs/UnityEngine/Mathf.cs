@@ -45,5 +45,12 @@ namespace UnityEngine
 			if (delta > 180f) delta -= 360f;
 			return a + delta * Clamp01(t);
 		}
+
+		/// <summary>The shortest difference from current to target, in degrees (-180 to 180).</summary>
+		public static float DeltaAngle(float current, float target)
+		{
+			float delta = (target - current) - Floor((target - current) / 360f) * 360f;
+			return delta > 180f ? delta - 360f : delta;
+		}
 	}
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using CardEngine;
 using CardEngine.CardEffect;
@@ -24,6 +25,16 @@ namespace Battle
 
         public IReadOnlyList<ICharacter> BattleMonsters => battleMonsters;
 
+        /// <summary>
+        /// The heroes, then the monsters.
+        /// </summary>
+        public IEnumerable<ICharacter> BattleCharacters => battleHeroes.Concat(battleMonsters);
+
+        /// <summary>
+        /// The cells the heroes may still walk this battle, spent by moves that consume them.
+        /// </summary>
+        public int MovementPoints { get; private set; }
+
         public abstract CardsManagerBase CardsManagerBase { get; }
 
         public IAttributesComponent AttributesComponent => GetComponent<AttributesComponent>();
@@ -36,6 +47,11 @@ namespace Battle
         public DamagePropagationManagerBase DamagePropagationManager => GetComponent<DamagePropagationManagerBase>();
 
         public abstract void RequestEndHeroesTurn();
+
+        public void AddMovementPoints(int points)
+        {
+            MovementPoints += points;
+        }
 
         /// <summary>
         /// Hands the trigger record to the triggered effects of the monsters of the battle and of

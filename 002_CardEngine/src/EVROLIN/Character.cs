@@ -1,6 +1,9 @@
+using System.Collections.Generic;
+using AnimationFsm;
 using EVROLIN.Navigation;
 using GameplayAttributes;
 using UnityEngine;
+using UnityEngine.Events;
 
 namespace EVROLIN
 {
@@ -9,6 +12,9 @@ namespace EVROLIN
     /// </summary>
     public abstract class Character : MonoBehaviour, ICharacter
     {
+        [SerializeField] protected NavigationContext navigationContext;
+        [SerializeField] private LocomotionStyle locomotionStyle;
+
         public virtual ICharacter OriginalCharacter => this;
 
         public BaseLifeComponent LifeComponent => GetComponent<BaseLifeComponent>();
@@ -28,5 +34,59 @@ namespace EVROLIN
         public int GetWeaponDamage(HeroWeapon.CategoryFlags filter) => (GetAttackWeapon(filter) as HeroWeapon)?.WeaponDamage ?? 0;
 
         public int GetWeaponMagicDamage(HeroWeapon.CategoryFlags filter) => (GetAttackWeapon(filter) as HeroWeapon)?.MagicDamage ?? 0;
+
+        public NavigationContext NavigationContext => navigationContext;
+
+        public LocomotionStyle LocomotionStyle => locomotionStyle;
+
+        public AnimationStateMachineControllerBase FsmController => GetComponentInChildren<AnimationStateMachineControllerBase>();
+
+        public bool IsFollowingPath() => TryGetComponent<LocomotionComponent>(out var locomotion) && locomotion.IsMoving();
+
+        /// <summary>
+        /// Walks to destination along path, or the path found with the character's walkable flags;
+        /// returns the number of cells of the path, the starting cell included (0: no path). The
+        /// character turns to finalRotation, if given, when it arrives.
+        /// </summary>
+        public int MoveTo(NavigationNode destination, Quaternion? finalRotation, UnityAction<GameObject> onPathComplete, bool forceRun, List<NavigationNode> path = null)
+        {
+            var locomotion = GetComponent<LocomotionComponent>();
+            int pathLength = locomotion.MoveTo(destination, navigationContext.WalkableFlags, path);
+            if (pathLength > 0)
+            {
+                UnityAction<GameObject> onComplete = null;
+                onComplete = gao =>
+                {
+                    locomotion.onFollowPathComplete.RemoveListener(onComplete);
+                    if (finalRotation.HasValue)
+                    {
+                        transform.rotation = finalRotation.Value;
+                    }
+                    onPathComplete?.Invoke(gao);
+                };
+                locomotion.onFollowPathComplete.AddListener(onComplete);
+            }
+            return pathLength;
+        }
+
+        /// <summary>
+        /// Walks next to the character, on the last free cell of the way to it.
+        /// </summary>
+        public int MoveToCharacter(ICharacter character, Quaternion? finalRotation, bool forceRun)
+        {
+            var path = NavigationAnchor.NavigationGridComponent.FindPath(NavigationAnchor.CurrentCell, character.NavigationAnchor.CurrentCell,
+                navigationContext.WalkableFlags | CellFlags.Hero | CellFlags.Monster);
+            if (path == null)
+            {
+                return 0;
+            }
+            path.RemoveAt(path.Count - 1);
+            return MoveTo(path[path.Count - 1], finalRotation, null, forceRun, path);
+        }
+
+        public void OnPositionChangedByCard()
+        {
+            Debug.Log($"{name} stands on {NavigationAnchor.CurrentCell}");
+        }
     }
 }

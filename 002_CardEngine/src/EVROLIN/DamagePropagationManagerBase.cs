@@ -1,5 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Threading;
+using Cysharp.Threading.Tasks;
 using EVROLIN.Navigation;
 using UnityEngine.Pool;
 
@@ -91,7 +93,7 @@ namespace EVROLIN
             }
         }
 
-        protected Vector3 GetElectricityOrigin(CardEngine.Target target)
+        public Vector3 GetElectricityOrigin(CardEngine.Target target)
         {
             if (target.character != null)
             {
@@ -290,6 +292,29 @@ namespace EVROLIN
         }
 
         /// <summary>
+        /// ElectrocuteFromCell for an effect: outside immediate contexts it waits until the chain
+        /// has dealt all its damage.
+        /// </summary>
+        public async UniTask ElectrocuteFromCell(NavigationNode navigationNode, Vector3 origin, int electricDamage, int initialRange, CharacterFilter damageFilter, ICollection<ICharacter> characterDamaged,
+            CardEngine.CardEffect.CardEffectContext effectContext, CardEngine.CardEffect.PreviewContext previewContext, CancellationToken cancellationToken)
+        {
+            ElectrocuteFromCell(navigationNode, origin, electricDamage, initialRange, damageFilter, characterDamaged, previewContext);
+            if (!effectContext.immediate)
+            {
+                await UniTask.WaitWhile(IsPropagatingDamage, cancellationToken: cancellationToken);
+            }
+        }
+
+        /// <summary>
+        /// The electricity range from a character: no character changes it in this version, so the
+        /// range comes back as it is.
+        /// </summary>
+        public static int ApplyConductorModifier(ICharacter character, int range)
+        {
+            return range;
+        }
+
+        /// <summary>
         /// Strikes one character and then chains from its cell; recursion ends because each new
         /// candidate must not already be electrified.
         /// </summary>
@@ -357,6 +382,7 @@ namespace EVROLIN
         {
             if (character != null)
             {
+                Debug.Log($"Electricity strikes {character.name} on {character.NavigationAnchor.CurrentCell} for {electricDamage}");
                 character.LifeComponent.ApplyDamage(new DamageContext(electricDamage, null, null, DamageType.Electric));
             }
         }

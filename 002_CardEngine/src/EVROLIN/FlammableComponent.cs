@@ -71,6 +71,7 @@ namespace EVROLIN
                 if (!fireFx.IsAlive())
                 {
                     state = State.Burned;
+                    Debug.Log($"{name} has burned out");
 
                     if (TryGetComponent<PoolablePrefab>(out var poolablePrefab)
                         && poolablePrefab.IsComingFromPool())
@@ -110,6 +111,7 @@ namespace EVROLIN
 
                 fireFx.transform.SetPositionAndRotation(transform.position, transform.rotation);
                 fireFx.Play();
+                Debug.Log($"{name} catches fire");
                 burnTime = 0.0f;
 
                 // Scale effect

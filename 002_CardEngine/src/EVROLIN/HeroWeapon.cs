@@ -27,6 +27,7 @@ namespace EVROLIN
         [SerializeField] private int weaponDamage;
         [SerializeField] private int magicDamage;
         [SerializeField] private List<WeaponTriggeredEffectsSO> triggeredEffects = new List<WeaponTriggeredEffectsSO>();
+        [SerializeField] private Transform weaponTip;
 
         public int WeaponDamage => weaponDamage;
 
@@ -40,5 +41,10 @@ namespace EVROLIN
         {
             return (category & filter) != 0;
         }
+
+        /// <summary>
+        /// Where the weapon's effects start: its tip, or the weapon itself when it has none.
+        /// </summary>
+        public Transform GetWeaponTipTransform() => weaponTip != null ? weaponTip : transform;
     }
 }

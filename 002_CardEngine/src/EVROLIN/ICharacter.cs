@@ -1,6 +1,9 @@
+using System.Collections.Generic;
+using AnimationFsm;
 using EVROLIN.Navigation;
 using GameplayAttributes;
 using UnityEngine;
+using UnityEngine.Events;
 
 namespace EVROLIN
 {
@@ -41,5 +44,17 @@ namespace EVROLIN
         int GetWeaponDamage(HeroWeapon.CategoryFlags filter);
 
         int GetWeaponMagicDamage(HeroWeapon.CategoryFlags filter);
+
+        NavigationContext NavigationContext { get; }
+
+        LocomotionStyle LocomotionStyle { get; }
+
+        AnimationStateMachineControllerBase FsmController { get; }
+
+        int MoveTo(NavigationNode destination, Quaternion? finalRotation, UnityAction<GameObject> onPathComplete, bool forceRun, List<NavigationNode> path = null);
+
+        int MoveToCharacter(ICharacter character, Quaternion? finalRotation, bool forceRun);
+
+        void OnPositionChangedByCard();
     }
 }

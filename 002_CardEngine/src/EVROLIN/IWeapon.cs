@@ -1,4 +1,5 @@
 using GameplayAttributes;
+using UnityEngine;
 
 namespace EVROLIN
 {
@@ -7,5 +8,7 @@ namespace EVROLIN
         IAttributesComponent AttributesComponent { get; }
 
         bool MatchFilter(HeroWeapon.CategoryFlags filter);
+
+        Transform GetWeaponTipTransform();
     }
 }

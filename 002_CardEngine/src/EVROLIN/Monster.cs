@@ -26,7 +26,6 @@ namespace EVROLIN
         /// A card whose effects are monster effects, and whose target kind is a monster target.
         /// </summary>
         [SerializeField] private CardDescriptor nextAction;
-        [SerializeField] private NavigationContext navigationContext;
         [SerializeField] private List<CharacterTriggeredEffects> triggeredEffects = new List<CharacterTriggeredEffects>();
 
         public CardDescriptor NextAction => nextAction;

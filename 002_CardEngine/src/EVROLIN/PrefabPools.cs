@@ -8,7 +8,7 @@ namespace EVROLIN
     /// Instances of prefabs kept for reuse: an instance given back waits, inactive, for the next
     /// request of its prefab.
     /// </summary>
-    public class PrefabPools : MonoBehaviour
+    public class PrefabPools : MonoBehaviour, IPrefabPools
     {
         private readonly Dictionary<GameObject, Stack<GameObject>> pools = new Dictionary<GameObject, Stack<GameObject>>();
         private readonly Dictionary<GameObject, GameObject> prefabOfInstance = new Dictionary<GameObject, GameObject>();

@@ -9,6 +9,15 @@ namespace EVROLIN
 
         public override ICharacter OriginalCharacter => Original;
 
+        /// <summary>
+        /// Puts the copy on the cell at once.
+        /// </summary>
+        public void TeleportToPosition(Navigation.NavigationNode cell)
+        {
+            NavigationAnchor.SetCurrentCell(cell);
+            transform.position = cell.GetPosition();
+        }
+
         public override bool MatchFilter(CharacterFilter filter) => Original.MatchFilter(filter);
 
         public override IWeapon GetAttackWeapon(HeroWeapon.CategoryFlags filter) => Original.GetAttackWeapon(filter);

@@ -1,6 +1,6 @@
 using ExpressionEngine;
 using EVROLIN;
-using SL.Navigation;
+using EVROLIN.Navigation;
 using UnityEngine;
 
 namespace CardEngine.CardEffect

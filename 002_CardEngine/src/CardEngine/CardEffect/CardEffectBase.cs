@@ -89,9 +89,13 @@ namespace CardEngine.CardEffect
 
         protected virtual async UniTask OnApplyEffect(CardEffectContext effectContext, PreviewContext previewContext, CancellationToken cancellationToken = default)
         {
-            OnApplyEffectImmediate(effectContext, previewContext);
-            IEnumerator coroutine = OnApplyEffectCoroutine(effectContext);
-            if (coroutine != null)
+            // A coroutine runs outside immediate contexts in place of the immediate form.
+            IEnumerator coroutine = effectContext.immediate ? null : OnApplyEffectCoroutine(effectContext);
+            if (coroutine == null)
+            {
+                OnApplyEffectImmediate(effectContext, previewContext);
+            }
+            else
             {
                 UniTaskCompletionSource completion = new UniTaskCompletionSource();
                 effectContext.BattleManager.StartCoroutine(RunToEnd(coroutine, completion));
@@ -104,6 +108,15 @@ namespace CardEngine.CardEffect
         }
 
         protected virtual IEnumerator OnApplyEffectCoroutine(CardEffectContext effectContext)
+        {
+            return null;
+        }
+
+        /// <summary>
+        /// Plays what the effect shows on a standalone object (a card's preview model); null when
+        /// it shows nothing.
+        /// </summary>
+        public virtual IEnumerator PreviewRealisationOnGameobject(GameObject gao)
         {
             return null;
         }

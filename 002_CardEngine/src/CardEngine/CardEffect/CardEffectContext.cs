@@ -134,6 +134,23 @@ namespace CardEngine.CardEffect
             return targets != null && targets.targets.Count > 0;
         }
 
+        /// <summary>
+        /// Each target with a character takes the cell the character stands on now.
+        /// </summary>
+        public void UpdateTargetCells()
+        {
+            if (targets != null)
+            {
+                foreach (Target target in targets.targets)
+                {
+                    if (target.character != null)
+                    {
+                        target.cell = target.character.NavigationAnchor.CurrentCell;
+                    }
+                }
+            }
+        }
+
         public void AddValueToBlackBoard(string valueName, float value)
         {
             blackBoard[valueName] = value;

@@ -1,6 +1,5 @@
 using UnityEngine;
-using GameResources;
-using SL.Navigation;
+using EVROLIN.Navigation;
 using Cysharp.Threading.Tasks;
 
 namespace CardEngine.CardEffect {

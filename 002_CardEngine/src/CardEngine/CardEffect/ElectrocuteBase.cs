@@ -47,7 +47,7 @@ namespace CardEngine.CardEffect {
         protected override void OnCollectHelpData(EVROLIN.GameUI.HelpDataCollection helpDatas) {
             // Electric damage help is always listed; the weapon or magic damage entry is added
             // only when that damage is part of the total.
-            GlobalSettings.HelpSettings.CollectDamageTypeHelpData(EVROLIN.DamageType.Electric, helpDatas);
+            GlobalSettings.HelpSettings.CollectHelpData(EVROLIN.DamageType.Electric, helpDatas);
 
             if (applyWeaponDamage == WeaponDamageType.WeaponDamage) { helpDatas.Add(GlobalSettings.HelpSettings.weaponDamage); }
             if (applyWeaponDamage == WeaponDamageType.MagicDamage) { helpDatas.Add(GlobalSettings.HelpSettings.weaponMagicDamage); }
@@ -67,7 +67,7 @@ namespace CardEngine.CardEffect {
 
             // A range of 0 stands for the global propagation distance in the text shown, while the
             // raw 0 is what is passed to ElectrocuteFromCell.
-            int smartStringRange = range == 0 ? GlobalSettings.GameplaySettings.electricityPropagationDistance : range;
+            int smartStringRange = range == 0 ? effectContext.DamagePropagationManager.ElectricityPropagationDistance : range;
             int biggestSmartStringRange = smartStringRange;
 
             // With weapon damage chosen but no card user, no damage is dealt and no damage

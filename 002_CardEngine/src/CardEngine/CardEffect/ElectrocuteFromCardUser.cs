@@ -83,7 +83,7 @@ namespace CardEngine.CardEffect
                 }
             }
 
-            int range = electrocutionRange.Evaluate(new(()=>new CardEffectExpressionContext(effectContext)));
+            int range = electrocutionRange.Evaluate(new ExpressionEngine.ContextAllocator<CardEffectExpressionContext>(()=>new CardEffectExpressionContext(effectContext)));
             previewContext?.SetSmartStringArg(rangeToken, range);
             
             // Weapon-based damage needs a card user. With None the block still runs, and it still

@@ -2,7 +2,7 @@ using Cysharp.Threading.Tasks;
 using Helpers;
 using System.Collections.Generic;
 using UnityEngine;
-using SL.Navigation;
+using EVROLIN.Navigation;
 using System.Threading;
 using CardEngine.CardEffect.Triggers;
 using UnityEngine.Pool;
@@ -59,7 +59,7 @@ namespace CardEngine.CardEffect
                 return effectContext.CardUser.NavigationAnchor.CurrentCell;
             }
 
-            int fleeDistance = distance.Evaluate(new(() => new CardEffectExpressionContext(effectContext)));
+            int fleeDistance = distance.Evaluate(new ExpressionEngine.ContextAllocator<CardEffectExpressionContext>(() => new CardEffectExpressionContext(effectContext)));
             var navigationGridComponent = effectContext.CardUser.NavigationAnchor.NavigationGridComponent;
 
             fleePositionPredicate.Prepare(effectContext, fleeDistance, fleeTargets);

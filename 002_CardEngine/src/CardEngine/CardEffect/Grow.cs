@@ -1,14 +1,12 @@
 using CardEngine.CardEffect.Triggers;
 using Cysharp.Threading.Tasks;
-using Proxima;
 using EVROLIN;
 using EVROLIN.GameUI;
-using SL.Navigation;
-using SL.WorldMap;
+using EVROLIN.Navigation;
+using EVROLIN.WorldMap;
 using System;
 using System.Collections.Generic;
 using System.Threading;
-using Unity.Profiling;
 using UnityEngine;
 using UnityEngine.Events;
 

@@ -1,6 +1,6 @@
 using Cysharp.Threading.Tasks;
 using EVROLIN;
-using SL.Navigation;
+using EVROLIN.Navigation;
 using System.Linq;
 using System.Threading;
 using UnityEngine;

@@ -1,7 +1,7 @@
 using Cysharp.Threading.Tasks;
 using GameplayAttributes;
 using EVROLIN;
-using SL.Navigation;
+using EVROLIN.Navigation;
 using System;
 using System.Collections.Generic;
 using System.Threading;

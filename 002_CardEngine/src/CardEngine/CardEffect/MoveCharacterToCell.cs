@@ -2,7 +2,7 @@ using Cysharp.Threading.Tasks;
 using ExpressionEngine;
 using GameplayAttributes;
 using EVROLIN;
-using SL.Navigation;
+using EVROLIN.Navigation;
 using System.Threading;
 
 namespace CardEngine.CardEffect

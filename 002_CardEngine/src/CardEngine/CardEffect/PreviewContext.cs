@@ -15,6 +15,8 @@ namespace CardEngine.CardEffect
         private readonly List<NavigationNode> rangeCells = new List<NavigationNode>();
         private readonly List<KeyValuePair<NavigationNode, int>> electrocutions = new List<KeyValuePair<NavigationNode, int>>();
         private readonly List<KeyValuePair<NavigationNode, int>> fires = new List<KeyValuePair<NavigationNode, int>>();
+        private readonly List<NavigationNode> pathCells = new List<NavigationNode>();
+        private readonly List<NavigationNode> pushDestinations = new List<NavigationNode>();
 
         public PreviewContext(bool previewStatus, bool previewTooltipStatus, CardEffectContext smartStringEffectContext,
             Dictionary<string, string> args, LocalizedString localizedString = null)
@@ -36,12 +38,46 @@ namespace CardEngine.CardEffect
 
         public IReadOnlyList<KeyValuePair<NavigationNode, int>> Fires => fires;
 
+        public IReadOnlyList<NavigationNode> PathCells => pathCells;
+
+        public IReadOnlyList<NavigationNode> PushDestinations => pushDestinations;
+
         public void SetSmartStringArg<T>(string argName, T value)
         {
             if (args != null)
             {
                 args[argName] = value.ToString();
             }
+        }
+
+        /// <summary>
+        /// Makes the argument exist, empty, before an effect may set it.
+        /// </summary>
+        public void CreateEmptySmartStringArg(string argName)
+        {
+            SetSmartStringArg(argName, "");
+        }
+
+        public void AddRangePreview(NavigationNode cell)
+        {
+            rangeCells.Add(cell);
+        }
+
+        public void AddPathPreview(List<NavigationNode> path)
+        {
+            if (path != null)
+            {
+                pathCells.AddRange(path);
+            }
+        }
+
+        /// <summary>
+        /// A push from pushOrigin toward pushDestination (world positions), ending on the cell
+        /// pushDestinationOnNavigationGrid.
+        /// </summary>
+        public void AddPushPreview(UnityEngine.Vector3 pushOrigin, UnityEngine.Vector3 pushDestination, NavigationNode pushDestinationOnNavigationGrid)
+        {
+            pushDestinations.Add(pushDestinationOnNavigationGrid);
         }
 
         public void AddRangePreview(List<NavigationNode> cells)

@@ -7,7 +7,7 @@ using Cysharp.Threading.Tasks;
 using Helpers;
 using Object = UnityEngine.Object;
 using EVROLIN;
-using SL.Navigation;
+using EVROLIN.Navigation;
 using UnityEngine;
 
 namespace CardEngine.CardEffect

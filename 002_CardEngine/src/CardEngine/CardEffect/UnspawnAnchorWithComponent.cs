@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Cysharp.Threading.Tasks;
 using ExpressionEngine;
 using EVROLIN;
-using SL.Navigation;
+using EVROLIN.Navigation;
 using TypeReferences;
 using UnityEngine;
 

@@ -1,7 +1,7 @@
 using Cysharp.Threading.Tasks;
 using ExpressionEngine;
 using EVROLIN;
-using SL.Navigation;
+using EVROLIN.Navigation;
 using System.Threading;
 using UnityEngine;
 

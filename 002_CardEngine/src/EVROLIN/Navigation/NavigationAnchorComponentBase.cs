@@ -14,6 +14,8 @@ namespace EVROLIN.Navigation
         [SerializeField] private CellFlags cellFlags;
         [SerializeField] private bool blockCell = true;
 
+        private bool started;
+
         public NavigationNode CurrentCell { get; private set; }
 
         public NavigationGridComponentBase NavigationGridComponent => navigationGridComponent;
@@ -29,10 +31,28 @@ namespace EVROLIN.Navigation
         /// </summary>
         protected virtual void Start()
         {
+            started = true;
             if (!CurrentCell.IsValid() && navigationGridComponent != null)
             {
                 SetCurrentCell(navigationGridComponent.FindNodeFromPosition(transform.position));
             }
+        }
+
+        /// <summary>
+        /// A pooled object leaves its cell while it waits in its pool, and takes the cell under it
+        /// again when it is placed anew.
+        /// </summary>
+        protected virtual void OnEnable()
+        {
+            if (started)
+            {
+                SetCurrentCell(navigationGridComponent.FindNodeFromPosition(transform.position));
+            }
+        }
+
+        protected virtual void OnDisable()
+        {
+            SetCurrentCell(NavigationNode.invalid);
         }
 
         protected virtual void OnDestroy()

@@ -138,6 +138,46 @@ namespace EVROLIN.Navigation
         }
 
         /// <summary>
+        /// The shortest path from start (included) to the nearest cell that destinationPredicate
+        /// accepts, through walkable cells that canCrossPredicate (if any) lets in, at most
+        /// maxLength steps long (-1: no limit); null when no such cell is reached.
+        /// </summary>
+        public List<NavigationNode> FindPathWithPredicate(NavigationNode start, IPredicate<NavigationNode> destinationPredicate, CellFlags walkableFlags,
+            AStar.ICanCrossPredicate canCrossPredicate = null, int maxLength = -1, List<NavigationNode> excludedDestinations = null,
+            List<NavigationNode> path = null, bool doNotGoOutOfBounds = false)
+        {
+            var previous = new Dictionary<NavigationNode, NavigationNode> { { start, NavigationNode.invalid } };
+            var reached = new List<NavigationNode> { start };
+            var steps = new List<int> { 0 };
+            for (int i = 0; i < reached.Count; i++)
+            {
+                var current = reached[i];
+                if (destinationPredicate.Invoke(current) && (excludedDestinations == null || !excludedDestinations.Contains(current)))
+                {
+                    path ??= new List<NavigationNode>();
+                    path.Clear();
+                    for (var cell = current; cell.IsValid(); cell = previous[cell])
+                    {
+                        path.Insert(0, cell);
+                    }
+                    return path;
+                }
+                for (int j = 0; j < current.GetNeighboorsCount() && (maxLength < 0 || steps[i] < maxLength); j++)
+                {
+                    var neighboor = current.GetNeighboor(j);
+                    if (neighboor.IsWalkable(walkableFlags) && !previous.ContainsKey(neighboor)
+                        && (canCrossPredicate == null || canCrossPredicate.Invoke(current.ID, neighboor.ID)))
+                    {
+                        previous.Add(neighboor, current);
+                        reached.Add(neighboor);
+                        steps.Add(steps[i] + 1);
+                    }
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
         /// The cells reached from start through walkable cells that canCrossPredicate lets in,
         /// start included. The grid has no cell past its edge, so the fill never leaves it.
         /// </summary>

@@ -76,6 +76,13 @@ namespace EVROLIN.Navigation
             cells.Add(this);
         }
 
+        /// <summary>
+        /// The cell itself: a battle cell is its own only underlying cell.
+        /// </summary>
+        public NavigationNode GetClosestUnderlyingCell(Vector3 position) => this;
+
+        public Quaternion GetRotation() => grid.transform.rotation;
+
         public int GetNeighboorsCount() => GridNode.directionX.Length;
 
         /// <summary>
@@ -149,6 +156,20 @@ namespace EVROLIN.Navigation
             return default;
         }
 
+        /// <summary>
+        /// Adds the objects of the anchors standing on the cell that carry a component of that type.
+        /// </summary>
+        public void FindGameObjectWithComponent(List<GameObject> gameObjects, Type componentType)
+        {
+            foreach (var anchor in Node.anchors)
+            {
+                if (anchor.GetComponent(componentType) != null)
+                {
+                    gameObjects.Add(anchor.gameObject);
+                }
+            }
+        }
+
         internal void AddAnchor(NavigationAnchorComponentBase anchor)
         {
             Node.anchors.Add(anchor);
@@ -167,6 +188,8 @@ namespace EVROLIN.Navigation
         public override bool Equals(object obj) => obj is NavigationNode other && Equals(other);
 
         public override int GetHashCode() => HashCode.Combine(grid, id.x, id.y);
+
+        public override string ToString() => IsValid() ? $"({id.x},{id.y})" : "(invalid)";
 
         public static bool operator ==(NavigationNode a, NavigationNode b) => a.Equals(b);
 

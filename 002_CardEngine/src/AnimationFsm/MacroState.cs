@@ -1,0 +1,8 @@
+namespace AnimationFsm
+{
+    public enum MacroState
+    {
+        Idle,
+        Action,
+    }
+}
