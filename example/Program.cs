@@ -1,6 +1,6 @@
-// The start: plays the Unity player's part. It builds the scene a battle stands on from the shipped data (the managers,
-// the grid, two heroes with a deck each, two goblins), runs the frame loop, and gives the player's input with fixed
-// choices: in the heroes' turn each hero plays the first playable card on its first valid target until none is left.
+// The start: plays the Unity player's part. It builds the run's scene from the shipped data (Run.cs: the managers, the
+// island, the heroes of the run, two goblins), runs the frame loop, and gives the player's input with fixed choices:
+// in the heroes' turn each hero plays the first playable card on its first valid target until none is left.
 using System;
 using System.Linq;
 using Battle;
@@ -20,24 +20,12 @@ public static partial class Program
 	{
 		// A fixed seed makes the shuffles, and so the run, the same every time.
 		Random.InitState(1);
-		var scene = new GameObject("Managers");
-		var decksManager = scene.AddComponent<DecksManager>();
-		var charactersManager = scene.AddComponent<CharactersManager>();
-		scene.AddComponent<CollisionManager>();
-		scene.AddComponent<PrefabPools>();
-		var grid = Object.Instantiate(Resources.Load<GameObject>("Views/Battle")).GetComponent<NavigationGridComponentBase>();
-		var battleManager = grid.GetComponentInChildren<BattleManager>();
-
-		var knight = Place<Hero>(grid, "Knight", "Knight", 0, 1);
-		var mage = Place<Hero>(grid, "Mage", "Mage", 0, 2);
-		var goblins = new[] { Place<Monster>(grid, "Goblin", "Goblin 1", 5, 1), Place<Monster>(grid, "Goblin", "Goblin 2", 5, 2) };
-		GiveDeck(decksManager, knight, "Strike", "Strike", "Strike", "Strike", "Focus", "Mend");
-		GiveDeck(decksManager, mage, "Spark", "Spark", "Spark", "Mend", "Mend", "Focus");
-		charactersManager.RegisterCharacter(knight);
-		charactersManager.RegisterCharacter(mage);
-
+		BattleManager battleManager = StartRun(out Hero[] heroes);
+		if (battleManager == null)
+		{
+			return;
+		}
 		battleManager.onBattleEnd.AddListener(result => Console.WriteLine("Battle over: " + result));
-		battleManager.StartBattle(new[] { knight, mage }, goblins);
 		for (int turn = 1; turn <= MaxTurns; turn++)
 		{
 			FrameLoop.RunUntil(() => !battleManager.IsInBattle() || battleManager.IsInPhase(TurnPhase.HeroesTurn), 100000);
@@ -46,7 +34,7 @@ public static partial class Program
 				break;
 			}
 			Console.WriteLine($"-- Turn {turn}: hand {string.Join(", ", battleManager.CardsManager.EnumerateCardInHands().Select(c => c.CardDescriptor.name))}");
-			foreach (Hero hero in new[] { knight, mage })
+			foreach (Hero hero in heroes)
 			{
 				while (battleManager.IsInBattle() && PlayFirstPlayableCard(hero, battleManager))
 				{
@@ -59,6 +47,7 @@ public static partial class Program
 			}
 		}
 		Console.WriteLine(battleManager.IsInBattle() ? $"No winner after {MaxTurns} turns." : "Winner: " + battleManager.Result);
+		EndRun(battleManager);
 	}
 
 	private static T Place<T>(NavigationGridComponentBase grid, string view, string name, int x, int y) where T : Character
@@ -66,10 +55,15 @@ public static partial class Program
 		var character = Object.Instantiate(Resources.Load<GameObject>("Views/" + view)).GetComponent<T>();
 		character.name = name;
 		character.GetComponent<LocomotionComponent>().SnapToCell(grid.GetNavigationNode(new GridNodeID(x, y)));
+		Watch(character);
+		return character;
+	}
+
+	private static void Watch(Character character)
+	{
 		var life = character.LifeComponent;
 		life.onDamage.AddListener(damage => Console.WriteLine($"{character.name} takes {damage} damage ({life.Life}/{life.MaxLife})"));
 		life.onDie.AddListener(() => Console.WriteLine($"{character.name} dies"));
-		return character;
 	}
 
 	private static void GiveDeck(DecksManager decksManager, Hero hero, params string[] cards)

@@ -8,6 +8,11 @@ public static class GameManagers
 {
     private static readonly List<Object> managers = new List<Object>();
 
+    /// <summary>
+    /// The canvas the scene's screens are shown on.
+    /// </summary>
+    public static Canvas SceneCanvas => Object.FindObjectOfType<Canvas>();
+
     public static void RegisterManager(Object manager)
     {
         if (!managers.Contains(manager))

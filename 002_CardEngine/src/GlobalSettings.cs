@@ -11,10 +11,16 @@ public static class GlobalSettings
     private static GameplayAttributesSettings gameplayAttributes;
     private static HelpSettings helpSettings;
     private static CardEngineSettings cardEngine;
+    private static GeneralSettings settings;
+    private static GameplaySettings gameplaySettings;
 
     public static GameplayAttributesSettings GameplayAttributes => gameplayAttributes ??= Resources.Load<GameplayAttributesSettings>("Settings/GameplayAttributes");
 
     public static HelpSettings HelpSettings => helpSettings ??= Resources.Load<HelpSettings>("Settings/HelpSettings");
 
     public static CardEngineSettings CardEngine => cardEngine ??= Resources.Load<CardEngineSettings>("Settings/CardEngine");
+
+    public static GeneralSettings Settings => settings ??= Resources.Load<GeneralSettings>("Settings/General");
+
+    public static GameplaySettings GameplaySettings => gameplaySettings ??= Resources.Load<GameplaySettings>("Settings/Gameplay");
 }

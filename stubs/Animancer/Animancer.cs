@@ -12,4 +12,9 @@ namespace Animancer
 
 		public override string ToString() => clip;
 	}
+
+	/// <summary>Animancer's UnityEvent: UnityEngine's, invoked by Animancer's events.</summary>
+	public class UnityEvent : UnityEngine.Events.UnityEvent
+	{
+	}
 }

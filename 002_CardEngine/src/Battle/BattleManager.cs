@@ -5,6 +5,8 @@ using CardEngine;
 using CardEngine.CardEffect.Triggers;
 using Cysharp.Threading.Tasks;
 using EVROLIN;
+using EVROLIN.Progression;
+using EVROLIN.WorldMap;
 using UnityEngine;
 using UnityEngine.Events;
 
@@ -17,6 +19,13 @@ namespace Battle
     /// </summary>
     public class BattleManager : BattleManagerBase
     {
+        public enum BattleStatus
+        {
+            None,
+            Won,
+            Lost,
+        }
+
         /// <summary>
         /// The preview battle that card texts and previews are computed on, when the scene has one.
         /// </summary>
@@ -35,6 +44,16 @@ namespace Battle
         public UnityEvent<BattleResult> onBattleEnd = new UnityEvent<BattleResult>();
 
         public BattleResult Result { get; private set; }
+
+        /// <summary>
+        /// The result as the run reads it: won by the heroes, lost, or none yet.
+        /// </summary>
+        public BattleStatus battleStatus => Result == BattleResult.HeroesWon ? BattleStatus.Won : Result == BattleResult.MonstersWon ? BattleStatus.Lost : BattleStatus.None;
+
+        /// <summary>
+        /// The sector of the world map the battle is fought in, when it is fought in one.
+        /// </summary>
+        public Sector BattleSector { get; private set; }
 
         public BattleBrain BattleBrain => battleBrain;
 
@@ -74,8 +93,9 @@ namespace Battle
         /// Starts a battle between heroes and monsters already standing on the grid, with the
         /// cards of the heroes' decks. onBattleEnd tells when it is over and Result who won.
         /// </summary>
-        public void StartBattle(IEnumerable<Hero> heroes, IEnumerable<Monster> monsters)
+        public void StartBattle(IEnumerable<Hero> heroes, IEnumerable<Monster> monsters, Sector battleSector = null)
         {
+            BattleSector = battleSector;
             battleHeroes.Clear();
             battleMonsters.Clear();
             List<DeckID> deckIds = new List<DeckID>();
@@ -152,6 +172,22 @@ namespace Battle
             battleCancellation.Cancel();
             CardsManager.EndBattle();
             onBattleEnd.Invoke(Result);
+            GameManagers.TryGetManager<ProgressionManager>()?.TerminateBattle();
+        }
+
+        /// <summary>
+        /// Leaves the battle: one still running stops with no result, and its characters are let go.
+        /// </summary>
+        public void StopBattle()
+        {
+            if (inBattle)
+            {
+                inBattle = false;
+                battleCancellation.Cancel();
+                CardsManager.EndBattle();
+            }
+            battleHeroes.Clear();
+            battleMonsters.Clear();
         }
     }
 }

@@ -80,5 +80,45 @@ namespace CardEngine
                 }
             }
         }
+    
+        public void AddCardsToDeck(DeckID deckId, IEnumerable<CardDescriptor> cardDescriptors, CardInstanceType cardInstanceType = CardInstanceType.PermanentCard)
+        {
+            foreach (CardDescriptor cardDescriptor in cardDescriptors)
+            {
+                AddCardToDeck(deckId, cardDescriptor, cardInstanceType);
+            }
+        }
+
+        public void RemoveDeck(DeckID deckId)
+        {
+            if (decks.Remove(deckId, out List<CardInstance> deck))
+            {
+                foreach (CardInstance cardInstance in deck)
+                {
+                    cards.Remove(cardInstance.CardInstanceId);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Another card of the decks that can be spent to upgrade this one: the same card at the
+        /// same upgrade level; null when there is none.
+        /// </summary>
+        public CardInstance FindMatchingCardForUpgrade(CardInstance cardInstance)
+        {
+            foreach (CardInstance other in cards.Values)
+            {
+                if (IsMatchingForUpgrade(other, cardInstance))
+                {
+                    return other;
+                }
+            }
+            return null;
+        }
+
+        public static bool IsMatchingForUpgrade(CardInstance material, CardInstance cardInstance)
+        {
+            return material != cardInstance && material.CardDescriptor == cardInstance.CardDescriptor && material.GetUpgradeLevel() == cardInstance.GetUpgradeLevel();
+        }
     }
 }

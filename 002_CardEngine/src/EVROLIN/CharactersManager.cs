@@ -9,8 +9,17 @@ namespace EVROLIN
     public class CharactersManager : MonoBehaviour
     {
         private readonly List<Hero> heroes = new List<Hero>();
+        private Hero currentSelection;
+        private bool freeRoamMoveBlocked;
 
         public IReadOnlyList<Hero> Heroes => heroes;
+
+        /// <summary>
+        /// The hero the player has selected to act in the world, or null.
+        /// </summary>
+        public Hero CurrentSelection => currentSelection;
+
+        public bool IsFreeRoamMoveBlocked => freeRoamMoveBlocked;
 
         private void Awake()
         {
@@ -33,6 +42,20 @@ namespace EVROLIN
         public void UnRegisterCharacter(Hero hero)
         {
             heroes.Remove(hero);
+        }
+    
+        public Hero GetMainHero() => heroes.Find(hero => hero.GetHeroType() == Hero.HeroType.Main);
+
+        public int GetGroupSize() => heroes.Count;
+
+        public void SetCurrentSelection(Hero hero)
+        {
+            currentSelection = hero;
+        }
+
+        public void BlockFreeRoamMove(bool block)
+        {
+            freeRoamMoveBlocked = block;
         }
     }
 }

@@ -1,4 +1,7 @@
+using System.Collections.Generic;
 using CardEngine;
+using EVROLIN.Save;
+using GameplayAttributes;
 using UnityEngine;
 
 namespace EVROLIN
@@ -6,11 +9,22 @@ namespace EVROLIN
     /// <summary>
     /// A character of the player's group: it plays the cards of its own deck with its weapons.
     /// </summary>
-    public class Hero : Character
+    public class Hero : Character, ISaveInterface<RunSaveData.HeroData>
     {
+        public enum HeroType
+        {
+            Main,
+            Teammate,
+            CastAway,
+            Wandering,
+            DeadHero,
+        }
+
         [SerializeField] private HeroWeapon leftHandWeapon;
         [SerializeField] private HeroWeapon rightHandWeapon;
         [SerializeField] private PreviewCharacter mentalRepresentation;
+        [SerializeField] private HeroType heroType;
+        [SerializeField] private List<CardDescriptor> signatureCards = new List<CardDescriptor>();
 
         public DeckID DeckID { get; set; }
 
@@ -29,6 +43,130 @@ namespace EVROLIN
             {
                 mentalRepresentation.Original = this;
             }
+        }
+
+        /// <summary>
+        /// The main hero and its teammates are the player's group as soon as they are in play.
+        /// </summary>
+        private void OnEnable()
+        {
+            if (heroType == HeroType.Main || heroType == HeroType.Teammate)
+                GameManagers.TryGetManager<CharactersManager>()?.RegisterCharacter(this);
+        }
+
+        public HeroType GetHeroType() => heroType;
+
+        public void SetHeroType(HeroType type)
+        {
+            heroType = type;
+        }
+
+        public void GenerateDeckID()
+        {
+            DeckID = DeckID.Generate();
+        }
+
+        /// <summary>
+        /// Adds the hero's own cards to its deck.
+        /// </summary>
+        public void GenerateSignatureCards(CardInstanceType cardInstanceType)
+        {
+            var decksManager = GameManagers.GetManager<DecksManager>();
+            foreach (var card in signatureCards)
+                decksManager.AddCardToDeck(DeckID, card, cardInstanceType);
+        }
+
+        /// <summary>
+        /// Whether the hero holds a weapon made from that prefab.
+        /// </summary>
+        public bool IsEquippedWithWeapon(HeroWeapon weaponPrefab)
+        {
+            string prefabId = weaponPrefab.GetPrefabId();
+            return (leftHandWeapon != null && leftHandWeapon.GetPrefabId() == prefabId)
+                   || (rightHandWeapon != null && rightHandWeapon.GetPrefabId() == prefabId);
+        }
+
+        /// <summary>
+        /// Puts the weapon in its hand (a shield in the left one, any other in the right one) and
+        /// returns the weapon that hand held, now out of the hero.
+        /// </summary>
+        public HeroWeapon EquipWeapon(HeroWeapon weapon)
+        {
+            bool leftHand = weapon.MatchFilter(HeroWeapon.CategoryFlags.Shield);
+            var previous = leftHand ? leftHandWeapon : rightHandWeapon;
+            if (leftHand)
+                leftHandWeapon = weapon;
+            else
+                rightHandWeapon = weapon;
+            weapon.transform.SetParent(transform, false);
+            if (previous != null)
+                previous.transform.SetParent(null, false);
+            return previous;
+        }
+
+        public void WriteToSaveData(RunSaveData.HeroData saveData)
+        {
+            saveData.heroType = heroType;
+            saveData.position = transform.position;
+            saveData.rotation = transform.rotation;
+            saveData.deckId = DeckID;
+            saveData.deck.Clear();
+            foreach (var card in GameManagers.GetManager<DecksManager>().EnumerateCards(DeckID))
+                saveData.deck.Add(new RunSaveData.CardData { cardDescriptor = card.CardDescriptor.name, cardInstanceType = card.CardInstanceType, upgradeLevel = card.GetUpgradeLevel() });
+            GetComponent<AttributesComponent>().WriteToSaveData(saveData.attributesSaveData, false);
+            saveData.leftHandWeapon = WriteWeapon(leftHandWeapon);
+            saveData.rightHandWeapon = WriteWeapon(rightHandWeapon);
+        }
+
+        /// <summary>
+        /// Brings back a saved hero: its place, type, deck, attributes and weapons.
+        /// </summary>
+        public void InitializeFromSaveData(RunSaveData.HeroData saveData)
+        {
+            saveData.heroObject = gameObject;
+            heroType = saveData.heroType;
+            transform.SetPositionAndRotation(saveData.position, saveData.rotation);
+            DeckID = saveData.deckId;
+            var decksManager = GameManagers.GetManager<DecksManager>();
+            foreach (var card in saveData.deck)
+            {
+                var cardInstance = decksManager.AddCardToDeck(DeckID, Resources.Load<CardDescriptor>("Cards/" + card.cardDescriptor), card.cardInstanceType);
+                if (card.upgradeLevel > 0)
+                    cardInstance.UpgradeCard(card.upgradeLevel, LifeSpan.Permanent, 0);
+            }
+            GetComponent<AttributesComponent>().InitializeFromSaveData(saveData.attributesSaveData);
+            leftHandWeapon = ReadWeapon(leftHandWeapon, saveData.leftHandWeapon);
+            rightHandWeapon = ReadWeapon(rightHandWeapon, saveData.rightHandWeapon);
+        }
+
+        private static HeroWeapon.SaveData WriteWeapon(HeroWeapon weapon)
+        {
+            if (weapon == null)
+                return null;
+            var saveData = new HeroWeapon.SaveData();
+            weapon.WriteToSaveData(saveData);
+            return saveData;
+        }
+
+        /// <summary>
+        /// The weapon for a hand: the one of the hero's prefab when it is the saved one, else one
+        /// made from the saved prefab; none when the hand was saved empty.
+        /// </summary>
+        private HeroWeapon ReadWeapon(HeroWeapon weapon, HeroWeapon.SaveData saveData)
+        {
+            if (weapon != null && (saveData == null || weapon.GetPrefabId() != saveData.prefabId))
+            {
+                Destroy(weapon.gameObject);
+                weapon = null;
+            }
+            if (saveData == null)
+                return null;
+            if (weapon == null)
+            {
+                weapon = Instantiate(SaveManager.Instance.FindPrefab(saveData.prefabId), transform).GetComponent<HeroWeapon>();
+            }
+            weapon.InitializeFromSaveData(saveData);
+            return weapon;
         }
 
         public override bool MatchFilter(CharacterFilter filter) => (filter & CharacterFilter.Hero) != 0;

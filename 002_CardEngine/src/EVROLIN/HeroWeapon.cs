@@ -1,16 +1,28 @@
 using System;
 using System.Collections.Generic;
 using CardEngine.CardEffect;
+using EVROLIN.Save;
 using GameplayAttributes;
 using UnityEngine;
+using UnityEngine.Localization;
 
 namespace EVROLIN
 {
     /// <summary>
     /// A weapon held by a hero: its category, its damage and its attributes.
     /// </summary>
-    public class HeroWeapon : MonoBehaviour, IWeapon
+    public class HeroWeapon : MonoBehaviour, IWeapon, ISaveInterface<HeroWeapon.SaveData>
     {
+        /// <summary>
+        /// A weapon in a save: its prefab and its attributes.
+        /// </summary>
+        [Serializable]
+        public class SaveData
+        {
+            public string prefabId;
+            public AttributesSaveData attributesSaveData = new AttributesSaveData();
+        }
+
         [Flags]
         public enum CategoryFlags
         {
@@ -29,6 +41,8 @@ namespace EVROLIN
         [SerializeField] private List<WeaponTriggeredEffectsSO> triggeredEffects = new List<WeaponTriggeredEffectsSO>();
         [SerializeField] private Transform weaponTip;
 
+        public LocalizedString weaponName;
+
         public int WeaponDamage => weaponDamage;
 
         public int MagicDamage => magicDamage;
@@ -46,5 +60,16 @@ namespace EVROLIN
         /// Where the weapon's effects start: its tip, or the weapon itself when it has none.
         /// </summary>
         public Transform GetWeaponTipTransform() => weaponTip != null ? weaponTip : transform;
+
+        public void WriteToSaveData(SaveData saveData)
+        {
+            saveData.prefabId = this.GetPrefabId();
+            GetComponent<AttributesComponent>().WriteToSaveData(saveData.attributesSaveData, false);
+        }
+
+        public void InitializeFromSaveData(SaveData saveData)
+        {
+            GetComponent<AttributesComponent>().InitializeFromSaveData(saveData.attributesSaveData);
+        }
     }
 }

@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using EVROLIN.Save;
+using GameplayAttributes.Modifiers;
+using UnityEngine;
 
 namespace GameplayAttributes
 {
@@ -127,11 +130,11 @@ namespace GameplayAttributes
         /// <summary>
         /// Modifiers apply in the order they were added.
         /// </summary>
-        private GenericValue ApplyModifiers(AttributeDescriptor attribute, Modifier.Target target, GenericValue value)
+        private GenericValue ApplyModifiers(AttributeDescriptor attribute, Modifier.Target target, GenericValue value, Func<Modifier, bool> counts = null)
         {
             foreach (Modifier modifier in modifiers)
             {
-                if (modifier.attribute == attribute && modifier.target == target)
+                if (modifier.attribute == attribute && modifier.target == target && (counts == null || counts(modifier)))
                 {
                     value = modifier.Apply(value);
                 }
@@ -161,6 +164,51 @@ namespace GameplayAttributes
             {
                 currentValueChangedListeners.GetValueOrDefault(attribute)?.Invoke(attribute);
                 anyCurrentValueChanged?.Invoke(attribute);
+            }
+        }
+    
+        /// <summary>
+        /// Saves the base and current value of each attribute held or modified; modifiers that
+        /// last a number of battles count only when includeBattleModifiers is set.
+        /// </summary>
+        public void WriteToSaveData(AttributesSaveData saveData, bool includeBattleModifiers)
+        {
+            Func<Modifier, bool> counts = modifier => includeBattleModifiers || modifier.lifeSpan == LifeSpan.Permanent;
+            List<AttributeDescriptor> attributes = new List<AttributeDescriptor>(baseValues.Keys);
+            foreach (Modifier modifier in modifiers)
+            {
+                if (!attributes.Contains(modifier.attribute))
+                {
+                    attributes.Add(modifier.attribute);
+                }
+            }
+            saveData.attributes.Clear();
+            foreach (AttributeDescriptor attribute in attributes)
+            {
+                GenericValue baseValue = ApplyModifiers(attribute, Modifier.Target.BaseValue, baseValues.TryGetValue(attribute, out GenericValue value) ? value : attribute.GetDefaultValue(), counts);
+                GenericValue currentValue = ApplyModifiers(attribute, Modifier.Target.CurrentValue, baseValue, counts);
+                saveData.attributes.Add(new AttributesSaveData.Entry { attribute = attribute.name, baseValue = baseValue.GetValueAsFloat(), currentValue = currentValue.GetValueAsFloat() });
+            }
+        }
+
+        /// <summary>
+        /// Brings the saved values back with permanent modifiers on top of the data's base values.
+        /// </summary>
+        public void InitializeFromSaveData(AttributesSaveData saveData)
+        {
+            foreach (AttributesSaveData.Entry entry in saveData.attributes)
+            {
+                AttributeDescriptor attribute = Resources.Load<AttributeDescriptor>("Attributes/" + entry.attribute);
+                AddDifference(attribute, Modifier.Target.BaseValue, entry.baseValue - GetBaseValue(attribute).GetValueAsFloat());
+                AddDifference(attribute, Modifier.Target.CurrentValue, entry.currentValue - GetCurrentValue(attribute).GetValueAsFloat());
+            }
+        }
+
+        private void AddDifference(AttributeDescriptor attribute, Modifier.Target target, float difference)
+        {
+            if (difference != 0)
+            {
+                AddModifier(new ValueModifier(attribute, difference, ValueModifier.Operation.Add, target, LifeSpan.Permanent, 0));
             }
         }
     }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using EVROLIN.Save;
 using UnityEngine;
 
 namespace GameplayAttributes
@@ -32,6 +33,10 @@ namespace GameplayAttributes
         public void AddModifier(Modifier modifier, bool notify = true, string source = null) => Collection.AddModifier(modifier, notify, source);
 
         public void OnBattleEnd() => Collection.OnBattleEnd();
+
+        public void WriteToSaveData(AttributesSaveData saveData, bool includeBattleModifiers) => Collection.WriteToSaveData(saveData, includeBattleModifiers);
+
+        public void InitializeFromSaveData(AttributesSaveData saveData) => Collection.InitializeFromSaveData(saveData);
 
         public void AddBaseValueChangedListener(AttributeDescriptor attribute, Action<AttributeDescriptor> listener) => Collection.AddBaseValueChangedListener(attribute, listener);
 

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace Helpers
 {
     public static class Random
@@ -8,6 +10,11 @@ namespace Helpers
         public static bool Chances(System.Random random, float chance)
         {
             return random.NextDouble() < chance;
+        }
+    
+        public static T GetRandomItem<T>(System.Random random, IReadOnlyList<T> items)
+        {
+            return items[random.Next(items.Count)];
         }
     }
 }

@@ -65,6 +65,27 @@ namespace EVROLIN.Navigation
             return GetNavigationNode(FindNodeIDFromPosition(position));
         }
 
+        /// <summary>
+        /// The cell nearest the position that the context may walk on and, with onlyFreeCells,
+        /// that no anchor blocks; invalid when there is none.
+        /// </summary>
+        public NavigationNode FindClosestNodeFromPosition(Vector3 position, NavigationContext navigationContext, bool onlyFreeCells)
+        {
+            var closest = NavigationNode.invalid;
+            float closestDistance = float.MaxValue;
+            foreach (var node in nodes)
+            {
+                var cell = new NavigationNode(this, node.ID);
+                float distance = (cell.GetPosition() - position).sqrMagnitude;
+                if (distance < closestDistance && cell.IsWalkable(navigationContext.WalkableFlags) && !(onlyFreeCells && cell.IsBlockedByAnAnchor()))
+                {
+                    closest = cell;
+                    closestDistance = distance;
+                }
+            }
+            return closest;
+        }
+
         public float ComputeManhatanDistance(NavigationNode cellA, NavigationNode cellB, DistanceUnit distanceUnit)
         {
             return Mathf.Abs(cellA.ID.x - cellB.ID.x) + Mathf.Abs(cellA.ID.y - cellB.ID.y);

@@ -7,16 +7,13 @@ using CardEngine;
 using DG.Tweening;
 using ExpressionEngine;
 using GameplayAttributes;
-using SL.Battle;
 using EVROLIN.Camera;
-using SL.DebugGUI;
 using EVROLIN.GameUI;
 using EVROLIN.GPE;
 using SL.Inventory;
-using SL.Navigation;
-using SL.Save;
-using SL.WorldMap;
-using UltimateClean;
+using EVROLIN.Navigation;
+using EVROLIN.Save;
+using EVROLIN.WorldMap;
 using UnityEngine;
 using UnityEngine.Localization;
 using UnityEngine.SceneManagement;
@@ -136,6 +133,7 @@ namespace EVROLIN.Progression
 
         private void Awake()
         {
+            GameManagers.RegisterManager(this);
             prefabPools = GameManagers.GetManager<PrefabPools>();
 
             // initialize global save data
@@ -170,6 +168,7 @@ namespace EVROLIN.Progression
         private void OnDestroy()
         {
             WriteGlobalSaveData();
+            GameManagers.UnregisterManager(this);
         }
 
         private void Start()
