@@ -18,6 +18,7 @@ public static partial class Program
 
 	public static void Main()
 	{
+		Boot();
 		// A fixed seed makes the shuffles, and so the run, the same every time.
 		Random.InitState(1);
 		var scene = new GameObject("Managers");
@@ -35,6 +36,7 @@ public static partial class Program
 		GiveDeck(decksManager, mage, "Spark", "Spark", "Spark", "Mend", "Mend", "Focus");
 		charactersManager.RegisterCharacter(knight);
 		charactersManager.RegisterCharacter(mage);
+		AddDebugTools(scene);
 
 		battleManager.onBattleEnd.AddListener(result => Console.WriteLine("Battle over: " + result));
 		battleManager.StartBattle(new[] { knight, mage }, goblins);
@@ -103,6 +105,7 @@ public static partial class Program
 			{
 				Console.WriteLine($"{hero.name} heals to {hero.LifeComponent.Life}/{hero.LifeComponent.MaxLife}");
 			}
+			ShowDebugGUI();
 			return play.GetAwaiter().GetResult();
 		}
 		return false;

@@ -1,4 +1,3 @@
-using SceneReferences;
 using Sirenix.OdinInspector;
 using UnityEngine;
 

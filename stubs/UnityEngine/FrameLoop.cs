@@ -1,16 +1,22 @@
 // Stand-in for Unity's player loop and UnityEngine.Time: FrameLoop is not a Unity API but the engine's part, run on demand.
+//   FrameLoop.Boot()                            the player's boot: runs every [RuntimeInitializeOnLoadMethod] static
+//                                               method of the loaded assemblies, before the scene is built.
 //   FrameLoop.RunFrame()                        one frame: Time advances by FrameLoop.DeltaTime (1/60 s by default);
 //                                               Start for behaviours not started yet; Update; coroutines; UniTask waits
-//                                               that are due; LateUpdate; then the objects given to Destroy are destroyed.
+//                                               that are due; LateUpdate; Application.onBeforeRender; OnGUI (recorded in
+//                                               GUIRecord); then the objects given to Destroy are destroyed.
 //   FrameLoop.RunFrames(count)                  that many frames.
 //   FrameLoop.RunUntil(condition, maxFrames)    frames until the condition holds (checked before each frame and at the
 //                                               end); returns whether it held.
 //   FrameLoop.Reset()                           destroys every live object (OnDisable/OnDestroy sent) and forgets
-//                                               coroutines, waits, pending destroys and time; loaded assets stay loaded.
+//                                               coroutines, waits, pending destroys, time, the onBeforeRender hooks and
+//                                               the GUI record; loaded assets stay loaded.
 // Everything runs on the calling thread, as in Unity (tests that use it must not run in parallel); an exception in a
 // message is logged and the frame goes on.
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -23,6 +29,22 @@ namespace UnityEngine
 		internal static readonly List<Func<bool>> waits = new List<Func<bool>>();
 		internal static readonly List<Object> toDestroy = new List<Object>();
 		private static double clock;
+
+		public static void Boot()
+		{
+			string stubs = typeof(FrameLoop).Assembly.GetName().Name;
+			foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies().Where(a => a.GetReferencedAssemblies().Any(r => r.Name == stubs)))
+			{
+				foreach (Type type in assembly.GetTypes())
+				{
+					foreach (MethodInfo method in type.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+						         .Where(m => m.IsDefined(typeof(RuntimeInitializeOnLoadMethodAttribute))))
+					{
+						method.Invoke(null, null);
+					}
+				}
+			}
+		}
 
 		public static void RunFrame()
 		{
@@ -49,6 +71,9 @@ namespace UnityEngine
 				if (wait()) waits.Remove(wait);
 			}
 			Send("LateUpdate");
+			Application.BeforeRender();
+			GUIRecord.BeginPass();
+			Send("OnGUI");
 			while (toDestroy.Count > 0)
 			{
 				Object o = toDestroy[0];
@@ -83,6 +108,8 @@ namespace UnityEngine
 			coroutines.Clear();
 			waits.Clear();
 			toDestroy.Clear();
+			Application.ClearBeforeRender();
+			GUIRecord.Reset();
 			clock = 0;
 			Time.time = 0f;
 			Time.frameCount = 0;

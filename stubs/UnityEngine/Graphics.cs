@@ -33,6 +33,21 @@ namespace UnityEngine
 		public void Play() => playing = true;
 		public void Stop() => playing = false;
 		public bool IsAlive() => playing;
+
+		public struct MinMaxCurve
+		{
+			public float constantMax;
+		}
+
+		public struct MainModule
+		{
+			public MinMaxCurve startDelay;
+			public float duration;
+		}
+
+		public MainModule main => new MainModule { duration = 1f };
+
+		public void Simulate(float t, bool withChildren, bool restart) { }
 	}
 
 	public class Canvas : Behaviour
@@ -57,6 +72,12 @@ namespace UnityEngine
 
 	public class Sprite : Object { }
 	public class Texture : Object { }
-	public class Texture2D : Texture { }
+	public class Texture2D : Texture
+	{
+		public Texture2D() { }
+		public Texture2D(int width, int height) { }
+		public void SetPixel(int x, int y, Color color) { }
+		public void Apply() { }
+	}
 	public class RenderTexture : Texture { }
 }

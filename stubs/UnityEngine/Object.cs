@@ -1,4 +1,6 @@
-// Stand-in for UnityEngine.Object: a name, and Unity's "== null" for objects that were destroyed.
+// Stand-in for UnityEngine.Object: a name, Unity's "== null" for objects that were destroyed, and the search of live objects.
+using System.Linq;
+
 namespace UnityEngine
 {
 	public partial class Object
@@ -28,5 +30,9 @@ namespace UnityEngine
 		public static bool operator !=(Object x, Object y) => !(x == y);
 
 		public static implicit operator bool(Object exists) => exists != null;
+
+		/// <summary>The live components of that type on active objects, enabled ones for behaviours, in creation order.</summary>
+		public static T[] FindObjectsOfType<T>() where T : Object =>
+			FrameLoop.live.Where(c => !c.isDestroyed && (c is Behaviour b ? b.isActiveAndEnabled : c.gameObject.activeInHierarchy)).OfType<T>().ToArray();
 	}
 }

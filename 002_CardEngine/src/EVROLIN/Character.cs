@@ -7,7 +7,7 @@ namespace EVROLIN
     /// <summary>
     /// The components a character is made of, found on its own GameObject.
     /// </summary>
-    public abstract class Character : MonoBehaviour, ICharacter
+    public abstract class Character : MonoBehaviour, ICharacter, IAttributesProvider
     {
         public virtual ICharacter OriginalCharacter => this;
 

@@ -3,7 +3,6 @@ namespace EVROLIN {
     using Unity.Jobs;
     using UnityEngine;
     using UnityEngine.Experimental.Rendering;
-    using UnityEngine.Rendering;
 
     /// <summary>
     /// Loads recorded graphics states from streaming assets and warms them up a few per frame, so

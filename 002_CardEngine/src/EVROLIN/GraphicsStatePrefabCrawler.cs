@@ -3,7 +3,6 @@ namespace EVROLIN {
     using System.Collections;
     using System.Collections.Generic;
     using UnityEngine;
-    using UnityEngine.SceneManagement;
 
     /// <summary>
     /// Tool that instantiates prefabs at every quality level so their graphics states get rendered
@@ -19,7 +18,7 @@ namespace EVROLIN {
 
         IEnumerator Start() {
             // Move camera to a place where all characters gpe can be viewed.
-            Camera cam = Camera.main;
+            UnityEngine.Camera cam = UnityEngine.Camera.main;
             if (cam != null) {
                 cam.transform.position = transform.position + transform.forward * 10f + Vector3.up * 3f;
                 cam.transform.LookAt(transform);

@@ -73,6 +73,7 @@ namespace CardEngine.CardEffect
             context.targets = targets;
             context.immediate = immediate;
             context.QueueEffects = true;
+            context.OpenDebugContext(null);
             return context;
         }
 
@@ -89,6 +90,7 @@ namespace CardEngine.CardEffect
             context.QueueEffects = queueEffects;
             context.AdditionalVariables[TriggeredEffects.TriggerVariableName] = triggerData;
             context.AdditionalVariables["Self"] = new AdditionalVariablesHolder(typeof(ICharacter), character);
+            context.OpenDebugContext(triggerData);
             return context;
         }
 
@@ -107,6 +109,7 @@ namespace CardEngine.CardEffect
             context.AdditionalVariables[TriggeredEffects.TriggerVariableName] = triggerData;
             context.AdditionalVariables["Self"] = new AdditionalVariablesHolder(typeof(IWeapon), weapon);
             context.AdditionalVariables["Owner"] = new AdditionalVariablesHolder(typeof(ICharacter), owner);
+            context.OpenDebugContext(triggerData);
             return context;
         }
 
@@ -126,6 +129,10 @@ namespace CardEngine.CardEffect
 
         public static void ReleaseContext(CardEffectContext context)
         {
+            if (context.DebugContext != null)
+            {
+                GameManagers.TryGetManager<CardEffectDebugger>()?.ReleaseDebugContext(context.DebugContext);
+            }
             pool.Release(context);
         }
 
@@ -157,6 +164,25 @@ namespace CardEngine.CardEffect
         {
             targetDamage.TryGetValue(character, out int total);
             targetDamage[character] = total + damage;
+        }
+
+        /// <summary>
+        /// Records the effects of a context that is not immediate in the scene's card-effect debugger,
+        /// when it records: the context of a card played is a root, what it fires nests under it.
+        /// </summary>
+        private void OpenDebugContext(CardEffectTriggerBase triggerData)
+        {
+            CardEffectDebugger debugger = immediate ? null : GameManagers.TryGetManager<CardEffectDebugger>();
+            DebugContext = debugger != null ? debugger.CreateDebugContext() : null;
+            if (DebugContext != null)
+            {
+                DebugContext.SetCardUser(CardUser);
+                DebugContext.SetCardDescriptor(CardDescriptor);
+                if (triggerData != null)
+                {
+                    DebugContext.LogTriggerData(triggerData);
+                }
+            }
         }
 
         protected override void Reset()

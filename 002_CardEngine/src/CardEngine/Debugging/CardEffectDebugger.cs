@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using CardEngine.Debugging;
 using EVROLIN;
-using SL.DebugGUI;
-using SL.Save;
+using DebugGUI;
+using EVROLIN.Save;
 using UnityEngine;
 using UnityEngine.Serialization;
 
@@ -209,6 +209,16 @@ namespace CardEngine.Debugging
 		public string GetDebugGUIName()
 		{
 			return "Card Effect Debugger";
+		}
+
+		private void Awake()
+		{
+			GameManagers.RegisterManager(this);
+		}
+
+		private void OnDestroy()
+		{
+			GameManagers.UnregisterManager(this);
 		}
 	}
 }
