@@ -18,6 +18,7 @@ public static partial class Program
 
 	public static void Main()
 	{
+		Boot();
 		// A fixed seed makes the shuffles, and so the run, the same every time.
 		Random.InitState(1);
 		BattleManager battleManager = StartRun(out Hero[] heroes);
@@ -25,6 +26,7 @@ public static partial class Program
 		{
 			return;
 		}
+		AddDebugTools(GameManagers.GetManager<CharactersManager>().gameObject);
 		battleManager.onBattleEnd.AddListener(result => Console.WriteLine("Battle over: " + result));
 		for (int turn = 1; turn <= MaxTurns; turn++)
 		{
@@ -97,6 +99,7 @@ public static partial class Program
 			{
 				Console.WriteLine($"{hero.name} heals to {hero.LifeComponent.Life}/{hero.LifeComponent.MaxLife}");
 			}
+			ShowDebugGUI();
 			return play.GetAwaiter().GetResult();
 		}
 		return false;
