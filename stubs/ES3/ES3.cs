@@ -18,8 +18,6 @@ public static class ES3
 	private static readonly JsonSerializer serializer = JsonSerializer.Create(new JsonSerializerSettings
 	{
 		ContractResolver = new FieldsResolver(),
-		TypeNameHandling = TypeNameHandling.Auto,
-		ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
 	});
 
 	public static void Save<T>(string key, T value)
