@@ -46,6 +46,10 @@ public static partial class Program
 				break;
 			}
 			Console.WriteLine($"-- Turn {turn}: hand {string.Join(", ", battleManager.CardsManager.EnumerateCardInHands().Select(c => c.CardDescriptor.name))}");
+			if (turn == 1)
+			{
+				ShowScreens(knight, mage);
+			}
 			foreach (Hero hero in new[] { knight, mage })
 			{
 				while (battleManager.IsInBattle() && PlayFirstPlayableCard(hero, battleManager))

@@ -1,7 +1,6 @@
 using GameplayAttributes;
 using EVROLIN;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.Events;
 using UnityEngine.Localization;
 using UnityEngine.Localization.Components;

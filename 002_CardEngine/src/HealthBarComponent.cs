@@ -1,7 +1,6 @@
 using System;
 using Battle;
 using GameplayAttributes;
-using SceneReferences;
 using EVROLIN;
 using UltimateHealthbarKit;
 using UnityEngine;

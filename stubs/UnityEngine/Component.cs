@@ -116,7 +116,7 @@ namespace UnityEngine
 		internal static MethodInfo Find(Type type, string message)
 		{
 			if (found.TryGetValue((type, message), out MethodInfo method)) return method;
-			for (Type t = type; t != null && t.Assembly != typeof(Messages).Assembly && method == null; t = t.BaseType)
+			for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && method == null; t = t.BaseType)
 			{
 				method = t.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
 			}

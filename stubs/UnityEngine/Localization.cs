@@ -103,6 +103,9 @@ namespace UnityEngine.Localization
 			}
 			return (string)entries[entry];
 		}
+
+		/// <summary>Adds the variable, or replaces the one already under that name.</summary>
+		public new void Add(string name, IVariable variable) => this[name] = variable;
 	}
 }
 

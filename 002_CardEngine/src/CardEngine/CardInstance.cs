@@ -221,5 +221,13 @@ namespace CardEngine
             attributes.OnBattleEnd();
             upgrades.RemoveAll(upgrade => upgrade.lifeSpan == LifeSpan.NumberOfBattles && --upgrade.battlesLeft <= 0);
         }
+
+        /// <summary>
+        /// Whether the character could ever use this card, whatever the battle: its user kind and weapons allow it.
+        /// </summary>
+        public bool IsPotentiallyPlayableBy(ICharacter character)
+        {
+            return CardUser != null && CardUser.OnCanUseCard(character);
+        }
     }
 }

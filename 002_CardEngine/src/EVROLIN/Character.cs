@@ -1,6 +1,7 @@
 using EVROLIN.Navigation;
 using GameplayAttributes;
 using UnityEngine;
+using UnityEngine.Localization;
 
 namespace EVROLIN
 {
@@ -28,5 +29,30 @@ namespace EVROLIN
         public int GetWeaponDamage(HeroWeapon.CategoryFlags filter) => (GetAttackWeapon(filter) as HeroWeapon)?.WeaponDamage ?? 0;
 
         public int GetWeaponMagicDamage(HeroWeapon.CategoryFlags filter) => (GetAttackWeapon(filter) as HeroWeapon)?.MagicDamage ?? 0;
+
+        [SerializeField] private LocalizedString characterName;
+        [SerializeField] private LocalizedString characterDescription;
+
+        public LocalizedString GetCharacterName() => characterName;
+
+        public LocalizedString GetCharacterDescription() => characterDescription;
+
+        /// <summary>
+        /// The portrait of the character; no camera renders here, so it is a blank texture.
+        /// </summary>
+        public RenderTexture StartHeadShotCamera() => new RenderTexture();
+
+        public void StopHeadShotCamera(RenderTexture headShotTexture)
+        {
+        }
+
+        /// <summary>
+        /// No player input picks characters here: none is ever selected or targeted.
+        /// </summary>
+        public bool IsSelected() => false;
+
+        public bool IsTargeted() => false;
+
+        public int MovementRangeLeft => AttributesComponent.GetCurrentValue(GlobalSettings.GameplayAttributes.movementRange);
     }
 }

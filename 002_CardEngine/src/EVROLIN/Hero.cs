@@ -1,4 +1,5 @@
 using CardEngine;
+using EVROLIN.GameUI;
 using UnityEngine;
 
 namespace EVROLIN
@@ -51,6 +52,35 @@ namespace EVROLIN
                 return second;
             }
             return null;
+        }
+
+        [SerializeField] private bool partOfTheGroup = true;
+
+        public bool IsPartOfTheGroup() => partOfTheGroup;
+
+        /// <summary>
+        /// Puts the weapon in the asked hand, or in the first free hand (the right first) for Any.
+        /// </summary>
+        public void EquipWeapon(HeroWeapon weapon, HeroWeapon.Hand hand)
+        {
+            if (hand == HeroWeapon.Hand.Right || (hand == HeroWeapon.Hand.Any && rightHandWeapon == null))
+            {
+                rightHandWeapon = weapon;
+            }
+            else
+            {
+                leftHandWeapon = weapon;
+            }
+            weapon.transform.SetParent(transform, false);
+        }
+
+        /// <summary>
+        /// The help topics of the hero's weapons.
+        /// </summary>
+        public void CollectHelpData(HelpDataCollection helpDatas)
+        {
+            leftHandWeapon?.CollectHelpData(helpDatas);
+            rightHandWeapon?.CollectHelpData(helpDatas);
         }
     }
 }

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using CardEngine.CardEffect;
 using GameplayAttributes;
 using UnityEngine;
+using UnityEngine.Localization;
+using EVROLIN.GameUI;
 
 namespace EVROLIN
 {
@@ -39,6 +41,48 @@ namespace EVROLIN
         public bool MatchFilter(CategoryFlags filter)
         {
             return (category & filter) != 0;
+        }
+
+        public enum Hand
+        {
+            Left,
+            Right,
+            Any
+        }
+
+        public LocalizedString weaponName;
+        public LocalizedString weaponDescription;
+
+        /// <summary>
+        /// The numbers the weapon's description reads: {weaponDamage} and {magicDamage}.
+        /// </summary>
+        public void PrepareSmartStringArgs(LocalizedString localizedString, Dictionary<string, string> args)
+        {
+            args["weaponDamage"] = weaponDamage.ToString();
+            args["magicDamage"] = magicDamage.ToString();
+        }
+
+        public void CollectHelpData(HelpDataCollection helpDatas)
+        {
+            HelpSettings helpSettings = GlobalSettings.HelpSettings;
+            if (weaponDamage > 0 && helpSettings.weaponDamage != null)
+            {
+                helpDatas.Add(helpSettings.weaponDamage);
+            }
+            if (magicDamage > 0 && helpSettings.weaponMagicDamage != null)
+            {
+                helpDatas.Add(helpSettings.weaponMagicDamage);
+            }
+        }
+
+        /// <summary>
+        /// A hero takes the weapon in a free hand: the one asked, or either for Any.
+        /// </summary>
+        public bool CanEquipToHero(Hero hero, Hand hand)
+        {
+            bool leftFree = hero.LeftHandWeapon == null;
+            bool rightFree = hero.RightHandWeapon == null;
+            return hand == Hand.Left ? leftFree : hand == Hand.Right ? rightFree : leftFree || rightFree;
         }
     }
 }

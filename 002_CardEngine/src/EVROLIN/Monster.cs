@@ -133,5 +133,26 @@ namespace EVROLIN
             await UniTask.WaitWhile(() => locomotion.IsMoving());
             PlayTurnState = MonsterTurnState.Idle;
         }
+
+        public List<CardDescriptor> GetActionList()
+        {
+            List<CardDescriptor> actions = new List<CardDescriptor>();
+            if (nextAction != null)
+            {
+                actions.Add(nextAction);
+            }
+            return actions;
+        }
+
+        public IEnumerable<CharacterTriggeredEffects> GetTriggeredEffectToShowInCharacterStats()
+        {
+            foreach (CharacterTriggeredEffects triggeredEffect in triggeredEffects)
+            {
+                if (triggeredEffect.showInCharacterStatPanel)
+                {
+                    yield return triggeredEffect;
+                }
+            }
+        }
     }
 }

@@ -70,5 +70,10 @@ namespace EVROLIN
             }
             pool.Push(instance);
         }
+
+        public GameObject GetOriginalPrefab(GameObject instance)
+        {
+            return prefabOfInstance[instance];
+        }
     }
 }

@@ -5,6 +5,7 @@ using UnityEngine.Localization.Components;
 using UnityEngine.UI;
 using TMPro;
 using GameplayAttributes;
+using EVROLIN;
 
 namespace GameUI
 {

@@ -1,6 +1,7 @@
 namespace GameUI {
     using System;
     using System.Collections.Generic;
+    using EVROLIN;
     using UnityEngine;
     using UnityEngine.Localization.Components;
     using UnityEngine.UI;

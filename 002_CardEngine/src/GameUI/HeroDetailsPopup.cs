@@ -25,7 +25,7 @@ namespace GameUI {
 
             if (helpPanel) {
                 EVROLIN.GameUI.HelpDataCollection helpDatas = new EVROLIN.GameUI.HelpDataCollection();
-                this.characterInformation.CollectHelpData(helpDatas);
+                ((EVROLIN.Hero)this.characterInformation.CurrentCharacter).CollectHelpData(helpDatas);
 
                 if (helpDatas.Count > 0) {
                     this.helpPanel.Setup(helpDatas);

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Battle;
 using GameplayAttributes;
+using EVROLIN;
 using EVROLIN.GameUI;
 using UnityEngine;
 using UnityEngine.Localization;

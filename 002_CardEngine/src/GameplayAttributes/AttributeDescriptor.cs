@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.Localization;
 
 namespace GameplayAttributes
 {
@@ -8,6 +9,8 @@ namespace GameplayAttributes
     /// </summary>
     public abstract class AttributeDescriptor : ScriptableObject
     {
+        public LocalizedString attributeName;
+
         /// <summary>
         /// The value read from a component that has no entry for this attribute.
         /// </summary>

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.Localization;
 
 namespace EVROLIN.GameUI
 {
@@ -9,5 +10,6 @@ namespace EVROLIN.GameUI
 	public class HelpData : ScriptableObject
 	{
 		public List<HelpData> linkedHelp = new List<HelpData>();
+		public LocalizedString description;
 	}
 }

@@ -1,0 +1,31 @@
+namespace GameUI
+{
+    using CardEngine;
+    using CardEngine.CardEffect;
+    using EVROLIN;
+    using UnityEngine;
+    using UnityEngine.Localization.Components;
+
+    /// <summary>
+    /// One row of a monster's stats: an action it will play, or a passive skill, with its name and text.
+    /// </summary>
+    public class MonsterActionDisplay : MonoBehaviour
+    {
+        [SerializeField]
+        private LocalizeStringEvent actionName;
+        [SerializeField]
+        private LocalizeStringEvent actionDescription;
+
+        public void Setup(Monster monster, CardDescriptor action)
+        {
+            actionName.StringReference = action.CardName;
+            actionDescription.StringReference = action.CardSummary;
+        }
+
+        public void Setup(Monster monster, CharacterTriggeredEffects passiveSkill)
+        {
+            actionName.StringReference = passiveSkill.effectName;
+            actionDescription.StringReference = passiveSkill.effectDescription;
+        }
+    }
+}
