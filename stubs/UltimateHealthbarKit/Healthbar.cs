@@ -1,4 +1,4 @@
-// Stand-in for UltimateHealthbarKit (Healthbar, HealthbarManager): a pooled bar over a target that holds the health, armor
+// Stand-in for UltimateHealthbarKit (Healthbar, HealthbarManager): a pooled bar placed under its target that holds the health, armor
 // and level it shows and writes the health to the console when it changes; nothing is drawn. Only the members this project calls.
 using System.Collections.Generic;
 using UnityEngine;
@@ -51,6 +51,7 @@ namespace UltimateHealthbarKit
 				healthbar.Target = target;
 				healthbar.Health = -1;
 			}
+			healthbar.transform.SetParent(target, false);
 			healthbar.gameObject.SetActive(true);
 			return healthbar;
 		}

@@ -1,0 +1,143 @@
+using System.Collections.Generic;
+using System.Linq;
+using Battle;
+using CardEngine;
+using EVROLIN;
+using EVROLIN.Navigation;
+using EVROLIN.Save;
+using GameUI;
+using TMPro;
+using UltimateHealthbarKit;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The screens as the start opens them: popups made from their views under Views/UI, over the
+    /// Knight (20 life, 2 armor, a sword) and the Mage (14 life, a wand) of the battle.
+    /// </summary>
+    public class ScreensTests
+    {
+        private readonly BattleManager battleManager;
+        private readonly NavigationGridComponentBase grid;
+
+        public ScreensTests()
+        {
+            FrameLoop.Reset();
+            var scene = new GameObject("Managers");
+            scene.AddComponent<DecksManager>();
+            scene.AddComponent<CharactersManager>();
+            scene.AddComponent<CollisionManager>();
+            scene.AddComponent<PrefabPools>();
+            grid = Object.Instantiate(Resources.Load<GameObject>("Views/Battle")).GetComponent<NavigationGridComponentBase>();
+            battleManager = grid.GetComponentInChildren<BattleManager>();
+        }
+
+        private T Place<T>(string view, int x, int y) where T : Character
+        {
+            var character = Object.Instantiate(Resources.Load<GameObject>(view)).GetComponent<T>();
+            character.GetComponent<LocomotionComponent>().SnapToCell(grid.GetNavigationNode(new GridNodeID(x, y)));
+            return character;
+        }
+
+        private static List<string> Texts(Component screen)
+        {
+            return screen.GetComponentsInChildren<TextMeshProUGUI>().Select(text => text.text).Where(text => text != "").ToList();
+        }
+
+        [Fact]
+        public void HeroDetailsOpenedThroughCreateAndOpenShowTheHeroAndItsWeaponsHelp()
+        {
+            var knight = Place<Hero>("Views/Knight", 0, 1);
+            var panel = Object.Instantiate(Resources.Load<CharacterInformation>("Views/UI/CharacterInformation"));
+            panel.DisplayCharacterInformation(knight);
+            bool? canceled = null;
+
+            var popup = Popup.CreateAndOpen(Resources.Load<HeroDetailsPopup>("Views/UI/HeroDetailsPopup"), new HeroDetailsPopup.PopupParameters { characterInformation = panel });
+            popup.onCloseOrCancel.AddListener(value => canceled = value);
+
+            List<string> texts = Texts(popup);
+            Assert.Equal("Knight", texts[0]);
+            Assert.Contains("Knight holds the front line with sword and armor.", texts);
+            Assert.Contains("20/20", texts);
+            Assert.Contains("Weapon damage: the damage of the weapon the card is played with.", texts);
+            // No recruit or dismiss action was given: both buttons are hidden.
+            Assert.Empty(popup.GetComponentsInChildren<Button>());
+
+            knight.LifeComponent.ApplyDamage(new DamageContext(5, null, null, DamageType.Weapon));
+            Assert.Contains("17/20", Texts(popup));
+
+            popup.Close();
+            FrameLoop.RunFrame();
+            Assert.False(canceled);
+            Assert.True(popup == null);
+        }
+
+        [Fact]
+        public void AHealthBarFollowsDamageInTheHeroesTurnAndGoesAwayOnDeath()
+        {
+            var knight = Place<Hero>("Views/Knight", 0, 1);
+            knight.DeckID = DeckID.Generate();
+            var goblin = Place<Monster>("Views/Goblin", 5, 1);
+            battleManager.StartBattle(new[] { knight }, new[] { goblin });
+            Assert.True(FrameLoop.RunUntil(() => battleManager.IsInPhase(TurnPhase.HeroesTurn), 600));
+            FrameLoop.RunFrame();
+
+            Healthbar bar = goblin.GetComponentInChildren<Healthbar>();
+            Assert.Equal((8, 8), (bar.Health, bar.MaxHealth));
+
+            goblin.LifeComponent.ApplyDamage(new DamageContext(5, null, null, DamageType.Weapon));
+            FrameLoop.RunFrame();
+            Assert.Equal(3, goblin.GetComponentInChildren<Healthbar>().Health);
+
+            goblin.LifeComponent.ApplyDamage(new DamageContext(5, null, null, DamageType.Weapon));
+            FrameLoop.RunFrame();
+            Assert.Null(goblin.GetComponentInChildren<Healthbar>());
+            Assert.NotNull(knight.GetComponentInChildren<Healthbar>());
+        }
+
+        [Fact]
+        public void TheDeckTransferGreysOutTheCardsTheOtherHeroCannotPlayAndKeepDeclinesTheTransfer()
+        {
+            var decksManager = GameManagers.GetManager<DecksManager>();
+            var knight = Place<Hero>("Views/Knight", 0, 1);
+            var mage = Place<Hero>("Views/Mage", 0, 2);
+            mage.DeckID = DeckID.Generate();
+            foreach (string card in new[] { "Spark", "Mend", "Spark", "Strike" })
+            {
+                decksManager.AddCardToDeck(mage.DeckID, Resources.Load<CardDescriptor>("Cards/" + card), CardInstanceType.PermanentCard);
+            }
+            var answers = new List<bool>();
+
+            var popup = Popup.CreateAndOpen(Resources.Load<DeckTransfertPopup>("Views/UI/DeckTransfertPopup"), new DeckTransfertPopup.Parameters { sourceHero = mage, destHero = knight, acceptAction = answers.Add });
+            FrameLoop.RunFrame();
+
+            // The Knight has a sword and no wand: the Sparks are greyed out, Mend and Strike are not.
+            Assert.Equal(new[] { true, false, true, false }, popup.GetComponentsInChildren<CanvasGroup>().Select(row => row.alpha < 1f));
+            Assert.Contains("Give the deck of Mage to Knight?", Texts(popup));
+            Assert.Contains("Transfer to Knight", Texts(popup));
+
+            popup.transform.Find("Keep").GetComponent<Button>().onClick.Invoke();
+            Assert.Equal(new[] { false }, answers);
+
+            var again = Popup.CreateAndOpen(Resources.Load<DeckTransfertPopup>("Views/UI/DeckTransfertPopup"), new DeckTransfertPopup.Parameters { sourceHero = mage, destHero = knight, acceptAction = answers.Add });
+            again.transform.Find("Transfer").GetComponent<Button>().onClick.Invoke();
+            Assert.Equal(new[] { false, true }, answers);
+        }
+
+        [Fact]
+        public void ACardIsMarkedDiscoveredOnceInTheGlobalSave()
+        {
+            var save = new GlobalSaveData();
+            var strike = Resources.Load<CardDescriptor>("Cards/Strike");
+
+            save.AddToDiscoveredCards(strike);
+            save.AddToDiscoveredCards(Resources.Load<CardDescriptor>("Cards/Spark"));
+            save.AddToDiscoveredCards(strike);
+
+            Assert.Equal(new[] { "Strike", "Spark" }, save.discoveredCards);
+        }
+    }
+}
