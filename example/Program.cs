@@ -36,6 +36,10 @@ public static partial class Program
 				break;
 			}
 			Console.WriteLine($"-- Turn {turn}: hand {string.Join(", ", battleManager.CardsManager.EnumerateCardInHands().Select(c => c.CardDescriptor.name))}");
+			if (turn == 1)
+			{
+				ShowScreens(heroes[0], heroes[1]);
+			}
 			foreach (Hero hero in heroes)
 			{
 				while (battleManager.IsInBattle() && PlayFirstPlayableCard(hero, battleManager))

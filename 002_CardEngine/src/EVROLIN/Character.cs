@@ -4,6 +4,7 @@ using EVROLIN.Navigation;
 using GameplayAttributes;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.Localization;
 
 namespace EVROLIN
 {
@@ -88,5 +89,30 @@ namespace EVROLIN
         {
             Debug.Log($"{name} stands on {NavigationAnchor.CurrentCell}");
         }
+
+        [SerializeField] private LocalizedString characterName;
+        [SerializeField] private LocalizedString characterDescription;
+
+        public LocalizedString GetCharacterName() => characterName;
+
+        public LocalizedString GetCharacterDescription() => characterDescription;
+
+        /// <summary>
+        /// The portrait of the character; no camera renders here, so it is a blank texture.
+        /// </summary>
+        public RenderTexture StartHeadShotCamera() => new RenderTexture();
+
+        public void StopHeadShotCamera(RenderTexture headShotTexture)
+        {
+        }
+
+        /// <summary>
+        /// No player input picks characters here: none is ever selected or targeted.
+        /// </summary>
+        public bool IsSelected() => false;
+
+        public bool IsTargeted() => false;
+
+        public int MovementRangeLeft => AttributesComponent.GetCurrentValue(GlobalSettings.GameplayAttributes.movementRange);
     }
 }

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using CardEngine;
 using EVROLIN.Save;
 using GameplayAttributes;
+using EVROLIN.GameUI;
 using UnityEngine;
 
 namespace EVROLIN
@@ -189,6 +190,35 @@ namespace EVROLIN
                 return second;
             }
             return null;
+        }
+
+        [SerializeField] private bool partOfTheGroup = true;
+
+        public bool IsPartOfTheGroup() => partOfTheGroup;
+
+        /// <summary>
+        /// Puts the weapon in the asked hand, or in the first free hand (the right first) for Any.
+        /// </summary>
+        public void EquipWeapon(HeroWeapon weapon, HeroWeapon.Hand hand)
+        {
+            if (hand == HeroWeapon.Hand.Right || (hand == HeroWeapon.Hand.Any && rightHandWeapon == null))
+            {
+                rightHandWeapon = weapon;
+            }
+            else
+            {
+                leftHandWeapon = weapon;
+            }
+            weapon.transform.SetParent(transform, false);
+        }
+
+        /// <summary>
+        /// The help topics of the hero's weapons.
+        /// </summary>
+        public void CollectHelpData(HelpDataCollection helpDatas)
+        {
+            leftHandWeapon?.CollectHelpData(helpDatas);
+            rightHandWeapon?.CollectHelpData(helpDatas);
         }
     }
 }

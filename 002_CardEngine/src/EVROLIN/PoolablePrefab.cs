@@ -16,5 +16,14 @@ namespace EVROLIN
             Debug.Log($"{name} is removed from {cell}");
             GameManagers.GetManager<PrefabPools>().ReturnToPool(gameObject);
         }
+
+        /// <summary>
+        /// The prefab a pool made the instance from; an object no pool made is its own original.
+        /// </summary>
+        public static GameObject GetOriginalPrefab(GameObject instance)
+        {
+            PrefabPools prefabPools = GameManagers.TryGetManager<PrefabPools>();
+            return prefabPools != null && prefabPools.IsPooled(instance) ? prefabPools.GetOriginalPrefab(instance) : instance;
+        }
     }
 }
