@@ -4,6 +4,7 @@ using CardEngine.CardEffect;
 using CardEngine.CardTarget;
 using CardEngine.CardUser;
 using EVROLIN;
+using EVROLIN.GameUI;
 using GameplayAttributes;
 using UnityEngine.Localization;
 
@@ -228,6 +229,21 @@ namespace CardEngine
         public bool IsPotentiallyPlayableBy(ICharacter character)
         {
             return CardUser != null && CardUser.OnCanUseCard(character);
+        }
+
+        /// <summary>
+        /// The help topics of the card's effects, and of ephemeral for an ephemeral card.
+        /// </summary>
+        public void CollectHelpData(HelpDataCollection helpDatas)
+        {
+            foreach (CardEffectBase effect in CardDescriptor.CardEffects)
+            {
+                effect.CollectHelpData(helpDatas);
+            }
+            if (Ephemeral && GlobalSettings.HelpSettings.ephemeral != null)
+            {
+                helpDatas.Add(GlobalSettings.HelpSettings.ephemeral);
+            }
         }
     }
 }

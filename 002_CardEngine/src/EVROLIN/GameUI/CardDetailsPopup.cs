@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using CardEngine;
 using GameUI;
-using GameUI.Events;
 using Sirenix.OdinInspector;
 using EVROLIN.Progression;
 using EVROLIN.Save;

@@ -1,0 +1,10 @@
+// Stand-in for MPUIKIT's MPImageBasic: a UI image whose outline width is held; nothing is drawn. Only the members this project calls.
+using UnityEngine.UI;
+
+namespace MPUIKIT
+{
+	public class MPImageBasic : Image
+	{
+		public float StrokeWidth { get; set; }
+	}
+}
