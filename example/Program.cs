@@ -33,6 +33,7 @@ public static partial class Program
 		var goblins = new[] { Place<Monster>(grid, "Goblin", "Goblin 1", 5, 1), Place<Monster>(grid, "Goblin", "Goblin 2", 5, 2) };
 		GiveDeck(decksManager, knight, "Strike", "Strike", "Strike", "Strike", "Focus", "Mend");
 		GiveDeck(decksManager, mage, "Spark", "Spark", "Spark", "Mend", "Mend", "Focus");
+		SetUpMovementAndPropagation(grid, decksManager, knight, mage);
 		charactersManager.RegisterCharacter(knight);
 		charactersManager.RegisterCharacter(mage);
 

@@ -71,7 +71,7 @@ namespace EVROLIN
                 if (!fireFx.IsAlive())
                 {
                     state = State.Burned;
-                    Debug.Log($"{name} has burned out");
+                    Debug.Log($"{name} has burned out on {GetComponent<Navigation.NavigationAnchorComponentBase>()?.CurrentCell}");
 
                     if (TryGetComponent<PoolablePrefab>(out var poolablePrefab)
                         && poolablePrefab.IsComingFromPool())
@@ -111,7 +111,7 @@ namespace EVROLIN
 
                 fireFx.transform.SetPositionAndRotation(transform.position, transform.rotation);
                 fireFx.Play();
-                Debug.Log($"{name} catches fire");
+                Debug.Log($"{name} catches fire on {GetComponent<Navigation.NavigationAnchorComponentBase>()?.CurrentCell}");
                 burnTime = 0.0f;
 
                 // Scale effect
