@@ -7,6 +7,8 @@ namespace Dino.LocalizationKeyGenerator
 	public class AutoKeyAttribute : Attribute
 	{
 		public AutoKeyAttribute(string format, bool shared = false) { }
+
+		public AutoKeyAttribute(string format, string[] tags) { }
 	}
 
 	[AttributeUsage(AttributeTargets.Field)]

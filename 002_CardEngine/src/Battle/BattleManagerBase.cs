@@ -24,6 +24,26 @@ namespace Battle
 
         public IReadOnlyList<ICharacter> BattleMonsters => battleMonsters;
 
+        public int BattleHeroesCount => battleHeroes.Count;
+
+        /// <summary>
+        /// The heroes, then the monsters.
+        /// </summary>
+        public IEnumerable<ICharacter> BattleCharacters
+        {
+            get
+            {
+                foreach (ICharacter hero in battleHeroes)
+                {
+                    yield return hero;
+                }
+                foreach (ICharacter monster in battleMonsters)
+                {
+                    yield return monster;
+                }
+            }
+        }
+
         public abstract CardsManagerBase CardsManagerBase { get; }
 
         public IAttributesComponent AttributesComponent => GetComponent<AttributesComponent>();

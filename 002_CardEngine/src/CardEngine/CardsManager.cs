@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Threading;
 using CardEngine.CardEffect.Triggers;
 using Cysharp.Threading.Tasks;
+using DG.Tweening;
 using EVROLIN;
 using UnityEngine;
 using UnityEngine.Localization;
@@ -20,7 +21,10 @@ namespace CardEngine
         private readonly List<CardInstance> discardPile = new List<CardInstance>();
         private readonly List<CardInstance> exhaustPile = new List<CardInstance>();
 
+        [SerializeField] private float recenterDuration = 0.2f;
+
         private CardInstance cardInstanceBeingPlayed;
+        private Tween recenterTween;
         /// <summary>
         /// Draws, discards and exhausts still waiting for their triggered effects.
         /// </summary>
@@ -77,9 +81,19 @@ namespace CardEngine
             cardInstanceBeingPlayed = null;
         }
 
+        /// <summary>
+        /// A card brought to the middle of the screen: there is no card view in this build, so
+        /// the tween only stands for the move's duration.
+        /// </summary>
+        public override void RequestRecenterCard(CardInstance cardInstance)
+        {
+            recenterTween?.Kill();
+            recenterTween = transform.DOScale(transform.localScale, recenterDuration).OnComplete(() => recenterTween = null);
+        }
+
         public bool IsTweening()
         {
-            return false;
+            return recenterTween != null;
         }
 
         public bool IsBusy()
@@ -239,18 +253,6 @@ namespace CardEngine
             finally
             {
                 movesInProgress--;
-            }
-        }
-
-        /// <summary>
-        /// Exhausts one copy of the card from the hand, if the hand has one.
-        /// </summary>
-        public async UniTask ExhaustCardFromHand(CardDescriptor cardDescriptor)
-        {
-            CardInstance cardInstance = FindCard(hand, default, cardDescriptor);
-            if (cardInstance != null)
-            {
-                await ExhaustCard(cardInstance);
             }
         }
 

@@ -94,6 +94,28 @@ namespace CardEngine
             return count;
         }
 
+        /// <summary>
+        /// Exhausts one copy of the card from the hand, if the hand has one.
+        /// </summary>
+        public async UniTask ExhaustCardFromHand(CardDescriptor cardDescriptor)
+        {
+            foreach (CardInstance cardInstance in EnumerateCardInHands())
+            {
+                if (cardInstance.CardDescriptor == cardDescriptor)
+                {
+                    await ExhaustCard(cardInstance);
+                    return;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Brings the card to the middle of the screen.
+        /// </summary>
+        public virtual void RequestRecenterCard(CardInstance cardInstance)
+        {
+        }
+
         public bool IsHandFull()
         {
             return CountCardsInHand() >= maxCardsInHand;

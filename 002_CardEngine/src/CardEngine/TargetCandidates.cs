@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using EVROLIN.Navigation;
 
 namespace CardEngine
 {
@@ -11,5 +12,13 @@ namespace CardEngine
         public List<Target> targets = new List<Target>();
 
         public int Count => targets.Count;
+
+        /// <summary>
+        /// The index of the first candidate on cell, or -1.
+        /// </summary>
+        public int FindNavigationNode(NavigationNode cell)
+        {
+            return targets.FindIndex(target => target.cell == cell);
+        }
     }
 }

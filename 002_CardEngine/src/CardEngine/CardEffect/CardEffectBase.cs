@@ -24,6 +24,23 @@ namespace CardEngine.CardEffect
 
         public virtual bool SupportPreview => false;
 
+        /// <summary>
+        /// An effect that reads its effect conditions itself runs whatever they say.
+        /// </summary>
+        public virtual bool IgnoreEffectConditions => false;
+
+        /// <summary>
+        /// When false, the effect does nothing once its card user is dead.
+        /// </summary>
+        public virtual bool PlayWithDeadCardUser => true;
+
+        public virtual bool SupportTargetCondition => false;
+
+        protected virtual bool DetectUsage()
+        {
+            return false;
+        }
+
         public virtual bool IsAttackEffect()
         {
             return false;
@@ -56,11 +73,15 @@ namespace CardEngine.CardEffect
 
         public async UniTask ApplyEffect(CardEffectContext effectContext, CancellationToken cancellationToken = default, PreviewContext previewContext = null)
         {
+            if (effectContext.EarlyReturn || (!PlayWithDeadCardUser && effectContext.CardUser != null && effectContext.CardUser.LifeComponent.IsDead()))
+            {
+                return;
+            }
             effectContext.DebugContext?.LogEffectBegin(this);
             bool effectApplied = false;
             if (previewContext == null || SupportPreview)
             {
-                IEffectCondition failedCondition = effectConditions.Find(condition => !condition.IsFullfill(effectContext));
+                IEffectCondition failedCondition = IgnoreEffectConditions ? null : effectConditions.Find(condition => !condition.IsFullfill(effectContext));
                 if (failedCondition == null)
                 {
                     await OnApplyEffect(effectContext, previewContext, cancellationToken);

@@ -31,6 +31,28 @@ namespace CardEngine.CardEffect
 
         public TargetList targets;
 
+        public CardLogic cardLogic;
+
+        /// <summary>
+        /// Set by an EarlyReturn effect: the effects after it do not run. A context cloned for one
+        /// target passes the flag to the context it was cloned from.
+        /// </summary>
+        public bool EarlyReturn
+        {
+            get => earlyReturn;
+            set
+            {
+                earlyReturn = value;
+                if (parent != null)
+                {
+                    parent.EarlyReturn = value;
+                }
+            }
+        }
+
+        private bool earlyReturn;
+        private CardEffectContext parent;
+
         /// <summary>
         /// Immediate contexts run their effects at once, for previews and card texts: nothing is
         /// waited for.
@@ -70,6 +92,7 @@ namespace CardEngine.CardEffect
         {
             CardEffectContext context = pool.Get();
             context.Setup(cardUser, cardLogic, battleManager);
+            context.cardLogic = cardLogic;
             context.targets = targets;
             context.immediate = immediate;
             context.QueueEffects = true;
@@ -124,6 +147,49 @@ namespace CardEngine.CardEffect
             return CreateCardEffectContext(cardLogic, null, heroes, battleManager, preview);
         }
 
+        /// <summary>
+        /// A copy of this context, values included, whose only target is target (none when null).
+        /// </summary>
+        public CardEffectContext CloneWithSingleTarget(Target target)
+        {
+            CardEffectContext context = pool.Get();
+            context.CopyFrom(this);
+            context.cardLogic = cardLogic;
+            context.targets = target != null ? new TargetList(target) : new TargetList();
+            context.immediate = immediate;
+            context.QueueEffects = QueueEffects;
+            context.DebugContext = DebugContext;
+            context.parent = this;
+            context.earlyReturn = earlyReturn;
+            context.extraWeaponDamage = extraWeaponDamage;
+            context.BaseDamage = BaseDamage;
+            foreach (KeyValuePair<string, float> value in blackBoard)
+            {
+                context.blackBoard[value.Key] = value.Value;
+            }
+            foreach (KeyValuePair<ICharacter, int> damage in targetExtraWeaponDamage)
+            {
+                context.targetExtraWeaponDamage[damage.Key] = damage.Value;
+            }
+            return context;
+        }
+
+        public void AddAdditionalExpressionVariables(string name, ICharacter character)
+        {
+            AdditionalVariables[name] = new AdditionalVariablesHolder(typeof(ICharacter), character);
+        }
+
+        public void RemoveAdditionalExpressionVariables(string name)
+        {
+            AdditionalVariables.Remove(name);
+        }
+
+        public void AddExtraDamage(ICharacter character, int damage)
+        {
+            targetExtraWeaponDamage.TryGetValue(character, out int total);
+            targetExtraWeaponDamage[character] = total + damage;
+        }
+
         public static void ReleaseContext(CardEffectContext context)
         {
             pool.Release(context);
@@ -163,6 +229,9 @@ namespace CardEngine.CardEffect
         {
             base.Reset();
             targets = null;
+            cardLogic = null;
+            earlyReturn = false;
+            parent = null;
             immediate = false;
             QueueEffects = false;
             DebugContext = null;

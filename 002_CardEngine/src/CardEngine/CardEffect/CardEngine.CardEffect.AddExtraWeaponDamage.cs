@@ -1,5 +1,4 @@
 using UnityEngine;
-using GameResources;
 using ExpressionEngine;
 
 namespace CardEngine.CardEffect {
@@ -14,7 +13,7 @@ namespace CardEngine.CardEffect {
 
         protected override void OnApplyEffectImmediate(CardEffectContext effectContext, PreviewContext previewContext) {
             // 1. 基础额外伤害
-            int baseExtraDamage = extraDamage.Evaluate(new(() => new CardEffectExpressionContext(effectContext)));
+            int baseExtraDamage = extraDamage.Evaluate(new ContextAllocator<CardEffectExpressionContext>(() => new CardEffectExpressionContext(effectContext)));
             // Accumulates rather than assigns, so several effects on one card stack their flat
             // bonus.
             effectContext.extraWeaponDamage += baseExtraDamage;
@@ -23,7 +22,7 @@ namespace CardEngine.CardEffect {
                 foreach (var target in effectContext.targets.targets) {
                     // Each target gets its own evaluation context, so the amount may differ from
                     // target to target.
-                    int perTargetExtraDamage = extraDamagePerTarget.Evaluate(new(() => new CardTargetExpressionContext(effectContext, target)));
+                    int perTargetExtraDamage = extraDamagePerTarget.Evaluate(new ContextAllocator<CardTargetExpressionContext>(() => new CardTargetExpressionContext(effectContext, target)));
                     effectContext.AddExtraDamage(target.character, perTargetExtraDamage);
                 }
             }

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using Cysharp.Threading.Tasks;
 using GameplayAttributes;
-using GameplayIngredients;
 using UnityEngine;
-using static EVROLIN.GameUI.TooltipComposer;
 
 using Random = UnityEngine.Random;
 using EVROLIN.GameUI;

@@ -1,6 +1,7 @@
 using System;
 using Cysharp.Threading.Tasks;
 using ExpressionEngine;
+using EVROLIN;
 using Random = UnityEngine.Random;
 using EVROLIN.GameUI;
 using UnityEngine;

@@ -66,7 +66,7 @@ namespace CardEngine.CardEffect
         protected async override UniTask OnApplyEffect(CardEffectContext effectContext, PreviewContext previewContext, CancellationToken cancellationToken)
         {
             // Smart string arguments for the range are prepared before the range is computed.
-            effectRange.PrepareSmartStringArgs(effectContext);
+            effectRange.PrepareSmartStringArgs(effectContext, previewContext);
 
             using var cleanup = CollectionPool<List<Target>, Target>.Get(out var targetsInRange);
             ComputeEffectRange(targetsInRange, effectContext);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using EVROLIN;
 using UnityEngine;
 
 namespace CardEngine.CardEffect

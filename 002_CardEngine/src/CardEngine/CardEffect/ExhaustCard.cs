@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Cysharp.Threading.Tasks;
-using GameplayIngredients;
 using EVROLIN.GameUI;
 using UnityEngine;
 using Random = UnityEngine.Random;

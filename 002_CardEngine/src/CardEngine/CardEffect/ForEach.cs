@@ -179,7 +179,6 @@ namespace CardEngine.CardEffect
             }
                 
             effectContext.RemoveAdditionalExpressionVariables(CurrentCharacterVariableName);
-            effectContext.RemoveAdditionalExpressionVariables(CurrentCharacterVariableName);
         }
         
         public override void OnPrepareSmartString(CardEffectContext context, PreviewContext previewContext, bool effectApplied)

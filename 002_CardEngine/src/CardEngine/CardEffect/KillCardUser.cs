@@ -1,4 +1,5 @@
 using Cysharp.Threading.Tasks;
+using EVROLIN;
 using GameplayAttributes;
 using System.Threading;
 using UnityEngine;
@@ -16,7 +17,8 @@ namespace CardEngine.CardEffect
 
         protected override async UniTask OnApplyEffect(CardEffectContext effectContext, PreviewContext previewContext, CancellationToken cancellationToken = default)
         {
-            var damageContext = effectContext.CardUser.LifeComponent.Kill(effectContext.CardUser);
+            var damageContext = new DamageContext(effectContext.CardUser.LifeComponent.Life, effectContext.CardUser, null, default);
+            effectContext.CardUser.LifeComponent.Kill(damageContext);
 
             // Triggered effects only get a preview context when the preview asks for effects;
             // otherwise they run without one.
@@ -26,7 +28,7 @@ namespace CardEngine.CardEffect
                 previewEffectRange = previewContext;
             }
 
-            var takeDamageTrigger = Triggers.TriggerPool.Acquire<Triggers.OnCharacterTakeDamage>().Init(effectContext.CardUser, damageContext, killed: true);
+            var takeDamageTrigger = Triggers.TriggerPool.Acquire<Triggers.OnCharacterTakeDamage>().Init(effectContext.CardUser, damageContext, isLethal: true);
             await effectContext.BattleManager.ApplyTriggeredEffects(takeDamageTrigger, effectContext, cancellationToken, previewEffectRange);
             // Each trigger is released only after its effects finish awaiting, since those effects
             // may still read it.

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using EVROLIN;
 using ExpressionEngine;
 using UnityEngine;
 using UnityEngine.UI;
@@ -114,7 +115,7 @@ namespace CardEngine.CardEffect
 
             // Every pass reuses the same effectContext, so changes made by the children carry into
             // the next pass.
-            while (loopContext.Evaluate(effectContext))
+            while (!effectContext.EarlyReturn && loopContext.Evaluate(effectContext))
             {
                 foreach (var cardEffect in effects)
                 {

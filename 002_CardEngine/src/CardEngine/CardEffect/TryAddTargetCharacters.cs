@@ -4,7 +4,7 @@ using Cysharp.Threading.Tasks;
 using ExpressionEngine;
 using Sirenix.OdinInspector;
 using EVROLIN;
-using SL.Navigation;
+using EVROLIN.Navigation;
 using UnityEngine;
 
 namespace CardEngine.CardEffect

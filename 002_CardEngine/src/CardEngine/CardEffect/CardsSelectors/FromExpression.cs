@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
-using CardEngine.CardEffect.CardSourceProviders;
 using Cysharp.Threading.Tasks;
 using ExpressionEngine;
 using UnityEngine;

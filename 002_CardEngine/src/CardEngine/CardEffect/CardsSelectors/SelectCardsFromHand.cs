@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using CardEngine.CardEffect.CardSourceProviders;
 using Cysharp.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.Localization;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using CardEngine.CardEffect.CardSourceProviders;
 using Cysharp.Threading.Tasks;
 using ExpressionEngine;
 using UnityEngine;
