@@ -88,7 +88,9 @@ namespace EVROLIN
             {
                 if (!monsterTarget.IsCandidateNeverValid(targetContext, hero))
                 {
-                    float distance = NavigationAnchor.NavigationGridComponent.ComputeManhatanDistance(NavigationAnchor.CurrentCell, hero.NavigationAnchor.CurrentCell, DistanceUnit.Cells);
+                    // A hero the monster cannot walk into reach of comes after every hero it can.
+                    List<NavigationNode> path = FindPathIntoReach(hero, monsterTarget, targetContext.Weapon);
+                    float distance = path != null ? path.Count : 1000f + NavigationAnchor.NavigationGridComponent.ComputeManhatanDistance(NavigationAnchor.CurrentCell, hero.NavigationAnchor.CurrentCell, DistanceUnit.Cells);
                     if (distance < nearestDistance)
                     {
                         nearestHero = hero;
@@ -100,27 +102,51 @@ namespace EVROLIN
         }
 
         /// <summary>
-        /// Walks the way to the hero, at most movementRange cells, never onto an occupied cell, and
-        /// stops at the first cell from which the hero is in reach.
+        /// The shortest way, around the cells the monster cannot enter, to a free cell from which
+        /// the hero is in reach; null when there is none.
+        /// </summary>
+        private List<NavigationNode> FindPathIntoReach(ICharacter hero, IMonsterTarget monsterTarget, IWeapon weapon)
+        {
+            NavigationGridComponentBase grid = NavigationAnchor.NavigationGridComponent;
+            NavigationNode start = NavigationAnchor.CurrentCell;
+            List<NavigationNode> bestPath = null;
+            foreach (NavigationNode cell in grid.FloodFill(start, new AnyStep(), navigationContext.WalkableFlags))
+            {
+                if (monsterTarget.QuickRangeCheck(cell, hero, weapon) && (cell == start || !cell.IsBlockedByAnAnchor()))
+                {
+                    List<NavigationNode> path = grid.FindPath(start, cell, navigationContext.WalkableFlags);
+                    if (path != null && (bestPath == null || path.Count < bestPath.Count))
+                    {
+                        bestPath = path;
+                    }
+                }
+            }
+            return bestPath;
+        }
+
+        private class AnyStep : Navigation.AStar.ICanCrossPredicate
+        {
+            public bool Invoke(GridNodeID origin, GridNodeID destination) => true;
+        }
+
+        /// <summary>
+        /// Walks the way into reach of the hero, at most movementRange cells, stopping on a free
+        /// cell.
         /// </summary>
         private async UniTask MoveToward(ICharacter hero, IMonsterTarget monsterTarget, IWeapon weapon)
         {
-            CellFlags walkableFlags = navigationContext.WalkableFlags | CellFlags.Hero;
-            List<NavigationNode> path = NavigationAnchor.NavigationGridComponent.FindPath(NavigationAnchor.CurrentCell, hero.NavigationAnchor.CurrentCell, walkableFlags);
+            CellFlags walkableFlags = navigationContext.WalkableFlags;
+            List<NavigationNode> path = FindPathIntoReach(hero, monsterTarget, weapon);
             if (path == null)
             {
                 return;
             }
 
             int movementRange = AttributesComponent.GetCurrentValue(GlobalSettings.GameplayAttributes.movementRange);
-            int lastStep = 0;
-            for (int step = 1; step <= movementRange && step < path.Count - 1 && !path[step].IsBlockedByAnAnchor(); step++)
+            int lastStep = Mathf.Min(movementRange, path.Count - 1);
+            while (lastStep > 0 && path[lastStep].IsBlockedByAnAnchor())
             {
-                lastStep = step;
-                if (monsterTarget.QuickRangeCheck(path[step], hero, weapon))
-                {
-                    break;
-                }
+                lastStep--;
             }
             if (lastStep == 0)
             {
