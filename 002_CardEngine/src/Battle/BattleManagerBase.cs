@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using System.Threading;
 using CardEngine;
 using CardEngine.CardEffect;
@@ -25,10 +24,25 @@ namespace Battle
 
         public IReadOnlyList<ICharacter> BattleMonsters => battleMonsters;
 
+        public int BattleHeroesCount => battleHeroes.Count;
+
         /// <summary>
         /// The heroes, then the monsters.
         /// </summary>
-        public IEnumerable<ICharacter> BattleCharacters => battleHeroes.Concat(battleMonsters);
+        public IEnumerable<ICharacter> BattleCharacters
+        {
+            get
+            {
+                foreach (ICharacter hero in battleHeroes)
+                {
+                    yield return hero;
+                }
+                foreach (ICharacter monster in battleMonsters)
+                {
+                    yield return monster;
+                }
+            }
+        }
 
         /// <summary>
         /// The cells the heroes may still walk this battle, spent by moves that consume them.
