@@ -9,19 +9,20 @@ using UnityEngine;
 public static partial class Program
 {
 	/// <summary>
-	/// Two crates side by side and a bush (flammable vegetation) on the grid's far row; the Knight gets Shove, Charge and
-	/// Overgrowth, the Mage Firebomb, Chain Lightning and Thunder Strike. The grid's middle cells are water (Views/Battle).
+	/// Two crates side by side and a bush (flammable vegetation) on the grid's far row; the Knight gets Shove, Charge,
+	/// Overgrowth and Scythe, the Mage Firebomb, Chain Lightning, Thunder Strike and Retreat. The grid's middle cells are
+	/// water (Views/Battle).
 	/// </summary>
 	private static void SetUpMovementAndPropagation(NavigationGridComponentBase grid, DecksManager decksManager, Hero knight, Hero mage)
 	{
-		AddProp(grid, "Crate", "Crate A", 3, 3);
-		AddProp(grid, "Crate", "Crate B", 4, 3);
-		AddProp(grid, "Vegetation", "Bush", 2, 3);
-		foreach (string card in new[] { "Shove", "Charge", "Overgrowth" })
+		AddProp(grid, "Crate", "Crate A", 4, 3);
+		AddProp(grid, "Crate", "Crate B", 5, 3);
+		AddProp(grid, "Vegetation", "Bush", 3, 3);
+		foreach (string card in new[] { "Shove", "Charge", "Overgrowth", "Scythe" })
 		{
 			decksManager.AddCardToDeck(knight.DeckID, Resources.Load<CardDescriptor>("Cards/" + card), CardInstanceType.PermanentCard);
 		}
-		foreach (string card in new[] { "Firebomb", "ChainLightning", "ThunderStrike" })
+		foreach (string card in new[] { "Firebomb", "ChainLightning", "ThunderStrike", "Retreat" })
 		{
 			decksManager.AddCardToDeck(mage.DeckID, Resources.Load<CardDescriptor>("Cards/" + card), CardInstanceType.PermanentCard);
 		}

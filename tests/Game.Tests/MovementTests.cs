@@ -11,7 +11,7 @@ namespace Game.Tests
 {
     /// <summary>
     /// A hero with a deck of one card against Goblins, on the 6x4 grid of Views/Battle (water on
-    /// the cells (2..3, 1..2)); the card is played from the hand in the heroes' turn.
+    /// the cells (3,0), (3,1), (4,1) and (3,2)); the card is played from the hand in the heroes' turn.
     /// </summary>
     public abstract class BattleGridTests
     {
@@ -103,6 +103,19 @@ namespace Game.Tests
 
             Assert.Equal(Cell(3, 0), goblin.NavigationAnchor.CurrentCell);
             Assert.Equal(Cell(4, 0), other.NavigationAnchor.CurrentCell);
+        }
+
+        [Fact]
+        public void RetreatWalksToTheNearestCellFartherThanItsDistanceFromEveryMonster()
+        {
+            var mage = Place<Hero>("Mage", 1, 0);
+            var goblin = Place<Monster>("Goblin", 2, 0);
+            StartBattle(mage, "Retreat", goblin);
+
+            // (1,1) and (0,0) lie at exactly 2 cells from the goblin: too close.
+            Play(mage, null);
+
+            Assert.Equal(Cell(1, 2), mage.NavigationAnchor.CurrentCell);
         }
 
         [Fact]

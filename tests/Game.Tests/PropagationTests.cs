@@ -64,16 +64,16 @@ namespace Game.Tests
         public void ElectricityStruckOnAWaterCellReachesEveryoneInTheSameWaterTwice()
         {
             var mage = Place<Hero>("Mage", 0, 0);
-            var goblin = Place<Monster>("Goblin", 2, 1);
+            var goblin = Place<Monster>("Goblin", 3, 0);
             var inWater = Place<Monster>("Goblin", 3, 2);
-            var dry = Place<Monster>("Goblin", 5, 0);
+            var dry = Place<Monster>("Goblin", 0, 3);
             var damage = new[] { RecordDamage(goblin), RecordDamage(inWater), RecordDamage(dry) };
             StartBattle(mage, "ThunderStrike", goblin, inWater, dry);
 
             Play(mage, goblin);
 
-            Assert.Equal(new[] { 2, 2 }, damage[0]);
-            Assert.Equal(new[] { 2, 2 }, damage[1]);
+            Assert.Equal(new[] { 1, 1 }, damage[0]);
+            Assert.Equal(new[] { 1, 1 }, damage[1]);
             Assert.Empty(damage[2]);
         }
 
@@ -91,7 +91,7 @@ namespace Game.Tests
             Play(mage, null);
 
             Assert.Empty(damage[0]);
-            Assert.Equal(new[] { 2 }, damage[1]);
+            Assert.Equal(new[] { 1 }, damage[1]);
             Assert.Empty(damage[2]);
         }
 

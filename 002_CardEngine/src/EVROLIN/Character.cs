@@ -70,7 +70,7 @@ namespace EVROLIN
         }
 
         /// <summary>
-        /// Walks next to the character, on the last free cell of the way to it.
+        /// Walks toward the character, to the last free cell of the way to it.
         /// </summary>
         public int MoveToCharacter(ICharacter character, Quaternion? finalRotation, bool forceRun)
         {
@@ -81,6 +81,10 @@ namespace EVROLIN
                 return 0;
             }
             path.RemoveAt(path.Count - 1);
+            while (path.Count > 1 && path[path.Count - 1].IsBlockedByAnAnchor())
+            {
+                path.RemoveAt(path.Count - 1);
+            }
             return MoveTo(path[path.Count - 1], finalRotation, null, forceRun, path);
         }
 

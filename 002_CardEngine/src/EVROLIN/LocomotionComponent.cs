@@ -65,6 +65,9 @@ namespace EVROLIN
             if (path != null)
             {
                 trajectory.AddRange(path);
+            }
+            if (trajectory.Count > 1)
+            {
                 Debug.Log($"{name} moves from {path[0]} to {path[path.Count - 1]}");
             }
             return trajectory.Count;
