@@ -35,7 +35,7 @@ namespace EVROLIN
 
         public int GetWeaponMagicDamage(HeroWeapon.CategoryFlags filter) => (GetAttackWeapon(filter) as HeroWeapon)?.MagicDamage ?? 0;
 
-        public NavigationContext NavigationContext => navigationContext;
+        public virtual NavigationContext NavigationContext => navigationContext;
 
         public LocomotionStyle LocomotionStyle => locomotionStyle;
 
@@ -51,7 +51,7 @@ namespace EVROLIN
         public int MoveTo(NavigationNode destination, Quaternion? finalRotation, UnityAction<GameObject> onPathComplete, bool forceRun, List<NavigationNode> path = null)
         {
             var locomotion = GetComponent<LocomotionComponent>();
-            int pathLength = locomotion.MoveTo(destination, navigationContext.WalkableFlags, path);
+            int pathLength = locomotion.MoveTo(destination, NavigationContext.WalkableFlags, path);
             if (pathLength > 0)
             {
                 UnityAction<GameObject> onComplete = null;
@@ -75,7 +75,7 @@ namespace EVROLIN
         public int MoveToCharacter(ICharacter character, Quaternion? finalRotation, bool forceRun)
         {
             var path = NavigationAnchor.NavigationGridComponent.FindPath(NavigationAnchor.CurrentCell, character.NavigationAnchor.CurrentCell,
-                navigationContext.WalkableFlags | CellFlags.Hero | CellFlags.Monster);
+                NavigationContext.WalkableFlags | CellFlags.Hero | CellFlags.Monster);
             if (path == null)
             {
                 return 0;

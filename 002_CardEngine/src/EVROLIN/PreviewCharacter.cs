@@ -18,6 +18,8 @@ namespace EVROLIN
             transform.position = cell.GetPosition();
         }
 
+        public override Navigation.NavigationContext NavigationContext => Original.NavigationContext;
+
         public override bool MatchFilter(CharacterFilter filter) => Original.MatchFilter(filter);
 
         public override IWeapon GetAttackWeapon(HeroWeapon.CategoryFlags filter) => Original.GetAttackWeapon(filter);
