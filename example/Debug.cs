@@ -1,4 +1,4 @@
-// The start's debug part: the boot with the version title and the shader warm-up, the debug window and the card-effect
+// The start's debug part: the boot with the version title, the shader warm-up and the prefab crawler, the debug window and the card-effect
 // debugger on the managers (the player's clicks given by label, as every other choice), the battle camera's framing,
 // and the Knight's life gauge following his life.
 using System;
@@ -15,14 +15,17 @@ public static partial class Program
 	private static bool debugGUIShown;
 
 	/// <summary>
-	/// The version title from git, then the player's boot: the warm-up runs until every recorded state is warmed.
+	/// The version title from git, then the player's boot: the warm-up runs until every recorded state is warmed, while
+	/// the prefab crawler goes through the quality levels (it is given no prefab).
 	/// </summary>
 	private static void Boot()
 	{
 		Console.WriteLine($"== Card battle, branch {GitUtils.GetBranchName()}, change {GitUtils.GetChangelistCount()} ==");
 		FrameLoop.Boot();
+		var crawler = new GameObject("PrefabCrawler").AddComponent<GraphicsStatePrefabCrawler>();
 		FrameLoop.RunUntil(() => !GraphicsStateAutoRecorder.IsWarmingUp, 100);
 		FrameLoop.RunFrame();
+		Object.Destroy(crawler.gameObject);
 		Console.WriteLine($"Warmed up {GraphicsStateCollection.statesWarmedUp} graphics states");
 	}
 
