@@ -44,7 +44,7 @@ namespace EVROLIN.Navigation
         /// </summary>
         protected virtual void OnEnable()
         {
-            if (started)
+            if (started && navigationGridComponent != null)
             {
                 SetCurrentCell(navigationGridComponent.FindNodeFromPosition(transform.position));
             }
