@@ -48,7 +48,7 @@ namespace EVROLIN
         /// returns the number of cells of the path, the starting cell included (0: no path). The
         /// character turns to finalRotation, if given, when it arrives.
         /// </summary>
-        public int MoveTo(NavigationNode destination, Quaternion? finalRotation, UnityAction<GameObject> onPathComplete, bool forceRun, List<NavigationNode> path = null)
+        public virtual int MoveTo(NavigationNode destination, Quaternion? finalRotation, UnityAction<GameObject> onPathComplete, bool forceRun, List<NavigationNode> path = null)
         {
             var locomotion = GetComponent<LocomotionComponent>();
             int pathLength = locomotion.MoveTo(destination, NavigationContext.WalkableFlags, path);

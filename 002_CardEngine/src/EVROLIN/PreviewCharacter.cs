@@ -1,3 +1,7 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Events;
+
 namespace EVROLIN
 {
     /// <summary>
@@ -19,6 +23,20 @@ namespace EVROLIN
         }
 
         public override Navigation.NavigationContext NavigationContext => Original.NavigationContext;
+
+        /// <summary>
+        /// A preview copy does not walk: it is put on the destination at once.
+        /// </summary>
+        public override int MoveTo(Navigation.NavigationNode destination, Quaternion? finalRotation, UnityAction<GameObject> onPathComplete, bool forceRun, List<Navigation.NavigationNode> path = null)
+        {
+            path ??= NavigationAnchor.NavigationGridComponent.FindPath(NavigationAnchor.CurrentCell, destination, NavigationContext.WalkableFlags);
+            if (path == null)
+            {
+                return 0;
+            }
+            TeleportToPosition(destination);
+            return path.Count;
+        }
 
         public override bool MatchFilter(CharacterFilter filter) => Original.MatchFilter(filter);
 
