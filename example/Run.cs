@@ -17,9 +17,10 @@ using Object = UnityEngine.Object;
 public static partial class Program
 {
 	/// <summary>
-	/// Builds the run and, for a new run, starts its battle; returns null when a saved run was restored.
+	/// Builds the run and, for a new run, brings the group and the goblins to the battle sector; returns null when a
+	/// saved run was restored.
 	/// </summary>
-	private static BattleManager StartRun(out Hero[] heroes)
+	private static BattleManager StartRun(out Hero[] heroes, out Monster[] goblins)
 	{
 		Console.WriteLine("Save file: " + ES3.FilePath);
 		bool restored = RunSaveData.LoadSaveData();
@@ -29,6 +30,7 @@ public static partial class Program
 		var worldMap = GameManagers.WorldMap.GetComponent<WorldMapComponent>();
 		var grid = worldMap.GetComponent<NavigationGridComponentBase>();
 		heroes = null;
+		goblins = null;
 		if (restored)
 		{
 			FrameLoop.RunUntil(() => charactersManager.GetGroupSize() == RunSaveData.ActiveSave.HeroDataCount, 100);
@@ -58,7 +60,7 @@ public static partial class Program
 		// A castaway waits on the island; the main hero recruits it.
 		var castAway = Object.Instantiate(Resources.Load<GameObject>("Views/Mage"), worldMap.transform).GetComponent<Hero>();
 		castAway.name = "Mage";
-		castAway.GetComponent<LocomotionComponent>().SnapToCell(grid.GetNavigationNode(new GridNodeID(2, 2)));
+		castAway.GetComponent<LocomotionComponent>().SnapToCell(grid.GetNavigationNode(new GridNodeID(2, 8)));
 		castAway.SetHeroType(Hero.HeroType.CastAway);
 		castAway.GenerateDeckID();
 		progressionManager.RecruitHero(castAway);
@@ -69,15 +71,19 @@ public static partial class Program
 		heroes = charactersManager.Heroes.ToArray();
 		for (int i = 0; i < heroes.Length; i++)
 		{
-			heroes[i].GetComponent<LocomotionComponent>().SnapToCell(grid.GetNavigationNode(new GridNodeID(4, 1 + i)));
+			heroes[i].GetComponent<LocomotionComponent>().SnapToCell(grid.GetNavigationNode(new GridNodeID(0, 1 + i)));
 			Watch(heroes[i]);
 		}
-		var goblins = new[] { Place<Monster>(grid, "Goblin", "Goblin 1", 7, 1), Place<Monster>(grid, "Goblin", "Goblin 2", 7, 2) };
+		goblins = new[] { Place<Monster>(grid, "Goblin", "Goblin 1", 5, 1), Place<Monster>(grid, "Goblin", "Goblin 2", 5, 2) };
+		return worldMap.GetComponentInChildren<BattleManager>();
+	}
+
+	private static void StartBattleInSector(BattleManager battleManager, Hero[] heroes, Monster[] goblins)
+	{
+		var worldMap = GameManagers.WorldMap.GetComponent<WorldMapComponent>();
 		Sector sector = worldMap.GetSector(worldMap.ConvertToTileCoordinates(goblins[0].transform.position));
 		Console.WriteLine($"Battle in sector {sector.Coordinates}: {string.Join(", ", heroes.Select(h => h.name))} against {string.Join(", ", goblins.Select(g => g.name))}");
-		var battleManager = worldMap.GetComponentInChildren<BattleManager>();
 		battleManager.StartBattle(heroes, goblins, sector);
-		return battleManager;
 	}
 
 	/// <summary>
