@@ -21,13 +21,15 @@ public static partial class Program
 		Boot();
 		// A fixed seed makes the shuffles, and so the run, the same every time.
 		Random.InitState(1);
-		BattleManager battleManager = StartRun(out Hero[] heroes);
+		BattleManager battleManager = StartRun(out Hero[] heroes, out Monster[] goblins);
 		if (battleManager == null)
 		{
 			return;
 		}
+		SetUpMovementAndPropagation(battleManager.NavigationGridComponent, GameManagers.GetManager<DecksManager>(), heroes[0], heroes[1]);
 		AddDebugTools(GameManagers.GetManager<CharactersManager>().gameObject);
 		battleManager.onBattleEnd.AddListener(result => Console.WriteLine("Battle over: " + result));
+		StartBattleInSector(battleManager, heroes, goblins);
 		for (int turn = 1; turn <= MaxTurns; turn++)
 		{
 			FrameLoop.RunUntil(() => !battleManager.IsInBattle() || battleManager.IsInPhase(TurnPhase.HeroesTurn), 100000);

@@ -15,8 +15,8 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// A run on the island of Views/Run (8x8 tiles, sectors of 4: (0,0) charted with a pier at
-    /// tile (1,1), (0,1) with a pier at (1,5), (1,0) the battle sector), with no save file: the
+    /// A run on the island of Views/Run (12x12 tiles, sectors of 6: (0,1) charted with a pier at
+    /// tile (1,7), (1,1) with a pier at (7,7), (0,0) the battle sector), with no save file: the
     /// Knight lands, is offered the Shield, and the run's scene holds a battle manager.
     /// </summary>
     public class RunTests
@@ -68,9 +68,9 @@ namespace Game.Tests
         {
             var battleManager = Map.GetComponentInChildren<BattleManager>();
             var goblin = Object.Instantiate(Resources.Load<GameObject>("Views/Goblin")).GetComponent<Monster>();
-            goblin.GetComponent<LocomotionComponent>().SnapToCell(Map.GetComponent<NavigationGridComponentBase>().GetNavigationNode(new GridNodeID(7, 1)));
+            goblin.GetComponent<LocomotionComponent>().SnapToCell(Map.GetComponent<NavigationGridComponentBase>().GetNavigationNode(new GridNodeID(5, 1)));
             var heroes = Characters.Heroes.ToArray();
-            battleManager.StartBattle(heroes, new[] { goblin }, Map.GetSector(new TypedCoordinates<TileCoordinates>(7, 1)));
+            battleManager.StartBattle(heroes, new[] { goblin }, Map.GetSector(new TypedCoordinates<TileCoordinates>(5, 1)));
             Assert.True(FrameLoop.RunUntil(() => battleManager.IsInPhase(TurnPhase.HeroesTurn), 600));
             foreach (Character dead in heroesWin ? new Character[] { goblin } : heroes)
             {
@@ -85,13 +85,13 @@ namespace Game.Tests
         {
             var popup = OpenedPopup();
             Assert.Equal(new[] { "Shield" }, popup.Weapons.Select(w => w.GetPrefabId()));
-            Assert.Equal(new TypedCoordinates<TileCoordinates>(1, 1), popup.Piers.Single().Coordinates);
+            Assert.Equal(new TypedCoordinates<TileCoordinates>(1, 7), popup.Piers.Single().Coordinates);
             popup.EquipWeapon(popup.Weapons[0]);
             popup.Confirm();
             Assert.True(FrameLoop.RunUntil(() => !Progression.IsInOnboardingInProgress && Characters.GetMainHero() != null, 60));
 
             Hero knight = Characters.GetMainHero();
-            Assert.Equal(new TypedCoordinates<TileCoordinates>(1, 1), Map.ConvertToTileCoordinates(knight.transform.position));
+            Assert.Equal(new TypedCoordinates<TileCoordinates>(1, 7), Map.ConvertToTileCoordinates(knight.transform.position));
             Assert.Equal(new[] { "Focus", "Strike", "Strike", "Strike", "Strike", "Mend" }, DecksManager.EnumerateCards(knight.DeckID).Select(c => c.CardDescriptor.name));
             Assert.Equal("Shield", ((HeroWeapon)knight.LeftHandWeapon).GetPrefabId());
             Assert.Empty(GameManagers.GetManager<SL.Inventory.InventoryManager>().Weapons);
@@ -107,7 +107,7 @@ namespace Game.Tests
             knight.LifeComponent.ApplyDamage(new DamageContext(7, null, null, DamageType.Weapon));
             FightAndEnd(heroesWin: true);
 
-            Assert.True(Map.GetSector(new TypedCoordinates<TileCoordinates>(7, 1)).IsCleared());
+            Assert.True(Map.GetSector(new TypedCoordinates<TileCoordinates>(5, 1)).IsCleared());
             Assert.True(ES3.KeyExists(nameof(RunSaveData)));
 
             FrameLoop.Reset();
@@ -120,7 +120,7 @@ namespace Game.Tests
             Assert.Equal(20, restored.LifeComponent.MaxLife);
             Assert.Equal("Shield", ((HeroWeapon)restored.LeftHandWeapon).GetPrefabId());
             Assert.Equal(6, DecksManager.EnumerateCards(restored.DeckID).Count());
-            Assert.True(Map.GetSector(new TypedCoordinates<TileCoordinates>(7, 1)).IsCleared());
+            Assert.True(Map.GetSector(new TypedCoordinates<TileCoordinates>(5, 1)).IsCleared());
         }
 
         [Theory]
@@ -142,9 +142,9 @@ namespace Game.Tests
         public void AGroupOfThreeIsFull()
         {
             Onboard();
-            Progression.RecruitHero(CastAway(2, 2));
+            Progression.RecruitHero(CastAway(2, 8));
             Assert.False(Progression.IsGroupFull());
-            Progression.RecruitHero(CastAway(2, 3));
+            Progression.RecruitHero(CastAway(2, 9));
             Assert.True(Progression.IsGroupFull());
         }
 
@@ -152,9 +152,9 @@ namespace Game.Tests
         public void DismissingAHeroRemovesItsDeckAndItsSave()
         {
             Onboard();
-            Hero mage = CastAway(2, 2);
+            Hero mage = CastAway(2, 8);
             Progression.RecruitHero(mage);
-            Assert.Equal(4, DecksManager.EnumerateCards(mage.DeckID).Count());
+            Assert.Equal(6, DecksManager.EnumerateCards(mage.DeckID).Count());
 
             Progression.DismissHero(mage, Hero.HeroType.CastAway);
             Assert.Empty(DecksManager.EnumerateCards(mage.DeckID));

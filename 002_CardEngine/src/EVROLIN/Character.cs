@@ -36,7 +36,7 @@ namespace EVROLIN
 
         public int GetWeaponMagicDamage(HeroWeapon.CategoryFlags filter) => (GetAttackWeapon(filter) as HeroWeapon)?.MagicDamage ?? 0;
 
-        public NavigationContext NavigationContext => navigationContext;
+        public virtual NavigationContext NavigationContext => navigationContext;
 
         public LocomotionStyle LocomotionStyle => locomotionStyle;
 
@@ -49,10 +49,10 @@ namespace EVROLIN
         /// returns the number of cells of the path, the starting cell included (0: no path). The
         /// character turns to finalRotation, if given, when it arrives.
         /// </summary>
-        public int MoveTo(NavigationNode destination, Quaternion? finalRotation, UnityAction<GameObject> onPathComplete, bool forceRun, List<NavigationNode> path = null)
+        public virtual int MoveTo(NavigationNode destination, Quaternion? finalRotation, UnityAction<GameObject> onPathComplete, bool forceRun, List<NavigationNode> path = null)
         {
             var locomotion = GetComponent<LocomotionComponent>();
-            int pathLength = locomotion.MoveTo(destination, navigationContext.WalkableFlags, path);
+            int pathLength = locomotion.MoveTo(destination, NavigationContext.WalkableFlags, path);
             if (pathLength > 0)
             {
                 UnityAction<GameObject> onComplete = null;
@@ -71,17 +71,21 @@ namespace EVROLIN
         }
 
         /// <summary>
-        /// Walks next to the character, on the last free cell of the way to it.
+        /// Walks toward the character, to the last free cell of the way to it.
         /// </summary>
         public int MoveToCharacter(ICharacter character, Quaternion? finalRotation, bool forceRun)
         {
             var path = NavigationAnchor.NavigationGridComponent.FindPath(NavigationAnchor.CurrentCell, character.NavigationAnchor.CurrentCell,
-                navigationContext.WalkableFlags | CellFlags.Hero | CellFlags.Monster);
+                NavigationContext.WalkableFlags | CellFlags.Hero | CellFlags.Monster);
             if (path == null)
             {
                 return 0;
             }
             path.RemoveAt(path.Count - 1);
+            while (path.Count > 1 && path[path.Count - 1].IsBlockedByAnAnchor())
+            {
+                path.RemoveAt(path.Count - 1);
+            }
             return MoveTo(path[path.Count - 1], finalRotation, null, forceRun, path);
         }
 

@@ -27,9 +27,32 @@ namespace CardEngine.CardEffect
             () => new CardEffectContext(), actionOnRelease: context => context.Reset());
 
         private readonly Dictionary<string, float> blackBoard = new Dictionary<string, float>();
+        private readonly Dictionary<Target, Dictionary<string, float>> targetBlackBoards = new Dictionary<Target, Dictionary<string, float>>();
         private readonly Dictionary<ICharacter, int> targetDamage = new Dictionary<ICharacter, int>();
 
         public TargetList targets;
+
+        public CardLogic cardLogic;
+
+        /// <summary>
+        /// Set by an EarlyReturn effect: the effects after it do not run. A context cloned for one
+        /// target passes the flag to the context it was cloned from.
+        /// </summary>
+        public bool EarlyReturn
+        {
+            get => earlyReturn;
+            set
+            {
+                earlyReturn = value;
+                if (parent != null)
+                {
+                    parent.EarlyReturn = value;
+                }
+            }
+        }
+
+        private bool earlyReturn;
+        private CardEffectContext parent;
 
         /// <summary>
         /// Immediate contexts run their effects at once, for previews and card texts: nothing is
@@ -70,6 +93,7 @@ namespace CardEngine.CardEffect
         {
             CardEffectContext context = pool.Get();
             context.Setup(cardUser, cardLogic, battleManager);
+            context.cardLogic = cardLogic;
             context.targets = targets;
             context.immediate = immediate;
             context.QueueEffects = true;
@@ -127,6 +151,49 @@ namespace CardEngine.CardEffect
             return CreateCardEffectContext(cardLogic, null, heroes, battleManager, preview);
         }
 
+        /// <summary>
+        /// A copy of this context, values included, whose only target is target (none when null).
+        /// </summary>
+        public CardEffectContext CloneWithSingleTarget(Target target)
+        {
+            CardEffectContext context = pool.Get();
+            context.CopyFrom(this);
+            context.cardLogic = cardLogic;
+            context.targets = target != null ? new TargetList(target) : new TargetList();
+            context.immediate = immediate;
+            context.QueueEffects = QueueEffects;
+            context.DebugContext = DebugContext;
+            context.parent = this;
+            context.earlyReturn = earlyReturn;
+            context.extraWeaponDamage = extraWeaponDamage;
+            context.BaseDamage = BaseDamage;
+            foreach (KeyValuePair<string, float> value in blackBoard)
+            {
+                context.blackBoard[value.Key] = value.Value;
+            }
+            foreach (KeyValuePair<ICharacter, int> damage in targetExtraWeaponDamage)
+            {
+                context.targetExtraWeaponDamage[damage.Key] = damage.Value;
+            }
+            return context;
+        }
+
+        public void AddAdditionalExpressionVariables(string name, ICharacter character)
+        {
+            AdditionalVariables[name] = new AdditionalVariablesHolder(typeof(ICharacter), character);
+        }
+
+        public void RemoveAdditionalExpressionVariables(string name)
+        {
+            AdditionalVariables.Remove(name);
+        }
+
+        public void AddExtraDamage(ICharacter character, int damage)
+        {
+            targetExtraWeaponDamage.TryGetValue(character, out int total);
+            targetExtraWeaponDamage[character] = total + damage;
+        }
+
         public static void ReleaseContext(CardEffectContext context)
         {
             if (context.DebugContext != null)
@@ -156,6 +223,19 @@ namespace CardEngine.CardEffect
                     }
                 }
             }
+        }
+
+        /// <summary>
+        /// A value of the blackboard of one target.
+        /// </summary>
+        public void AddValueToTargetBlackBoard(Target target, string valueName, float value)
+        {
+            if (!targetBlackBoards.TryGetValue(target, out Dictionary<string, float> targetBlackBoard))
+            {
+                targetBlackBoard = new Dictionary<string, float>();
+                targetBlackBoards.Add(target, targetBlackBoard);
+            }
+            targetBlackBoard[valueName] = value;
         }
 
         public void AddValueToBlackBoard(string valueName, float value)
@@ -205,7 +285,11 @@ namespace CardEngine.CardEffect
         protected override void Reset()
         {
             base.Reset();
+            targetBlackBoards.Clear();
             targets = null;
+            cardLogic = null;
+            earlyReturn = false;
+            parent = null;
             immediate = false;
             QueueEffects = false;
             DebugContext = null;
