@@ -39,6 +39,7 @@ public static partial class Program
 			{
 				PrintHero(hero, worldMap);
 			}
+			ShowRestoredCamp(worldMap);
 			return null;
 		}
 
@@ -66,6 +67,8 @@ public static partial class Program
 		progressionManager.RecruitHero(castAway);
 		Console.Write("Recruited: ");
 		PrintHero(castAway, worldMap);
+
+		VisitCampAndMap(worldMap);
 
 		// The group walks into the battle sector, where two goblins wait.
 		heroes = charactersManager.Heroes.ToArray();

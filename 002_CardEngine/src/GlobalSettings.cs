@@ -13,6 +13,7 @@ public static class GlobalSettings
     private static CardEngineSettings cardEngine;
     private static GeneralSettings settings;
     private static GameplaySettings gameplaySettings;
+    private static UISettings uiSettings;
 
     public static GameplayAttributesSettings GameplayAttributes => gameplayAttributes ??= Resources.Load<GameplayAttributesSettings>("Settings/GameplayAttributes");
 
@@ -23,4 +24,6 @@ public static class GlobalSettings
     public static GeneralSettings Settings => settings ??= Resources.Load<GeneralSettings>("Settings/General");
 
     public static GameplaySettings GameplaySettings => gameplaySettings ??= Resources.Load<GameplaySettings>("Settings/Gameplay");
+
+    public static UISettings UISettings => uiSettings ??= Resources.Load<UISettings>("Settings/UISettings");
 }

@@ -11,7 +11,7 @@ namespace EVROLIN
     /// <summary>
     /// The components a character is made of, found on its own GameObject.
     /// </summary>
-    public abstract class Character : MonoBehaviour, ICharacter, IAttributesProvider
+    public abstract class Character : MonoBehaviour, ICharacter, IAttributesProvider, IInteractionUser
     {
         [SerializeField] protected NavigationContext navigationContext;
         [SerializeField] private LocomotionStyle locomotionStyle;
@@ -118,5 +118,7 @@ namespace EVROLIN
         public bool IsTargeted() => false;
 
         public int MovementRangeLeft => AttributesComponent.GetCurrentValue(GlobalSettings.GameplayAttributes.movementRange);
+
+        Character IInteractionUser.Character => this;
     }
 }

@@ -1,5 +1,9 @@
 using System.Collections.Generic;
+using EVROLIN.Navigation;
+using EVROLIN.Progression;
+using EVROLIN.WorldMap;
 using UnityEngine;
+using UnityEngine.Events;
 
 namespace EVROLIN
 {
@@ -56,6 +60,45 @@ namespace EVROLIN
         public void BlockFreeRoamMove(bool block)
         {
             freeRoamMoveBlocked = block;
+        }
+
+        /// <summary>
+        /// Raised when the main hero stops on its way to a marked place: arrived or cancelled.
+        /// </summary>
+        public UnityEvent onLongDistanceMoveStopped = new UnityEvent();
+
+        private MarkerData longDistanceDestination;
+
+        public bool IsLongDistanceDestination(MarkerData markerData) => longDistanceDestination != null && longDistanceDestination == markerData;
+
+        /// <summary>
+        /// The main hero walks to the marked place.
+        /// </summary>
+        public void RequestLongDistanceMove(MarkerData destination)
+        {
+            var worldMap = GameManagers.WorldMap.GetComponent<WorldMapComponent>();
+            var grid = worldMap.GetComponent<NavigationGridComponentBase>();
+            NavigationNode node = grid.FindNodeFromPosition(worldMap.ConvertToWorldSpacePosition(destination.coordinates));
+            longDistanceDestination = destination;
+            if (GetMainHero().MoveTo(node, null, gao => StopLongDistanceMove(), false) == 0)
+            {
+                StopLongDistanceMove();
+            }
+        }
+
+        /// <summary>
+        /// The main hero stops on the cell it stands on.
+        /// </summary>
+        public void CancelLongDistanceMove()
+        {
+            Hero mainHero = GetMainHero();
+            mainHero.MoveTo(mainHero.NavigationAnchor.CurrentCell, null, null, false);
+        }
+
+        private void StopLongDistanceMove()
+        {
+            longDistanceDestination = null;
+            onLongDistanceMoveStopped.Invoke();
         }
     }
 }

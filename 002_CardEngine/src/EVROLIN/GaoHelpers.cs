@@ -25,5 +25,21 @@ namespace EVROLIN
         {
             DestroyGao(component.gameObject);
         }
+
+        /// <summary>
+        /// As DestroyGao; immediately destroys a GameObject no pool made at once.
+        /// </summary>
+        public static void DestroyGao(Component component, bool immediately)
+        {
+            PrefabPools prefabPools = GameManagers.TryGetManager<PrefabPools>();
+            if (immediately && (prefabPools == null || !prefabPools.IsPooled(component.gameObject)))
+            {
+                Object.DestroyImmediate(component.gameObject);
+            }
+            else
+            {
+                DestroyGao(component.gameObject);
+            }
+        }
     }
 }

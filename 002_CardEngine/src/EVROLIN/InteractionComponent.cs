@@ -32,5 +32,22 @@ namespace EVROLIN
                 }
             }
         }
+
+        /// <summary>
+        /// The heroes of the group standing on the anchors around the object.
+        /// </summary>
+        public IEnumerable<IInteractionUser> InteractionUsers
+        {
+            get
+            {
+                foreach (Hero hero in GameManagers.GetManager<CharactersManager>().Heroes)
+                {
+                    if (anchors.Contains(hero.NavigationAnchor.CurrentCell))
+                    {
+                        yield return hero;
+                    }
+                }
+            }
+        }
     }
 }

@@ -2,7 +2,7 @@ using EVROLIN;
 using EVROLIN.GPE;
 using SL.Inventory;
 using EVROLIN.Progression;
-using SL.WorldMap;
+using EVROLIN.WorldMap;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;

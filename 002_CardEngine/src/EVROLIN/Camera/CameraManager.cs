@@ -44,5 +44,9 @@ namespace EVROLIN.Camera
             defaultMode = PushCameraMode();
             return true;
         }
+
+        [SerializeField] private CameraController cameraController;
+
+        public CameraController CameraController => cameraController;
     }
 }

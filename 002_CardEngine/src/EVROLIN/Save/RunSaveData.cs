@@ -79,5 +79,14 @@ namespace EVROLIN.Save
             }
             GameManagers.TryGetManager<ProgressionManager>()?.WriteToSaveData(progressionManagerData);
         }
+
+        /// <summary>
+        /// The campfires put out by the group, and the ones whose camping heroes were recruited,
+        /// by tile.
+        /// </summary>
+        public List<TypedCoordinates<TileCoordinates>> usedCampFires = new List<TypedCoordinates<TileCoordinates>>();
+        public List<TypedCoordinates<TileCoordinates>> recruitedCampFires = new List<TypedCoordinates<TileCoordinates>>();
+
+        public bool IsSectorCharted(Sector sector) => sector != null && sector.IsCharted();
     }
 }

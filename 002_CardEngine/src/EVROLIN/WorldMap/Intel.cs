@@ -10,5 +10,10 @@ namespace EVROLIN.WorldMap
     {
         public TypedCoordinates<TileCoordinates> intelCoordinates;
         public PoiContentReference contentRef;
+
+        /// <summary>
+        /// Only a hint of what stands there is known.
+        /// </summary>
+        public bool isPartial;
     }
 }

@@ -21,5 +21,7 @@ namespace EVROLIN.WorldMap
         {
             GameManagers.UnregisterManager(this);
         }
+
+        public Intel FindIntel(TypedCoordinates<TileCoordinates> coordinates) => intels.Find(intel => intel.intelCoordinates == coordinates);
     }
 }

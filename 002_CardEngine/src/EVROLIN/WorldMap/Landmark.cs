@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using EVROLIN.GameUI;
 using UnityEngine;
 
 namespace EVROLIN.WorldMap
@@ -10,5 +12,10 @@ namespace EVROLIN.WorldMap
     public class Landmark
     {
         public GameObject prefab;
+
+        /// <summary>
+        /// The parts of the landmark shown on the map.
+        /// </summary>
+        public IEnumerable<InventoryMapPoiContainer> InventoryMapPoiContainers => prefab.GetComponentsInChildren<InventoryMapPoiContainer>(true);
     }
 }

@@ -32,7 +32,7 @@ namespace EVROLIN.WorldMap
         /// </summary>
         public Vector3 ComputePoiGaoPosition(GameObject poiGao)
         {
-            return worldMap.ConvertToWorldPosition(coordinates) + poiGao.transform.localPosition;
+            return worldMap.ConvertToWorldSpacePosition(coordinates) + poiGao.transform.localPosition;
         }
 
         public Quaternion ComputePoiGaoRotation(GameObject poiGao)
@@ -52,6 +52,27 @@ namespace EVROLIN.WorldMap
                     return worldMap.BuildPoiContentReference(cell, cell.landmark.prefab.transform);
             }
             return null;
+        }
+
+        /// <summary>
+        /// The landmark's part this reference points at.
+        /// </summary>
+        public GameObject PoiPrefab => content;
+
+        /// <summary>
+        /// The tile of the height map the landmark stands on.
+        /// </summary>
+        public HeightMapCell PoiCell
+        {
+            get
+            {
+                foreach (var cell in worldMap.HeightMap.Landmarks())
+                {
+                    if (cell.coordinates == coordinates)
+                        return cell;
+                }
+                return new HeightMapCell { coordinates = coordinates };
+            }
         }
     }
 }

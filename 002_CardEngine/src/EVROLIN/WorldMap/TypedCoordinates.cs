@@ -33,5 +33,7 @@ namespace EVROLIN.WorldMap
         public static bool operator !=(TypedCoordinates<T> a, TypedCoordinates<T> b) => !a.Equals(b);
 
         public override string ToString() => $"({x}, {y})";
+
+        public static implicit operator UnityEngine.Vector2(TypedCoordinates<T> coordinates) => new UnityEngine.Vector2(coordinates.x, coordinates.y);
     }
 }

@@ -56,7 +56,7 @@ namespace EVROLIN.WorldMap
             return node.IsValid() ? new TypedCoordinates<TileCoordinates>(node.ID.x, node.ID.y) : TypedCoordinates<TileCoordinates>.invalid;
         }
 
-        public Vector3 ConvertToWorldPosition(TypedCoordinates<TileCoordinates> coordinates)
+        public Vector3 ConvertToWorldSpacePosition(TypedCoordinates<TileCoordinates> coordinates)
         {
             return Grid.GetNavigationNode(new GridNodeID(coordinates.x, coordinates.y)).GetPosition();
         }

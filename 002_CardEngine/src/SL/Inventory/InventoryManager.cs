@@ -13,6 +13,7 @@ namespace SL.Inventory
     {
         private readonly List<HeroWeapon> weapons = new List<HeroWeapon>();
         private readonly List<CardInstance> itemCards = new List<CardInstance>();
+        private readonly Dictionary<ItemDescriptor, int> items = new Dictionary<ItemDescriptor, int>();
 
         public IReadOnlyList<HeroWeapon> Weapons => weapons;
 
@@ -45,11 +46,33 @@ namespace SL.Inventory
                 Destroy(weapon.gameObject);
             weapons.Clear();
             itemCards.Clear();
+            items.Clear();
         }
 
         public CardInstance FindMatchingItemCardForUpgrade(CardInstance cardInstance)
         {
             return itemCards.Find(itemCard => DecksManager.IsMatchingForUpgrade(itemCard, cardInstance));
+        }
+
+        public IReadOnlyDictionary<ItemDescriptor, int> Items => items;
+
+        public int GetItemQuantity(ItemDescriptor item) => items.TryGetValue(item, out int quantity) ? quantity : 0;
+
+        public void AddItem(ItemDescriptor item, int quantity)
+        {
+            items[item] = GetItemQuantity(item) + quantity;
+        }
+
+        /// <summary>
+        /// Takes up to quantity of the item out of the backpack.
+        /// </summary>
+        public void RemoveItem(ItemDescriptor item, int quantity)
+        {
+            int left = GetItemQuantity(item) - quantity;
+            if (left > 0)
+                items[item] = left;
+            else
+                items.Remove(item);
         }
     }
 }

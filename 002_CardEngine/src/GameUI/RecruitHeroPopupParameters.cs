@@ -1,0 +1,9 @@
+using EVROLIN;
+
+namespace GameUI
+{
+    public class RecruitHeroPopupParameters : PopupParameters
+    {
+        public Hero wanderingHero;
+    }
+}
