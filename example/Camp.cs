@@ -86,10 +86,10 @@ public static partial class Program
 		var markersManager = GameManagers.GetManager<PlayerMarkersManager>();
 		var place = new MarkerData(new TypedCoordinates<TileCoordinates>(9, 8));
 		markersManager.AddMarker(place);
-		FrameLoop.RunFrame();
-		PlayerMarker marker = Object.FindObjectsOfType<PlayerMarker>().First(m => m.isActiveAndEnabled && m.MarkerData == place);
-		PrintMarker(marker);
-		Click(marker.GetComponentInChildren<InventoryMapPoi>().transform);
+		FrameLoop.RunFrames(2);
+		InventoryMapPoi icon = Object.FindObjectsOfType<InventoryMapPoi>().First(i => i.isActiveAndEnabled && i.MarkerData == place);
+		PrintMarker(icon.GetComponentInParent<PlayerMarker>());
+		Click(icon.transform);
 		bool stopped = false;
 		GameManagers.GetManager<CharactersManager>().onLongDistanceMoveStopped.AddListener(() => stopped = true);
 		FrameLoop.RunUntil(() => !markersManager.IsMarked(place), 2000);
@@ -103,7 +103,7 @@ public static partial class Program
 		var rect = marker.transform.parent as RectTransform;
 		var position = ((RectTransform)marker.transform).anchoredPosition;
 		bool onScreen = Mathf.Abs(position.x) < rect.sizeDelta.x * 0.5f - 1f && Mathf.Abs(position.y) < rect.sizeDelta.y * 0.5f - 1f;
-		Console.WriteLine($"Marker of {marker.MarkedCoordinates}: " + (onScreen ? "on the target" : "pinned to the screen's edge") + $" at {position}, icon shown: {marker.GetComponentInChildren<InventoryMapPoi>()?.gameObject.activeSelf ?? false}");
+		Console.WriteLine($"Marker of {marker.MarkedCoordinates}: " + (onScreen ? "on screen over the place" : "pinned to the screen's edge") + $" at {position}, icon shown: {marker.GetComponentInChildren<InventoryMapPoi>()?.gameObject.activeSelf ?? false}");
 	}
 
 	private static void ActivateCrystal(WorldMapComponent worldMap)
