@@ -11,10 +11,13 @@ public static class GlobalSettings
     private static GameplayAttributesSettings gameplayAttributes;
     private static HelpSettings helpSettings;
     private static CardEngineSettings cardEngine;
+    private static UISettings uiSettings;
 
     public static GameplayAttributesSettings GameplayAttributes => gameplayAttributes ??= Resources.Load<GameplayAttributesSettings>("Settings/GameplayAttributes");
 
     public static HelpSettings HelpSettings => helpSettings ??= Resources.Load<HelpSettings>("Settings/HelpSettings");
 
     public static CardEngineSettings CardEngine => cardEngine ??= Resources.Load<CardEngineSettings>("Settings/CardEngine");
+
+    public static UISettings UISettings => uiSettings ??= Resources.Load<UISettings>("Settings/UISettings");
 }

@@ -106,6 +106,9 @@ namespace UnityEngine
 		public void StopCoroutine(IEnumerator routine) => FrameLoop.StopCoroutines(this, routine);
 
 		public void StopAllCoroutines() => FrameLoop.StopCoroutines(this, null);
+
+		/// <summary>Whether Start has been sent.</summary>
+		public bool didStart => started;
 	}
 
 	/// <summary>Finds script messages by name (private or public, declared on the class or a base class) and sends them.</summary>

@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using Battle;
+using EVROLIN;
 using UnityEngine;
 using TMPro;
 using UnityEngine.Localization;

@@ -4,14 +4,17 @@ using CardEngine.CardEffect;
 using CardEngine.CardTarget;
 using CardEngine.CardUser;
 using EVROLIN;
+using EVROLIN.GameUI;
 using GameplayAttributes;
+using UnityEngine;
 using UnityEngine.Localization;
 
 namespace CardEngine
 {
     /// <summary>
     /// One card of a deck, made from a CardDescriptor: it carries what changes on the card during
-    /// the game, its attributes, upgrades, keywords and restrictions. Cards are not GameObjects.
+    /// the game, its attributes, upgrades, keywords and restrictions. Its GameObject in the game is
+    /// its card view, made from CardEngineSettings.cardInstancePrefab when first asked for.
     /// </summary>
     public class CardInstance
     {
@@ -31,6 +34,7 @@ namespace CardEngine
         /// </summary>
         private List<ICharacter> allowedTargets;
         private bool exhaust;
+        private GameObject view;
 
         public CardInstance(DeckID deckId, CardInstanceId cardInstanceId, CardDescriptor cardDescriptor, CardInstanceType cardInstanceType)
         {
@@ -80,6 +84,8 @@ namespace CardEngine
         public CardInstanceType CardInstanceType { get; }
 
         public IAttributesComponent AttributesComponent => attributes;
+
+        public GameObject gameObject => view != null ? view : view = Object.Instantiate(GlobalSettings.CardEngine.cardInstancePrefab);
 
         public LocalizedString CardName => CardDescriptor.CardName;
         public CardRarity Rarity => CardDescriptor.Rarity;
@@ -211,6 +217,26 @@ namespace CardEngine
                 effect.ApplyEffectImmediate(effectContext, previewContext);
             }
             CardEffectContext.ReleaseContext(effectContext);
+        }
+
+        /// <summary>
+        /// The help topics of the card's effects.
+        /// </summary>
+        public void CollectHelpData(HelpDataCollection helpDatas)
+        {
+            foreach (CardEffectBase effect in CardDescriptor.CardEffects)
+            {
+                effect.CollectHelpData(helpDatas);
+            }
+        }
+
+        /// <summary>
+        /// The effects its active-discard attribute value selects, or null when it has none.
+        /// </summary>
+        public ActiveDiscardDescriptor GetActiveDiscardDescriptor()
+        {
+            CardEngineSettings settings = GlobalSettings.CardEngine;
+            return settings.GetActiveDiscardDescriptor(attributes.GetCurrentValue(settings.activeDiscardAttribute));
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 using EVROLIN.Navigation;
 using GameplayAttributes;
 using UnityEngine;
+using UnityEngine.Localization;
 
 namespace EVROLIN
 {
@@ -9,6 +10,8 @@ namespace EVROLIN
     /// </summary>
     public abstract class Character : MonoBehaviour, ICharacter
     {
+        [SerializeField] private LocalizedString characterName;
+
         public virtual ICharacter OriginalCharacter => this;
 
         public BaseLifeComponent LifeComponent => GetComponent<BaseLifeComponent>();
@@ -28,5 +31,7 @@ namespace EVROLIN
         public int GetWeaponDamage(HeroWeapon.CategoryFlags filter) => (GetAttackWeapon(filter) as HeroWeapon)?.WeaponDamage ?? 0;
 
         public int GetWeaponMagicDamage(HeroWeapon.CategoryFlags filter) => (GetAttackWeapon(filter) as HeroWeapon)?.MagicDamage ?? 0;
+
+        public virtual LocalizedString GetCharacterName() => characterName;
     }
 }

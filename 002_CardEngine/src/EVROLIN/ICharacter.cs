@@ -1,6 +1,7 @@
 using EVROLIN.Navigation;
 using GameplayAttributes;
 using UnityEngine;
+using UnityEngine.Localization;
 
 namespace EVROLIN
 {
@@ -41,5 +42,7 @@ namespace EVROLIN
         int GetWeaponDamage(HeroWeapon.CategoryFlags filter);
 
         int GetWeaponMagicDamage(HeroWeapon.CategoryFlags filter);
+
+        LocalizedString GetCharacterName();
     }
 }

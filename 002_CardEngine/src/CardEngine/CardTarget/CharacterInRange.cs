@@ -18,6 +18,11 @@ namespace CardEngine.CardTarget
 
 		public override TargetType GetTargetType() => TargetType.Character;
 
+		public override void PrepareSmartStringArgs(Dictionary<string, string> args, CardTargetContext context)
+		{
+			args["range"] = range.ToString();
+		}
+
 		public override TargetCandidates GetPotentialTargets(CardTargetContext targetContext)
 		{
 			TargetCandidates candidates = new TargetCandidates()

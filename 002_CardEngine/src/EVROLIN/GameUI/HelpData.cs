@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.Localization;
 
 namespace EVROLIN.GameUI
 {
@@ -8,6 +9,7 @@ namespace EVROLIN.GameUI
 	/// </summary>
 	public class HelpData : ScriptableObject
 	{
+		public LocalizedString description;
 		public List<HelpData> linkedHelp = new List<HelpData>();
 	}
 }

@@ -20,6 +20,7 @@ namespace EVROLIN.GameUI
 		public HelpData weaponMagicDamage;
 		public HelpData ephemeral;
 		public HelpData heroesDeck;
+		public HelpData exhaust;
 
 		[SerializeField] private List<DamageTypeHelp> damageTypeHelps = new List<DamageTypeHelp>();
 
