@@ -243,6 +243,20 @@ namespace CardEngine
         }
 
         /// <summary>
+        /// The player discards a card of the hand on purpose: it is discarded as an active discard,
+        /// then the effects its active-discard value selects run on the heroes.
+        /// </summary>
+        public async UniTask ActiveDiscardCard(CardInstance cardInstance, CancellationToken cancellationToken = new CancellationToken())
+        {
+            ActiveDiscardDescriptor activeDiscard = cardInstance.GetActiveDiscardDescriptor();
+            await DiscardCard(cardInstance, DiscardType.ActiveDiscard, cancellationToken);
+            if (activeDiscard != null)
+            {
+                await activeDiscard.ApplyEffects(new CardLogic(cardInstance), BattleManager, this, cancellationToken);
+            }
+        }
+
+        /// <summary>
         /// Exhausts one copy of the card from the hand, if the hand has one.
         /// </summary>
         public async UniTask ExhaustCardFromHand(CardDescriptor cardDescriptor)

@@ -44,10 +44,12 @@ namespace CardEngine
         
         /// <summary>
         /// Drops every preview-only card and every recorded move, so the next simulation starts
-        /// from the real card state again. The previewConfig argument is not read here.
+        /// from the real card state again, and puts the preview battle's characters back as the
+        /// battle's stand. The previewConfig argument is not read here.
         /// </summary>
         public void Sync(GameplayAttributes.PreviewConfig previewConfig)
         {
+            GetComponent<Battle.PreviewBattleManager>().Sync();
             foreach (var previewCard in previewCards)
             {
                 decksManager.RemoveCard(previewCard);

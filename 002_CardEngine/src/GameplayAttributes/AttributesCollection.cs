@@ -59,6 +59,21 @@ namespace GameplayAttributes
             ChangeModifiers(modifier, notify, () => modifiers.Add(modifier));
         }
 
+        /// <summary>
+        /// Takes the base values and the modifiers of another collection, without telling the
+        /// listeners; a preview copy is reset this way.
+        /// </summary>
+        public void CopyFrom(AttributesCollection other)
+        {
+            baseValues.Clear();
+            foreach (KeyValuePair<AttributeDescriptor, GenericValue> baseValue in other.baseValues)
+            {
+                baseValues[baseValue.Key] = baseValue.Value;
+            }
+            modifiers.Clear();
+            modifiers.AddRange(other.modifiers);
+        }
+
         public void OnBattleEnd()
         {
             foreach (Modifier modifier in modifiers.ToArray())

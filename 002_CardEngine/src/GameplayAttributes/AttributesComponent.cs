@@ -33,6 +33,8 @@ namespace GameplayAttributes
 
         public void OnBattleEnd() => Collection.OnBattleEnd();
 
+        public void CopyFrom(AttributesComponent other) => Collection.CopyFrom(other.Collection);
+
         public void AddBaseValueChangedListener(AttributeDescriptor attribute, Action<AttributeDescriptor> listener) => Collection.AddBaseValueChangedListener(attribute, listener);
 
         public void RemoveBaseValueChangedListener(AttributeDescriptor attribute, Action<AttributeDescriptor> listener) => Collection.RemoveBaseValueChangedListener(attribute, listener);

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using EVROLIN;
 using EVROLIN.Navigation;
 using UnityEngine.Localization;
 
@@ -6,7 +7,8 @@ namespace CardEngine.CardEffect
 {
     /// <summary>
     /// Given to effects that run for a preview or a card text: they write the numbers of the text
-    /// as smart-string arguments, and record the cells they would touch. Nothing is drawn here.
+    /// as smart-string arguments, and record the cells they would touch; a preview battle records
+    /// the life each character would lose or gain, and who would die. Nothing is drawn here.
     /// The tooltip flag, the effect context of the text and the localized string are not read yet.
     /// </summary>
     public class PreviewContext
@@ -15,6 +17,9 @@ namespace CardEngine.CardEffect
         private readonly List<NavigationNode> rangeCells = new List<NavigationNode>();
         private readonly List<KeyValuePair<NavigationNode, int>> electrocutions = new List<KeyValuePair<NavigationNode, int>>();
         private readonly List<KeyValuePair<NavigationNode, int>> fires = new List<KeyValuePair<NavigationNode, int>>();
+        private readonly Dictionary<ICharacter, int> damages = new Dictionary<ICharacter, int>();
+        private readonly Dictionary<ICharacter, int> heals = new Dictionary<ICharacter, int>();
+        private readonly List<ICharacter> deaths = new List<ICharacter>();
 
         public PreviewContext(bool previewStatus, bool previewTooltipStatus, CardEffectContext smartStringEffectContext,
             Dictionary<string, string> args, LocalizedString localizedString = null)
@@ -35,6 +40,34 @@ namespace CardEngine.CardEffect
         public IReadOnlyList<KeyValuePair<NavigationNode, int>> Electrocutions => electrocutions;
 
         public IReadOnlyList<KeyValuePair<NavigationNode, int>> Fires => fires;
+
+        /// <summary>
+        /// The life each character would lose.
+        /// </summary>
+        public IReadOnlyDictionary<ICharacter, int> Damages => damages;
+
+        public IReadOnlyDictionary<ICharacter, int> Heals => heals;
+
+        public IReadOnlyList<ICharacter> Deaths => deaths;
+
+        /// <summary>
+        /// Records a character whose life would go from lifeBefore to lifeAfter.
+        /// </summary>
+        public void AddLifeChange(ICharacter character, int lifeBefore, int lifeAfter)
+        {
+            if (lifeAfter < lifeBefore)
+            {
+                damages[character] = lifeBefore - lifeAfter;
+                if (lifeAfter <= 0)
+                {
+                    deaths.Add(character);
+                }
+            }
+            else if (lifeAfter > lifeBefore)
+            {
+                heals[character] = lifeAfter - lifeBefore;
+            }
+        }
 
         public void SetSmartStringArg<T>(string argName, T value)
         {

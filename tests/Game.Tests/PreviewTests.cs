@@ -1,0 +1,76 @@
+using System.Collections.Generic;
+using System.Linq;
+using CardEngine;
+using CardEngine.CardEffect;
+using Cysharp.Threading.Tasks;
+using EVROLIN;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class PreviewTests
+    {
+        private readonly TextsScene scene = new TextsScene();
+
+        private PreviewContext PreviewStrike()
+        {
+            return scene.preview.PreviewCard(new CardLogic(scene.Hand[0]), scene.knight, new TargetList(new Target(scene.goblin)));
+        }
+
+        [Fact]
+        public void APreviewRecordsWhatTheCardWouldDoAndLeavesTheBattleUnchanged()
+        {
+            List<CardInstance> hand = scene.Hand;
+            var args = new Dictionary<string, string>();
+            PreviewContext preview = scene.preview.PreviewCard(new CardLogic(hand[0]), scene.knight, new TargetList(new Target(scene.goblin)), args);
+
+            Assert.Equal(4, preview.Damages[scene.goblin]);
+            Assert.Empty(preview.Deaths);
+            Assert.Equal("<color=red>4</color>", args["damage"]);
+            Assert.Equal(new[] { scene.goblin.NavigationAnchor.CurrentCell.GetPosition() }, preview.RangeCells.Select(cell => cell.GetPosition()));
+            Assert.Equal(8, scene.goblin.LifeComponent.Life);
+            Assert.Equal(hand, scene.Hand);
+
+            // Each preview starts again from the battle as it stands.
+            Assert.Equal(4, PreviewStrike().Damages[scene.goblin]);
+        }
+
+        [Fact]
+        public void APreviewOfALethalHitRecordsTheDeathWithoutKillingTheTarget()
+        {
+            var died = false;
+            scene.goblin.LifeComponent.onDie.AddListener(() => died = true);
+            for (int i = 0; i < 2; i++)
+            {
+                UniTask<bool> play = new CardLogic(scene.Hand[0]).Play(scene.knight, new TargetList(new Target(scene.goblin)), scene.battleManager);
+                Assert.True(FrameLoop.RunUntil(() => play.Status != UniTaskStatus.Pending, 600));
+            }
+            Assert.Equal(2, scene.goblin.LifeComponent.Life);
+
+            PreviewContext preview = PreviewStrike();
+
+            Assert.Equal(new ICharacter[] { scene.goblin }, preview.Deaths);
+            Assert.Equal(2, preview.Damages[scene.goblin]);
+            Assert.Equal(2, scene.goblin.LifeComponent.Life);
+            Assert.False(died);
+            Assert.True(scene.battleManager.IsInBattle());
+        }
+
+        [Fact]
+        public void SyncDropsTheCardsMadeDuringAPreview()
+        {
+            PreviewCardsManager previewCards = scene.battleManager.BattlePreview;
+            CardInstance made = previewCards.AddCard(scene.knight.DeckID, scene.Hand[0].CardDescriptor, CardDestination.Hand);
+            previewCards.DiscardCard(scene.Hand[0], DiscardType.Normal).Forget();
+            Assert.Contains(made, previewCards.EnumerateCardInHands());
+            Assert.Equal(5, previewCards.CountCardsInHand());
+
+            previewCards.Sync(CardLogic.PreviewConfig);
+
+            Assert.Equal(scene.Hand, previewCards.EnumerateCardInHands());
+            Assert.Null(GameManagers.GetManager<DecksManager>().GetCardInstance(made.CardInstanceId));
+            Assert.Equal(6, scene.battleManager.CardsManager.CountCardsInHand() + scene.battleManager.CardsManager.CountCardsInDeck());
+        }
+    }
+}

@@ -1,0 +1,121 @@
+using System.Collections.Generic;
+using System.Linq;
+using Battle;
+using CardEngine;
+using Cysharp.Threading.Tasks;
+using EVROLIN;
+using EVROLIN.Navigation;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Localization;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The scene of the start, with its preview battle: a Knight (sword of 4) with a deck of six
+    /// Strikes, and a Goblin (8 life) next to him; the battle is in the heroes' turn.
+    /// </summary>
+    public class TextsScene
+    {
+        public readonly BattleManager battleManager;
+        public readonly PreviewBattleManager preview;
+        public readonly Hero knight;
+        public readonly Monster goblin;
+
+        public TextsScene()
+        {
+            FrameLoop.Reset();
+            var scene = new GameObject("Managers");
+            scene.AddComponent<DecksManager>();
+            var charactersManager = scene.AddComponent<CharactersManager>();
+            scene.AddComponent<CollisionManager>();
+            var grid = Object.Instantiate(Resources.Load<GameObject>("Views/Battle")).GetComponent<NavigationGridComponentBase>();
+            battleManager = grid.GetComponentInChildren<BattleManager>();
+            preview = battleManager.BattlePreview.GetComponent<PreviewBattleManager>();
+            knight = Place<Hero>(grid, "Views/Knight", 1, 1);
+            goblin = Place<Monster>(grid, "Views/Goblin", 2, 1);
+            charactersManager.RegisterCharacter(knight);
+            knight.DeckID = DeckID.Generate();
+            for (int i = 0; i < 6; i++)
+            {
+                AddCard("Strike");
+            }
+            battleManager.StartBattle(new[] { knight }, new[] { goblin });
+            Assert.True(FrameLoop.RunUntil(() => battleManager.IsInPhase(TurnPhase.HeroesTurn), 600));
+        }
+
+        public List<CardInstance> Hand => battleManager.CardsManager.EnumerateCardInHands().ToList();
+
+        public CardInstance AddCard(string card)
+        {
+            return GameManagers.GetManager<DecksManager>().AddCardToDeck(knight.DeckID, Resources.Load<CardDescriptor>("Cards/" + card), CardInstanceType.PermanentCard);
+        }
+
+        private static T Place<T>(NavigationGridComponentBase grid, string view, int x, int y) where T : Character
+        {
+            var character = Object.Instantiate(Resources.Load<GameObject>(view)).GetComponent<T>();
+            character.GetComponent<LocomotionComponent>().SnapToCell(grid.GetNavigationNode(new GridNodeID(x, y)));
+            return character;
+        }
+    }
+
+    public class TextsTests
+    {
+        private readonly TextsScene scene = new TextsScene();
+
+        private CardDisplay Show(CardInstance card)
+        {
+            CardDisplay display = card.gameObject.GetComponent<CardDisplay>();
+            display.Setup(card);
+            FrameLoop.RunFrame();
+            return display;
+        }
+
+        private static string Text(CardDisplay display, string child) => display.transform.Find(child).GetComponent<TextMeshProUGUI>().text;
+
+        [Fact]
+        public void ACardShowsItsNameAndItsSummaryWithTheNumbersOfItsUser()
+        {
+            CardDisplay display = Show(scene.Hand[0]);
+            display.UpdateCardSummaryArgs(scene.knight.MentalRepresentation, null, scene.preview);
+
+            Assert.Equal("Strike", Text(display, "Name"));
+            Assert.Equal("Deal <color=red>4</color> damage to a monster within 1 cell.", Text(display, "Summary"));
+        }
+
+        [Fact]
+        public void ASmartArgumentTheGameDoesNotGiveStaysAsWrittenInTheEntry()
+        {
+            // Without a user, a weapon's damage is unknown: only the range is filled.
+            CardDisplay display = Show(scene.Hand[0]);
+            Assert.Equal("Deal {damage} damage to a monster within 1 cell.", Text(display, "Summary"));
+
+            var text = new LocalizedString(new UnityEngine.Localization.Tables.TableReference { TableCollectionName = "Cards" },
+                new UnityEngine.Localization.Tables.TableEntryReference { Key = "Focus_Summary" });
+            text.Arguments = new object[] { new Dictionary<string, string> { ["card"] = "2", ["damage"] = "9" } };
+            Assert.Equal("Draw 2 card.", text.GetLocalizedString());
+        }
+
+        [Fact]
+        public void AnActiveDiscardDiscardsTheCardThenRunsTheEffectsItsValueSelects()
+        {
+            CardsManager cardsManager = scene.battleManager.CardsManager;
+            CardInstance focus = scene.AddCard("Focus");
+            cardsManager.AddCardToHand(focus);
+            ActiveDiscardDescriptor activeDiscard = focus.GetActiveDiscardDescriptor();
+            var args = new Dictionary<string, string>();
+            var summary = new LocalizedString(activeDiscard.summary.TableReference, activeDiscard.summary.TableEntryReference) { Arguments = new object[] { args } };
+            activeDiscard.PrepareSmartStringArgs(summary, args, cardsManager);
+            Assert.Equal("Discard it to draw 1 card.", summary.GetLocalizedString());
+            Assert.Null(scene.Hand[0].GetActiveDiscardDescriptor());
+
+            UniTask discard = cardsManager.ActiveDiscardCard(focus);
+            Assert.True(FrameLoop.RunUntil(() => discard.Status != UniTaskStatus.Pending, 600));
+
+            Assert.Equal(new[] { focus }, cardsManager.EnumerateCardInDiscard());
+            Assert.Equal(6, scene.Hand.Count);
+            Assert.Empty(cardsManager.EnumerateCardInDeck());
+        }
+    }
+}
