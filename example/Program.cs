@@ -46,6 +46,8 @@ public static partial class Program
 				break;
 			}
 			Console.WriteLine($"-- Turn {turn}: hand {string.Join(", ", battleManager.CardsManager.EnumerateCardInHands().Select(c => c.CardDescriptor.name))}");
+			PrintHand(battleManager, knight, mage);
+			ActiveDiscardOnce(battleManager);
 			foreach (Hero hero in new[] { knight, mage })
 			{
 				while (battleManager.IsInBattle() && PlayFirstPlayableCard(hero, battleManager))
@@ -96,6 +98,7 @@ public static partial class Program
 			TargetCandidates candidates = cardLogic.GetPotentialTargets(hero, battleManager);
 			Target target = candidates.targets.FirstOrDefault();
 			int lifeBefore = hero.LifeComponent.Life;
+			PrintPreview(battleManager, cardLogic, hero, target);
 			Console.WriteLine($"{hero.name} plays {card.CardDescriptor.name}" + (target?.character != null ? " on " + target.character.name : ""));
 			UniTask<bool> play = cardLogic.Play(hero, target != null ? new TargetList(target) : null, battleManager);
 			FrameLoop.RunUntil(() => play.Status != UniTaskStatus.Pending, 100000);
