@@ -4,6 +4,7 @@ using Battle;
 using CardEngine;
 using Cysharp.Threading.Tasks;
 using EVROLIN;
+using EVROLIN.GameUI;
 using EVROLIN.Navigation;
 using TMPro;
 using UnityEngine;
@@ -75,13 +76,17 @@ namespace Game.Tests
         private static string Text(CardDisplay display, string child) => display.transform.Find(child).GetComponent<TextMeshProUGUI>().text;
 
         [Fact]
-        public void ACardShowsItsNameAndItsSummaryWithTheNumbersOfItsUser()
+        public void ACardShowsItsNameItsSummaryWithTheNumbersOfItsUserAndItsHelpTopics()
         {
             CardDisplay display = Show(scene.Hand[0]);
             display.UpdateCardSummaryArgs(scene.knight.MentalRepresentation, null, scene.preview);
 
             Assert.Equal("Strike", Text(display, "Name"));
             Assert.Equal("Deal <color=red>4</color> damage to a monster within 1 cell.", Text(display, "Summary"));
+
+            var helps = new HelpDataCollection();
+            scene.Hand[0].CollectHelpData(helps);
+            Assert.Equal(new[] { "Weapon damage: the damage of the weapon the hero uses." }, helps.Select(help => help.description.GetLocalizedString()));
         }
 
         [Fact]
