@@ -4,6 +4,7 @@ using EVROLIN.Navigation;
 using GameplayAttributes;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.Localization;
 
 namespace EVROLIN
 {
@@ -14,6 +15,7 @@ namespace EVROLIN
     {
         [SerializeField] protected NavigationContext navigationContext;
         [SerializeField] private LocomotionStyle locomotionStyle;
+        [SerializeField] private LocalizedString characterName;
 
         public virtual ICharacter OriginalCharacter => this;
 
@@ -92,5 +94,6 @@ namespace EVROLIN
         {
             Debug.Log($"{name} stands on {NavigationAnchor.CurrentCell}");
         }
+        public virtual LocalizedString GetCharacterName() => characterName;
     }
 }
