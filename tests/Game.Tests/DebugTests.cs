@@ -35,9 +35,10 @@ namespace Game.Tests
             knight.LifeComponent.ApplyDamage(new DamageContext(7, null, null, DamageType.Weapon));
             new GameObject("Debug").AddComponent<DebugGUIWindow>();
 
+            // The Knight and his preview copy (MentalRepresentation) each have a Life panel; the click picks the Knight's.
             GUIRecord.Click("LifeComponent");
             FrameLoop.RunFrame();
-            Assert.Equal(new[] { "[LifeComponent]", "-- LifeComponent --", "Life: 15/20", "Armor: 0", "[Heal]", "[Kill]" }, GUIRecord.Drawn);
+            Assert.Equal(new[] { "[LifeComponent]", "[LifeComponent]", "-- LifeComponent --", "Life: 15/20", "Armor: 0", "[Heal]", "[Kill]" }, GUIRecord.Drawn);
 
             GUIRecord.Click("Heal");
             FrameLoop.RunFrame();

@@ -34,6 +34,8 @@ namespace GameplayAttributes
 
         public void OnBattleEnd() => Collection.OnBattleEnd();
 
+        public void CopyFrom(AttributesComponent other) => Collection.CopyFrom(other.Collection);
+
         public void WriteToSaveData(AttributesSaveData saveData, bool includeBattleModifiers) => Collection.WriteToSaveData(saveData, includeBattleModifiers);
 
         public void InitializeFromSaveData(AttributesSaveData saveData) => Collection.InitializeFromSaveData(saveData);
