@@ -128,6 +128,32 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void OutsideBattleTheWeaponDetailsOfferEachHeroWithAFreeHandToEquipTheWeapon()
+        {
+            new GameObject("Previews").AddComponent<PrefabPreviewManager>();
+            var charactersManager = GameManagers.GetManager<CharactersManager>();
+            var knight = Place<Hero>("Views/Knight", 0, 1);
+            var mage = Place<Hero>("Views/Mage", 0, 2);
+            charactersManager.RegisterCharacter(knight);
+            charactersManager.RegisterCharacter(mage);
+            var wand = (HeroWeapon)mage.RightHandWeapon;
+            var display = new GameObject("Wand display").AddComponent<WeaponDisplay>();
+            display.HeroWeapon = wand;
+
+            var popup = Popup.CreateAndOpen(Resources.Load<WeaponDetailsPopup>("Views/UI/WeaponDetailsPopup"), new WeaponDetailsPopupParameters { weaponDisplay = display, showEquipButton = true });
+
+            Assert.Equal(new[] { "Magic wand", "Deals 3 magic damage.", "Magic damage: the magic damage of the weapon the card is played with." }, Texts(popup).Take(3));
+            // Both heroes have a free left hand: one button each, the Knight's first.
+            Button[] buttons = popup.GetComponentsInChildren<Button>();
+            Assert.Equal(2, buttons.Length);
+            buttons[0].onClick.Invoke();
+            FrameLoop.RunFrame();
+            Assert.Same(wand, knight.LeftHandWeapon);
+            Assert.Null(mage.RightHandWeapon);
+            Assert.True(popup == null);
+        }
+
+        [Fact]
         public void ACardIsMarkedDiscoveredOnceInTheGlobalSave()
         {
             var save = new GlobalSaveData();

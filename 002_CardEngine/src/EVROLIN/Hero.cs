@@ -59,10 +59,17 @@ namespace EVROLIN
         public bool IsPartOfTheGroup() => partOfTheGroup;
 
         /// <summary>
-        /// Puts the weapon in the asked hand, or in the first free hand (the right first) for Any.
+        /// Puts the weapon in the asked hand, or in the first free hand (the right first) for Any;
+        /// a hero who held it lets it go.
         /// </summary>
         public void EquipWeapon(HeroWeapon weapon, HeroWeapon.Hand hand)
         {
+            Hero holder = weapon.GetComponentInParent<Hero>();
+            if (holder != null)
+            {
+                holder.leftHandWeapon = holder.leftHandWeapon == weapon ? null : holder.leftHandWeapon;
+                holder.rightHandWeapon = holder.rightHandWeapon == weapon ? null : holder.rightHandWeapon;
+            }
             if (hand == HeroWeapon.Hand.Right || (hand == HeroWeapon.Hand.Any && rightHandWeapon == null))
             {
                 rightHandWeapon = weapon;
