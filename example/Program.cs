@@ -18,6 +18,7 @@ public static partial class Program
 
 	public static void Main()
 	{
+		Boot();
 		// A fixed seed makes the shuffles, and so the run, the same every time.
 		Random.InitState(1);
 		var scene = new GameObject("Managers");
@@ -33,8 +34,10 @@ public static partial class Program
 		var goblins = new[] { Place<Monster>(grid, "Goblin", "Goblin 1", 5, 1), Place<Monster>(grid, "Goblin", "Goblin 2", 5, 2) };
 		GiveDeck(decksManager, knight, "Strike", "Strike", "Strike", "Strike", "Focus", "Mend");
 		GiveDeck(decksManager, mage, "Spark", "Spark", "Spark", "Mend", "Mend", "Focus");
+		SetUpMovementAndPropagation(grid, decksManager, knight, mage);
 		charactersManager.RegisterCharacter(knight);
 		charactersManager.RegisterCharacter(mage);
+		AddDebugTools(scene);
 
 		battleManager.onBattleEnd.AddListener(result => Console.WriteLine("Battle over: " + result));
 		battleManager.StartBattle(new[] { knight, mage }, goblins);
@@ -107,6 +110,7 @@ public static partial class Program
 			{
 				Console.WriteLine($"{hero.name} heals to {hero.LifeComponent.Life}/{hero.LifeComponent.MaxLife}");
 			}
+			ShowDebugGUI();
 			return play.GetAwaiter().GetResult();
 		}
 		return false;

@@ -24,6 +24,31 @@ namespace Battle
 
         public IReadOnlyList<ICharacter> BattleMonsters => battleMonsters;
 
+        public int BattleHeroesCount => battleHeroes.Count;
+
+        /// <summary>
+        /// The heroes, then the monsters.
+        /// </summary>
+        public IEnumerable<ICharacter> BattleCharacters
+        {
+            get
+            {
+                foreach (ICharacter hero in battleHeroes)
+                {
+                    yield return hero;
+                }
+                foreach (ICharacter monster in battleMonsters)
+                {
+                    yield return monster;
+                }
+            }
+        }
+
+        /// <summary>
+        /// The cells the heroes may still walk this battle, spent by moves that consume them.
+        /// </summary>
+        public int MovementPoints { get; private set; }
+
         public abstract CardsManagerBase CardsManagerBase { get; }
 
         public IAttributesComponent AttributesComponent => GetComponent<AttributesComponent>();
@@ -36,6 +61,11 @@ namespace Battle
         public DamagePropagationManagerBase DamagePropagationManager => GetComponent<DamagePropagationManagerBase>();
 
         public abstract void RequestEndHeroesTurn();
+
+        public void AddMovementPoints(int points)
+        {
+            MovementPoints += points;
+        }
 
         /// <summary>
         /// Hands the trigger record to the triggered effects of the monsters of the battle and of

@@ -22,7 +22,30 @@ namespace CardEngine.CardEffect
         [SerializeReference]
         protected List<IEffectCondition> effectConditions = new List<IEffectCondition>();
 
+        /// <summary>
+        /// Read, target by target, by the effects that support target conditions.
+        /// </summary>
+        [SerializeReference]
+        protected List<ITargetCondition> targetConditions = new List<ITargetCondition>();
+
         public virtual bool SupportPreview => false;
+
+        /// <summary>
+        /// An effect that reads its effect conditions itself runs whatever they say.
+        /// </summary>
+        public virtual bool IgnoreEffectConditions => false;
+
+        /// <summary>
+        /// When false, the effect does nothing once its card user is dead.
+        /// </summary>
+        public virtual bool PlayWithDeadCardUser => true;
+
+        public virtual bool SupportTargetCondition => false;
+
+        protected virtual bool DetectUsage()
+        {
+            return false;
+        }
 
         public virtual bool IsAttackEffect()
         {
@@ -56,11 +79,15 @@ namespace CardEngine.CardEffect
 
         public async UniTask ApplyEffect(CardEffectContext effectContext, CancellationToken cancellationToken = default, PreviewContext previewContext = null)
         {
+            if (effectContext.EarlyReturn || (!PlayWithDeadCardUser && effectContext.CardUser != null && effectContext.CardUser.LifeComponent.IsDead()))
+            {
+                return;
+            }
             effectContext.DebugContext?.LogEffectBegin(this);
             bool effectApplied = false;
             if (previewContext == null || SupportPreview)
             {
-                IEffectCondition failedCondition = effectConditions.Find(condition => !condition.IsFullfill(effectContext));
+                IEffectCondition failedCondition = IgnoreEffectConditions ? null : effectConditions.Find(condition => !condition.IsFullfill(effectContext));
                 if (failedCondition == null)
                 {
                     await OnApplyEffect(effectContext, previewContext, cancellationToken);
@@ -89,9 +116,13 @@ namespace CardEngine.CardEffect
 
         protected virtual async UniTask OnApplyEffect(CardEffectContext effectContext, PreviewContext previewContext, CancellationToken cancellationToken = default)
         {
-            OnApplyEffectImmediate(effectContext, previewContext);
-            IEnumerator coroutine = OnApplyEffectCoroutine(effectContext);
-            if (coroutine != null)
+            // A coroutine runs outside immediate contexts in place of the immediate form.
+            IEnumerator coroutine = effectContext.immediate ? null : OnApplyEffectCoroutine(effectContext);
+            if (coroutine == null)
+            {
+                OnApplyEffectImmediate(effectContext, previewContext);
+            }
+            else
             {
                 UniTaskCompletionSource completion = new UniTaskCompletionSource();
                 effectContext.BattleManager.StartCoroutine(RunToEnd(coroutine, completion));
@@ -104,6 +135,23 @@ namespace CardEngine.CardEffect
         }
 
         protected virtual IEnumerator OnApplyEffectCoroutine(CardEffectContext effectContext)
+        {
+            return null;
+        }
+
+        protected bool FullFillTargetCondition(CardEffectContext effectContext, Target target)
+        {
+            CardTarget.CardTargetContext targetContext = CardTarget.CardTargetContext.CreateFromCardEffectContext(effectContext);
+            bool fullfilled = targetConditions.TrueForAll(condition => condition.IsFullfillForTarget(targetContext, target));
+            CardTarget.CardTargetContext.ReleaseContext(targetContext);
+            return fullfilled;
+        }
+
+        /// <summary>
+        /// Plays what the effect shows on a standalone object (a card's preview model); null when
+        /// it shows nothing.
+        /// </summary>
+        public virtual IEnumerator PreviewRealisationOnGameobject(GameObject gao)
         {
             return null;
         }

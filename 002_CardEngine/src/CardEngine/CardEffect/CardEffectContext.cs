@@ -27,9 +27,32 @@ namespace CardEngine.CardEffect
             () => new CardEffectContext(), actionOnRelease: context => context.Reset());
 
         private readonly Dictionary<string, float> blackBoard = new Dictionary<string, float>();
+        private readonly Dictionary<Target, Dictionary<string, float>> targetBlackBoards = new Dictionary<Target, Dictionary<string, float>>();
         private readonly Dictionary<ICharacter, int> targetDamage = new Dictionary<ICharacter, int>();
 
         public TargetList targets;
+
+        public CardLogic cardLogic;
+
+        /// <summary>
+        /// Set by an EarlyReturn effect: the effects after it do not run. A context cloned for one
+        /// target passes the flag to the context it was cloned from.
+        /// </summary>
+        public bool EarlyReturn
+        {
+            get => earlyReturn;
+            set
+            {
+                earlyReturn = value;
+                if (parent != null)
+                {
+                    parent.EarlyReturn = value;
+                }
+            }
+        }
+
+        private bool earlyReturn;
+        private CardEffectContext parent;
 
         /// <summary>
         /// Immediate contexts run their effects at once, for previews and card texts: nothing is
@@ -70,9 +93,11 @@ namespace CardEngine.CardEffect
         {
             CardEffectContext context = pool.Get();
             context.Setup(cardUser, cardLogic, battleManager);
+            context.cardLogic = cardLogic;
             context.targets = targets;
             context.immediate = immediate;
             context.QueueEffects = true;
+            context.OpenDebugContext(null);
             return context;
         }
 
@@ -89,6 +114,7 @@ namespace CardEngine.CardEffect
             context.QueueEffects = queueEffects;
             context.AdditionalVariables[TriggeredEffects.TriggerVariableName] = triggerData;
             context.AdditionalVariables["Self"] = new AdditionalVariablesHolder(typeof(ICharacter), character);
+            context.OpenDebugContext(triggerData);
             return context;
         }
 
@@ -107,6 +133,7 @@ namespace CardEngine.CardEffect
             context.AdditionalVariables[TriggeredEffects.TriggerVariableName] = triggerData;
             context.AdditionalVariables["Self"] = new AdditionalVariablesHolder(typeof(IWeapon), weapon);
             context.AdditionalVariables["Owner"] = new AdditionalVariablesHolder(typeof(ICharacter), owner);
+            context.OpenDebugContext(triggerData);
             return context;
         }
 
@@ -124,14 +151,91 @@ namespace CardEngine.CardEffect
             return CreateCardEffectContext(cardLogic, null, heroes, battleManager, preview);
         }
 
+        /// <summary>
+        /// A copy of this context, values included, whose only target is target (none when null).
+        /// </summary>
+        public CardEffectContext CloneWithSingleTarget(Target target)
+        {
+            CardEffectContext context = pool.Get();
+            context.CopyFrom(this);
+            context.cardLogic = cardLogic;
+            context.targets = target != null ? new TargetList(target) : new TargetList();
+            context.immediate = immediate;
+            context.QueueEffects = QueueEffects;
+            context.DebugContext = DebugContext;
+            context.parent = this;
+            context.earlyReturn = earlyReturn;
+            context.extraWeaponDamage = extraWeaponDamage;
+            context.BaseDamage = BaseDamage;
+            foreach (KeyValuePair<string, float> value in blackBoard)
+            {
+                context.blackBoard[value.Key] = value.Value;
+            }
+            foreach (KeyValuePair<ICharacter, int> damage in targetExtraWeaponDamage)
+            {
+                context.targetExtraWeaponDamage[damage.Key] = damage.Value;
+            }
+            return context;
+        }
+
+        public void AddAdditionalExpressionVariables(string name, ICharacter character)
+        {
+            AdditionalVariables[name] = new AdditionalVariablesHolder(typeof(ICharacter), character);
+        }
+
+        public void RemoveAdditionalExpressionVariables(string name)
+        {
+            AdditionalVariables.Remove(name);
+        }
+
+        public void AddExtraDamage(ICharacter character, int damage)
+        {
+            targetExtraWeaponDamage.TryGetValue(character, out int total);
+            targetExtraWeaponDamage[character] = total + damage;
+        }
+
         public static void ReleaseContext(CardEffectContext context)
         {
+            if (context.DebugContext != null)
+            {
+                GameManagers.TryGetManager<CardEffectDebugger>()?.ReleaseDebugContext(context.DebugContext);
+            }
             pool.Release(context);
         }
 
         public bool HasTargets()
         {
             return targets != null && targets.targets.Count > 0;
+        }
+
+        /// <summary>
+        /// Each target with a character takes the cell the character stands on now.
+        /// </summary>
+        public void UpdateTargetCells()
+        {
+            if (targets != null)
+            {
+                foreach (Target target in targets.targets)
+                {
+                    if (target.character != null)
+                    {
+                        target.cell = target.character.NavigationAnchor.CurrentCell;
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// A value of the blackboard of one target.
+        /// </summary>
+        public void AddValueToTargetBlackBoard(Target target, string valueName, float value)
+        {
+            if (!targetBlackBoards.TryGetValue(target, out Dictionary<string, float> targetBlackBoard))
+            {
+                targetBlackBoard = new Dictionary<string, float>();
+                targetBlackBoards.Add(target, targetBlackBoard);
+            }
+            targetBlackBoard[valueName] = value;
         }
 
         public void AddValueToBlackBoard(string valueName, float value)
@@ -159,10 +263,33 @@ namespace CardEngine.CardEffect
             targetDamage[character] = total + damage;
         }
 
+        /// <summary>
+        /// Records the effects of a context that is not immediate in the scene's card-effect debugger,
+        /// when it records: the context of a card played is a root, what it fires nests under it.
+        /// </summary>
+        private void OpenDebugContext(CardEffectTriggerBase triggerData)
+        {
+            CardEffectDebugger debugger = immediate ? null : GameManagers.TryGetManager<CardEffectDebugger>();
+            DebugContext = debugger != null ? debugger.CreateDebugContext() : null;
+            if (DebugContext != null)
+            {
+                DebugContext.SetCardUser(CardUser);
+                DebugContext.SetCardDescriptor(CardDescriptor);
+                if (triggerData != null)
+                {
+                    DebugContext.LogTriggerData(triggerData);
+                }
+            }
+        }
+
         protected override void Reset()
         {
             base.Reset();
+            targetBlackBoards.Clear();
             targets = null;
+            cardLogic = null;
+            earlyReturn = false;
+            parent = null;
             immediate = false;
             QueueEffects = false;
             DebugContext = null;
