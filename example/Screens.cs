@@ -67,7 +67,7 @@ public static partial class Program
 			Console.WriteLine($"  [{node.GetComponentInChildren<TextMeshProUGUI>()?.text}]" + (button.interactable ? "" : " (disabled)"));
 			return;
 		}
-		// A card row of a deck: its name (the cards have no text yet) and whether it is greyed out.
+		// A card row of a deck: its name (some cards have no text yet) and whether it is greyed out.
 		var row = node.GetComponent<CanvasGroup>();
 		if (row != null)
 		{

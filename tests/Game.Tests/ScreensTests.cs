@@ -62,7 +62,7 @@ namespace Game.Tests
             Assert.Equal("Knight", texts[0]);
             Assert.Contains("Knight holds the front line with sword and armor.", texts);
             Assert.Contains("20/20", texts);
-            Assert.Contains("Weapon damage: the damage of the weapon the card is played with.", texts);
+            Assert.Contains("Weapon damage: the damage of the weapon the hero uses.", texts);
             // No recruit or dismiss action was given: both buttons are hidden.
             Assert.Empty(popup.GetComponentsInChildren<Button>());
 
@@ -142,7 +142,7 @@ namespace Game.Tests
 
             var popup = Popup.CreateAndOpen(Resources.Load<WeaponDetailsPopup>("Views/UI/WeaponDetailsPopup"), new WeaponDetailsPopupParameters { weaponDisplay = display, showEquipButton = true });
 
-            Assert.Equal(new[] { "Magic wand", "Deals 3 magic damage.", "Magic damage: the magic damage of the weapon the card is played with." }, Texts(popup).Take(3));
+            Assert.Equal(new[] { "Magic wand", "Deals 3 magic damage.", "Magic damage: the magic of the weapon the hero uses." }, Texts(popup).Take(3));
             // Both heroes have a free left hand: one button each, the Knight's first.
             Button[] buttons = popup.GetComponentsInChildren<Button>();
             Assert.Equal(2, buttons.Length);
@@ -151,6 +151,15 @@ namespace Game.Tests
             Assert.Same(wand, knight.LeftHandWeapon);
             Assert.Null(mage.RightHandWeapon);
             Assert.True(popup == null);
+        }
+
+        [Fact]
+        public void TheUpgradePreviewShowsTheCardThenItsNextLevel()
+        {
+            var popup = Popup.CreateAndOpen(Resources.Load<UpgradeCardPreviewPopup>("Views/UI/UpgradeCardPreviewPopup"), new UpgradeCardPreviewPopup.Parameters { cardDescriptor = Resources.Load<CardDescriptor>("Cards/Strike") });
+            FrameLoop.RunFrame();
+
+            Assert.Equal(new[] { "Strike", "Strike+" }, new[] { "Current/Name", "Upgraded/Name" }.Select(name => popup.transform.Find(name).GetComponent<TextMeshProUGUI>().text));
         }
 
         [Fact]

@@ -4,6 +4,7 @@ using EVROLIN.Navigation;
 using GameplayAttributes;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.Localization;
 
 namespace EVROLIN
 {
@@ -56,5 +57,6 @@ namespace EVROLIN
         int MoveToCharacter(ICharacter character, Quaternion? finalRotation, bool forceRun);
 
         void OnPositionChangedByCard();
+        LocalizedString GetCharacterName();
     }
 }

@@ -9,7 +9,7 @@ namespace EVROLIN.GameUI
 	/// </summary>
 	public class HelpData : ScriptableObject
 	{
-		public List<HelpData> linkedHelp = new List<HelpData>();
 		public LocalizedString description;
+		public List<HelpData> linkedHelp = new List<HelpData>();
 	}
 }
