@@ -40,6 +40,10 @@ public static partial class Program
 			Console.WriteLine($"-- Turn {turn}: hand {string.Join(", ", battleManager.CardsManager.EnumerateCardInHands().Select(c => c.CardDescriptor.name))}");
 			PrintHand(battleManager, heroes[0], heroes[1]);
 			ActiveDiscardOnce(battleManager);
+			if (turn == 1)
+			{
+				ShowScreens(heroes[0], heroes[1]);
+			}
 			foreach (Hero hero in heroes)
 			{
 				while (battleManager.IsInBattle() && PlayFirstPlayableCard(hero, battleManager))

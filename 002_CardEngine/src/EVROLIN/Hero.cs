@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using CardEngine;
 using EVROLIN.Save;
 using GameplayAttributes;
+using EVROLIN.GameUI;
 using UnityEngine;
 
 namespace EVROLIN
@@ -46,11 +47,11 @@ namespace EVROLIN
         }
 
         /// <summary>
-        /// The main hero and its teammates are the player's group as soon as they are in play.
+        /// The heroes of the group join the characters manager as soon as they are in play.
         /// </summary>
         private void OnEnable()
         {
-            if (heroType == HeroType.Main || heroType == HeroType.Teammate)
+            if (IsPartOfTheGroup())
                 GameManagers.TryGetManager<CharactersManager>()?.RegisterCharacter(this);
         }
 
@@ -84,24 +85,6 @@ namespace EVROLIN
             string prefabId = weaponPrefab.GetPrefabId();
             return (leftHandWeapon != null && leftHandWeapon.GetPrefabId() == prefabId)
                    || (rightHandWeapon != null && rightHandWeapon.GetPrefabId() == prefabId);
-        }
-
-        /// <summary>
-        /// Puts the weapon in its hand (a shield in the left one, any other in the right one) and
-        /// returns the weapon that hand held, now out of the hero.
-        /// </summary>
-        public HeroWeapon EquipWeapon(HeroWeapon weapon)
-        {
-            bool leftHand = weapon.MatchFilter(HeroWeapon.CategoryFlags.Shield);
-            var previous = leftHand ? leftHandWeapon : rightHandWeapon;
-            if (leftHand)
-                leftHandWeapon = weapon;
-            else
-                rightHandWeapon = weapon;
-            weapon.transform.SetParent(transform, false);
-            if (previous != null)
-                previous.transform.SetParent(null, false);
-            return previous;
         }
 
         public void WriteToSaveData(RunSaveData.HeroData saveData)
@@ -189,6 +172,43 @@ namespace EVROLIN
                 return second;
             }
             return null;
+        }
+
+        /// <summary>
+        /// The main hero and its teammates make the player's group.
+        /// </summary>
+        public bool IsPartOfTheGroup() => heroType == HeroType.Main || heroType == HeroType.Teammate;
+
+        /// <summary>
+        /// Puts the weapon in the asked hand, or in the first free hand (the right first) for Any;
+        /// a hero who held it lets it go.
+        /// </summary>
+        public void EquipWeapon(HeroWeapon weapon, HeroWeapon.Hand hand)
+        {
+            Hero holder = weapon.GetComponentInParent<Hero>();
+            if (holder != null)
+            {
+                holder.leftHandWeapon = holder.leftHandWeapon == weapon ? null : holder.leftHandWeapon;
+                holder.rightHandWeapon = holder.rightHandWeapon == weapon ? null : holder.rightHandWeapon;
+            }
+            if (hand == HeroWeapon.Hand.Right || (hand == HeroWeapon.Hand.Any && rightHandWeapon == null))
+            {
+                rightHandWeapon = weapon;
+            }
+            else
+            {
+                leftHandWeapon = weapon;
+            }
+            weapon.transform.SetParent(transform, false);
+        }
+
+        /// <summary>
+        /// The help topics of the hero's weapons.
+        /// </summary>
+        public void CollectHelpData(HelpDataCollection helpDatas)
+        {
+            leftHandWeapon?.CollectHelpData(helpDatas);
+            rightHandWeapon?.CollectHelpData(helpDatas);
         }
     }
 }

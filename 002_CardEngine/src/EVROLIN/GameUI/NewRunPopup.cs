@@ -57,15 +57,17 @@ namespace EVROLIN.GameUI
 		}
 
 		/// <summary>
-		/// The hero takes the weapon from the inventory; the weapon it held in that hand goes there.
+		/// The hero takes the weapon from the inventory in a free hand, the right one first; with both
+		/// hands full it replaces the left hand's weapon, which goes to the inventory.
 		/// </summary>
 		public void EquipWeapon(HeroWeapon weapon)
 		{
 			var inventoryManager = GameManagers.GetManager<InventoryManager>();
+			var replaced = parameters.hero.RightHandWeapon != null ? parameters.hero.LeftHandWeapon as HeroWeapon : null;
 			inventoryManager.RemoveWeapon(weapon);
-			var previous = parameters.hero.EquipWeapon(weapon);
-			if (previous != null)
-				inventoryManager.AddWeapon(previous);
+			parameters.hero.EquipWeapon(weapon, HeroWeapon.Hand.Any);
+			if (replaced != null)
+				inventoryManager.AddWeapon(replaced);
 		}
 
 		public void Confirm()
