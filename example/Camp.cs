@@ -1,10 +1,11 @@
 // The camp and the map in the run, before the battle. The camp of the island (the landmark Views/Landmarks/Camp at tile
 // (2, 7)) is placed in the world, its fire out; a wounded Mage camps there and the group found two firewood. The group
 // stands by the fire and the player opens it: relights it, removes the Knight's first card (2 hours), looks in the
-// backpack, recruits the camper (through the recruit popup) and rests (the hours left heal everyone by the fire). Then a
-// place of the uncharted sector (1, 1) is marked: its screen marker is printed, its icon clicked, the Knight walks there
-// and the marker goes away when he comes near. Last, a crystal is activated and the statue shows its state. Run again,
-// the restored run shows the fire used and the crystal activated.
+// backpack, recruits the camper (through the recruit popup) and rests (the hours left heal everyone by the fire).
+// Opened again, the fire is out and the player dismisses the camper, who waits at the camp again. Then a place of the
+// uncharted sector (1, 1) is marked: its screen marker is printed, its icon clicked, the Knight walks there and the
+// marker goes away when he comes near. Last, a crystal is activated and the statue shows its state. Run again, the
+// restored run shows the fire used and the crystal activated.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -73,6 +74,15 @@ public static partial class Program
 		Click(popup.transform.Find("Rest"));
 		Console.WriteLine("After resting: " + string.Join(", ", resting.Select(c => $"{c.name} {c.LifeComponent.Life}/{c.LifeComponent.MaxLife}")));
 		Console.WriteLine($"The fire is lit: {campFire.IsLight()}; used fires in the run: {string.Join(", ", RunSaveData.ActiveSave.usedCampFires)}");
+
+		// The player opens the fire again and sends the Camper back to camp: the group that fights is the Knight and the Mage.
+		popup = Popup.CreateAndOpen(Resources.Load<CampFirePopup>("Views/UI/CampFirePopup"), new CampFirePopupPopupParameters { campFire = campFire, heroesWaitingAtCampFire = new List<Hero>() });
+		PrintPopup("Campfire, out", popup.gameObject);
+		Click(popup.transform.Find("Party").GetChild(2).Find("Dismiss"));
+		PrintPopup("Campfire, after the dismissal", popup.gameObject);
+		popup.Close();
+		FrameLoop.RunFrame();
+		Console.WriteLine($"Group of {GameManagers.GetManager<CharactersManager>().GetGroupSize()}; the Camper is a {camper.GetHeroType()} again");
 
 		FollowMarker(worldMap, knight);
 		ActivateCrystal(worldMap);

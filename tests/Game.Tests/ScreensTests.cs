@@ -62,7 +62,7 @@ namespace Game.Tests
             Assert.Equal("Knight", texts[0]);
             Assert.Contains("Knight holds the front line with sword and armor.", texts);
             Assert.Contains("20/20", texts);
-            Assert.Contains("Weapon damage: the damage of the weapon the card is played with.", texts);
+            Assert.Contains("Weapon damage: the damage of the weapon the hero uses.", texts);
             // No recruit or dismiss action was given: both buttons are hidden.
             Assert.Empty(popup.GetComponentsInChildren<Button>());
 
@@ -125,6 +125,41 @@ namespace Game.Tests
             var again = Popup.CreateAndOpen(Resources.Load<DeckTransfertPopup>("Views/UI/DeckTransfertPopup"), new DeckTransfertPopup.Parameters { sourceHero = mage, destHero = knight, acceptAction = answers.Add });
             again.transform.Find("Transfer").GetComponent<Button>().onClick.Invoke();
             Assert.Equal(new[] { false, true }, answers);
+        }
+
+        [Fact]
+        public void OutsideBattleTheWeaponDetailsOfferEachHeroWithAFreeHandToEquipTheWeapon()
+        {
+            new GameObject("Previews").AddComponent<PrefabPreviewManager>();
+            var charactersManager = GameManagers.GetManager<CharactersManager>();
+            var knight = Place<Hero>("Views/Knight", 0, 1);
+            var mage = Place<Hero>("Views/Mage", 0, 2);
+            charactersManager.RegisterCharacter(knight);
+            charactersManager.RegisterCharacter(mage);
+            var wand = (HeroWeapon)mage.RightHandWeapon;
+            var display = new GameObject("Wand display").AddComponent<WeaponDisplay>();
+            display.HeroWeapon = wand;
+
+            var popup = Popup.CreateAndOpen(Resources.Load<WeaponDetailsPopup>("Views/UI/WeaponDetailsPopup"), new WeaponDetailsPopupParameters { weaponDisplay = display, showEquipButton = true });
+
+            Assert.Equal(new[] { "Magic wand", "Deals 3 magic damage.", "Magic damage: the magic of the weapon the hero uses." }, Texts(popup).Take(3));
+            // Both heroes have a free left hand: one button each, the Knight's first.
+            Button[] buttons = popup.GetComponentsInChildren<Button>();
+            Assert.Equal(2, buttons.Length);
+            buttons[0].onClick.Invoke();
+            FrameLoop.RunFrame();
+            Assert.Same(wand, knight.LeftHandWeapon);
+            Assert.Null(mage.RightHandWeapon);
+            Assert.True(popup == null);
+        }
+
+        [Fact]
+        public void TheUpgradePreviewShowsTheCardThenItsNextLevel()
+        {
+            var popup = Popup.CreateAndOpen(Resources.Load<UpgradeCardPreviewPopup>("Views/UI/UpgradeCardPreviewPopup"), new UpgradeCardPreviewPopup.Parameters { cardDescriptor = Resources.Load<CardDescriptor>("Cards/Strike") });
+            FrameLoop.RunFrame();
+
+            Assert.Equal(new[] { "Strike", "Strike+" }, new[] { "Current/Name", "Upgraded/Name" }.Select(name => popup.transform.Find(name).GetComponent<TextMeshProUGUI>().text));
         }
 
         [Fact]

@@ -15,6 +15,7 @@ namespace EVROLIN
     {
         [SerializeField] protected NavigationContext navigationContext;
         [SerializeField] private LocomotionStyle locomotionStyle;
+        [SerializeField] private LocalizedString characterName;
 
         public virtual ICharacter OriginalCharacter => this;
 
@@ -94,10 +95,9 @@ namespace EVROLIN
             Debug.Log($"{name} stands on {NavigationAnchor.CurrentCell}");
         }
 
-        [SerializeField] private LocalizedString characterName;
-        [SerializeField] private LocalizedString characterDescription;
+        public virtual LocalizedString GetCharacterName() => characterName;
 
-        public LocalizedString GetCharacterName() => characterName;
+        [SerializeField] private LocalizedString characterDescription;
 
         public LocalizedString GetCharacterDescription() => characterDescription;
 

@@ -42,8 +42,6 @@ namespace EVROLIN
         [SerializeField] private List<WeaponTriggeredEffectsSO> triggeredEffects = new List<WeaponTriggeredEffectsSO>();
         [SerializeField] private Transform weaponTip;
 
-        public LocalizedString weaponName;
-
         public int WeaponDamage => weaponDamage;
 
         public int MagicDamage => magicDamage;
@@ -80,6 +78,7 @@ namespace EVROLIN
             Any
         }
 
+        public LocalizedString weaponName;
         public LocalizedString weaponDescription;
 
         /// <summary>
