@@ -15,7 +15,10 @@ namespace EVROLIN.WorldMap
         [SerializeField] private TypedCoordinates<SectorCoordinates> coordinates;
         [SerializeField] private bool charted;
 
-        [NonSerialized] private readonly List<Hero> castAwayHeroes = new List<Hero>();
+        /// <summary>
+        /// The heroes out of the group waiting in the sector: cast-aways, and wanderers until recruited.
+        /// </summary>
+        [NonSerialized] private readonly List<Hero> waitingHeroes = new List<Hero>();
 
         public TypedCoordinates<SectorCoordinates> Coordinates => coordinates;
 
@@ -33,21 +36,18 @@ namespace EVROLIN.WorldMap
 
         public void AddToCastAwayHeroes(Hero hero)
         {
-            if (!castAwayHeroes.Contains(hero))
-                castAwayHeroes.Add(hero);
+            if (!waitingHeroes.Contains(hero))
+                waitingHeroes.Add(hero);
         }
 
         public void RemoveFromCastAwayHeroes(Hero hero)
         {
-            castAwayHeroes.Remove(hero);
+            waitingHeroes.Remove(hero);
         }
 
-        /// <summary>
-        /// A wandering hero joining the group leaves the sector it wandered in.
-        /// </summary>
         public void RecruitWanderingHero(Hero hero)
         {
-            castAwayHeroes.Remove(hero);
+            waitingHeroes.Remove(hero);
         }
     }
 }
