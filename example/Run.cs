@@ -107,7 +107,7 @@ public static partial class Program
 	{
 		var decksManager = GameManagers.GetManager<DecksManager>();
 		var weapons = new[] { hero.RightHandWeapon, hero.LeftHandWeapon }.OfType<HeroWeapon>().Select(w => w.GetPrefabId());
-		Console.WriteLine($"{hero.GetPrefabId()} ({hero.GetHeroType()}) at tile {worldMap.ConvertToTileCoordinates(hero.transform.position)}, life {hero.LifeComponent.Life}/{hero.LifeComponent.MaxLife}, "
+		Console.WriteLine($"{hero.GetPrefabId()} ({hero.GetHeroType()}) at tile {worldMap.ConvertToTileCoordinates(hero.transform.position)}, life {hero.LifeComponent.Life}/{hero.LifeComponent.MaxLife}, armor {hero.LifeComponent.Armor}, "
 		                  + $"weapons {string.Join(", ", weapons)}, deck {string.Join(", ", decksManager.EnumerateCards(hero.DeckID).Select(c => c.CardDescriptor.name))}");
 	}
 }
