@@ -76,15 +76,6 @@ public static partial class Program
 		life.onDie.AddListener(() => Console.WriteLine($"{character.name} dies"));
 	}
 
-	private static void GiveDeck(DecksManager decksManager, Hero hero, params string[] cards)
-	{
-		hero.DeckID = DeckID.Generate();
-		foreach (string card in cards)
-		{
-			decksManager.AddCardToDeck(hero.DeckID, Resources.Load<CardDescriptor>("Cards/" + card), CardInstanceType.PermanentCard);
-		}
-	}
-
 	/// <summary>
 	/// The player's choice: the first card in hand this hero can play, on the first valid target.
 	/// </summary>
