@@ -3,7 +3,8 @@
 // stands by the fire and the player opens it: relights it, removes the Knight's first card (2 hours), looks in the
 // backpack, recruits the camper (through the recruit popup) and rests (the hours left heal everyone by the fire).
 // Opened again, the fire is out and the player dismisses the camper, who waits at the camp again. Then a place of the
-// uncharted sector (1, 1) is marked: its screen marker is printed, its icon clicked, the Knight walks there and the
+// uncharted sector (1, 1) is marked: its screen marker is printed (and, first, one pinned to the edge for a place
+// behind the camera), its icon clicked, the Knight walks there and the
 // marker goes away when he comes near. Last, a crystal is activated and the statue shows its state. Run again, the
 // restored run shows the fire used and the crystal activated.
 using System;
@@ -94,6 +95,12 @@ public static partial class Program
 	private static void FollowMarker(WorldMapComponent worldMap, Hero knight)
 	{
 		var markersManager = GameManagers.GetManager<PlayerMarkersManager>();
+		// A place behind the camera, marked by the player and then unmarked: its marker waits at the screen's edge.
+		var behind = new MarkerData(new TypedCoordinates<TileCoordinates>(1, 0), true);
+		markersManager.AddMarker(behind);
+		FrameLoop.RunFrames(2);
+		PrintMarker(Object.FindObjectsOfType<PlayerMarker>().First(m => m.isActiveAndEnabled && m.MarkerData == behind));
+		markersManager.RemoveMarker(behind);
 		var place = new MarkerData(new TypedCoordinates<TileCoordinates>(9, 8));
 		markersManager.AddMarker(place);
 		FrameLoop.RunFrames(2);
