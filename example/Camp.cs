@@ -4,9 +4,9 @@
 // backpack, recruits the camper (through the recruit popup) and rests (the hours left heal everyone by the fire).
 // Opened again, the fire is out and the player dismisses the camper, who waits at the camp again. Then a place of the
 // uncharted sector (1, 1) is marked: its screen marker is printed (and, first, one pinned to the edge for a place
-// behind the camera), its icon clicked, the Knight walks there and the
-// marker goes away when he comes near. Last, a crystal is activated and the statue shows its state. Run again, the
-// restored run shows the fire used and the crystal activated.
+// behind the camera), its icon clicked, the Knight walks there and the marker goes away when he comes near. Last, a
+// crystal is activated and the statue shows its state. Run again, the restored run shows the fire used and the crystal
+// activated.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -27,7 +27,7 @@ namespace EVROLIN
         }
 
         /// <summary>
-        /// As DestroyGao; immediately destroys a GameObject no pool made at once.
+        /// As DestroyGao; with immediately, a GameObject no pool made is destroyed at once, not at the end of the frame.
         /// </summary>
         public static void DestroyGao(Component component, bool immediately)
         {
