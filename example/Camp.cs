@@ -107,6 +107,8 @@ public static partial class Program
 		InventoryMapPoi icon = Object.FindObjectsOfType<InventoryMapPoi>().First(i => i.isActiveAndEnabled && i.MarkerData == place);
 		PrintMarker(icon.GetComponentInParent<PlayerMarker>());
 		Click(icon.transform);
+		var outline = icon.transform.Find("Marked").GetComponent<MPUIKIT.MPImageBasic>();
+		Console.WriteLine($"The icon is outlined as the destination: {outline.gameObject.activeSelf}, stroke {outline.StrokeWidth}");
 		bool stopped = false;
 		GameManagers.GetManager<CharactersManager>().onLongDistanceMoveStopped.AddListener(() => stopped = true);
 		FrameLoop.RunUntil(() => !markersManager.IsMarked(place), 2000);

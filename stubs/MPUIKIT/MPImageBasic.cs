@@ -5,6 +5,8 @@ namespace MPUIKIT
 {
 	public class MPImageBasic : Image
 	{
-		public float StrokeWidth { get; set; }
+		[UnityEngine.SerializeField] private float m_StrokeWidth;
+
+		public float StrokeWidth { get => m_StrokeWidth; set => m_StrokeWidth = value; }
 	}
 }
