@@ -2,7 +2,8 @@
 // (2, 7)) is placed in the world, its fire out; a wounded Mage camps there and the group found two firewood. The group
 // stands by the fire and the player opens it: relights it, removes the Knight's first card (2 hours), looks in the
 // backpack, recruits the camper (through the recruit popup) and rests (the hours left heal everyone by the fire).
-// Opened again, the fire is out and the player dismisses the camper, who waits at the camp again. Then a place of the
+// Opened again, the fire is out and the player dismisses the camper, who waits at the camp again. At the island's lit
+// fire (Views/Landmarks/Fire at (4, 10)) the player investigates: the hero-tracking map opens. Then a place of the
 // uncharted sector (1, 1) is marked: its screen marker is printed (and, first, one pinned to the edge for a place
 // behind the camera), its icon clicked, the Knight walks there and the marker goes away when he comes near. Last, a
 // crystal is activated and the statue shows its state. Run again, the restored run shows the fire used and the crystal
@@ -30,7 +31,7 @@ public static partial class Program
 
 	private static void VisitCampAndMap(WorldMapComponent worldMap)
 	{
-		CampFire campFire = PlaceCamp(worldMap);
+		CampFire campFire = PlaceCamp(worldMap, CampFireType.CampingHeroes);
 		var grid = worldMap.GetComponent<NavigationGridComponentBase>();
 		var camper = Object.Instantiate(Resources.Load<GameObject>("Views/Mage"), worldMap.transform).GetComponent<Hero>();
 		camper.name = "Camper";
@@ -84,6 +85,19 @@ public static partial class Program
 		popup.Close();
 		FrameLoop.RunFrame();
 		Console.WriteLine($"Group of {GameManagers.GetManager<CharactersManager>().GetGroupSize()}; the Camper is a {camper.GetHeroType()} again");
+
+		// A plain fire of the island, lit: investigating there spends its hours and opens the hero-tracking map.
+		CampFire fire = PlaceCamp(worldMap, CampFireType.Default);
+		FrameLoop.RunFrame();
+		popup = Popup.CreateAndOpen(Resources.Load<CampFirePopup>("Views/UI/CampFirePopup"), new CampFirePopupPopupParameters { campFire = fire });
+		PrintPopup("Campfire " + fire.name, popup.gameObject);
+		Click(popup.transform.Find("Investigate"));
+		var map = Object.FindObjectOfType<CampFireMapPopup>();
+		PrintPopup("Hero tracking", map.gameObject);
+		map.Close();
+		PrintPopup("Campfire " + fire.name + ", investigated", popup.gameObject);
+		popup.Close();
+		FrameLoop.RunFrame();
 
 		FollowMarker(worldMap, knight);
 		ActivateCrystal(worldMap);
@@ -143,7 +157,7 @@ public static partial class Program
 	/// </summary>
 	private static void ShowRestoredCamp(WorldMapComponent worldMap)
 	{
-		CampFire campFire = PlaceCamp(worldMap);
+		CampFire campFire = PlaceCamp(worldMap, CampFireType.CampingHeroes);
 		FrameLoop.RunFrame();
 		var campIcon = Object.Instantiate(Resources.Load<InventoryMapPoi>("Views/UI/MapPoiCampFire"));
 		var tile = worldMap.ConvertToTileCoordinates(campFire.transform.position);
@@ -155,11 +169,11 @@ public static partial class Program
 		OpenStatue();
 	}
 
-	private static CampFire PlaceCamp(WorldMapComponent worldMap)
+	private static CampFire PlaceCamp(WorldMapComponent worldMap, CampFireType type)
 	{
-		HeightMapCell cell = worldMap.HeightMap.Landmarks().First(c => c.landmark.prefab.GetComponent<CampFire>() != null);
+		HeightMapCell cell = worldMap.HeightMap.Landmarks().First(c => c.landmark.prefab.GetComponent<CampFire>()?.CampFireType == type);
 		GameObject camp = worldMap.AddPrefabToWorldMap(cell.landmark.prefab, worldMap.ConvertToWorldSpacePosition(cell.coordinates), Quaternion.identity, false);
-		camp.name = "Camp " + cell.coordinates;
+		camp.name = cell.landmark.prefab.name + " " + cell.coordinates;
 		return camp.GetComponent<CampFire>();
 	}
 
