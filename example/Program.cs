@@ -31,8 +31,10 @@ public static partial class Program
 		var knight = Place<Hero>(grid, "Knight", "Knight", 0, 1);
 		var mage = Place<Hero>(grid, "Mage", "Mage", 0, 2);
 		var goblins = new[] { Place<Monster>(grid, "Goblin", "Goblin 1", 5, 1), Place<Monster>(grid, "Goblin", "Goblin 2", 5, 2) };
+		goblins = AddBomber(grid, goblins);
 		GiveDeck(decksManager, knight, "Strike", "Strike", "Strike", "Strike", "Focus", "Mend");
 		GiveDeck(decksManager, mage, "Spark", "Spark", "Spark", "Mend", "Mend", "Focus");
+		GivePileCards(decksManager, battleManager, knight, mage);
 		charactersManager.RegisterCharacter(knight);
 		charactersManager.RegisterCharacter(mage);
 
@@ -97,8 +99,10 @@ public static partial class Program
 			Target target = candidates.targets.FirstOrDefault();
 			int lifeBefore = hero.LifeComponent.Life;
 			Console.WriteLine($"{hero.name} plays {card.CardDescriptor.name}" + (target?.character != null ? " on " + target.character.name : ""));
+			var piles = Piles(battleManager);
 			UniTask<bool> play = cardLogic.Play(hero, target != null ? new TargetList(target) : null, battleManager);
 			FrameLoop.RunUntil(() => play.Status != UniTaskStatus.Pending, 100000);
+			LogPiles(piles, card, battleManager);
 			if (hero.LifeComponent.Life > lifeBefore)
 			{
 				Console.WriteLine($"{hero.name} heals to {hero.LifeComponent.Life}/{hero.LifeComponent.MaxLife}");

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using Battle;
 using CardEngine.CardEffect;
@@ -120,8 +121,9 @@ namespace CardEngine
                 {
                     await cardsManager.ExhaustCard(CardInstance, false, cancellationToken);
                 }
-                else
+                else if (!(cardsManager is CardsManager manager && manager.EnumerateCardInExhaust().Contains(CardInstance)))
                 {
+                    // A card its own effects exhausted stays exhausted.
                     await cardsManager.DiscardCard(CardInstance, DiscardType.Normal, cancellationToken);
                 }
                 (cardsManager as CardsManager)?.SetCardInstanceBeingPlayed(null);
