@@ -15,7 +15,7 @@ public static partial class Program
 {
 	private static void GivePileCards(DecksManager decksManager, BattleManager battleManager, Hero knight, Hero mage)
 	{
-		GiveDeck(decksManager, knight, "Mirror", "Shockwave", "Bash", "CallToArms", "SecondWind", "RecklessBlow", "Flurry", "HeavyStrike", "Insight", "Sharpen");
+		GiveDeck(decksManager, knight, "Insight", "Sharpen", "Flurry", "Mirror", "SecondWind", "CallToArms", "Bash", "RecklessBlow", "HeavyStrike", "Shockwave");
 		GiveDeck(decksManager, mage, "ChainLightning");
 		battleManager.CardsManager.CardsSelectionHandler = (cards, minCount, maxCount) =>
 		{

@@ -15,30 +15,8 @@ namespace Game.Tests
     /// next to it) against Goblins (8 life, walk 3 cells, bite 3 next to them; when hit they heal
     /// 1, when they die they deal 3 around them), on the 6x4 grid of Views/Battle.
     /// </summary>
-    public class BattleTests
+    public class BattleTests : CardBattle
     {
-        private readonly NavigationGridComponentBase grid;
-        private readonly BattleManager battleManager;
-
-        public BattleTests()
-        {
-            FrameLoop.Reset();
-            var scene = new GameObject("Managers");
-            scene.AddComponent<DecksManager>();
-            scene.AddComponent<CharactersManager>();
-            scene.AddComponent<CollisionManager>();
-            scene.AddComponent<PrefabPools>();
-            grid = Object.Instantiate(Resources.Load<GameObject>("Views/Battle")).GetComponent<NavigationGridComponentBase>();
-            battleManager = grid.GetComponentInChildren<BattleManager>();
-        }
-
-        private T Place<T>(string view, int x, int y) where T : Character
-        {
-            var character = Object.Instantiate(Resources.Load<GameObject>(view)).GetComponent<T>();
-            character.GetComponent<LocomotionComponent>().SnapToCell(Cell(x, y));
-            return character;
-        }
-
         private Hero PlaceKnight(int x, int y, int strikes = 6)
         {
             var knight = Place<Hero>("Views/Knight", x, y);
@@ -51,8 +29,6 @@ namespace Game.Tests
         }
 
         private NavigationNode Cell(int x, int y) => grid.GetNavigationNode(new GridNodeID(x, y));
-
-        private List<CardInstance> Hand => battleManager.CardsManager.EnumerateCardInHands().ToList();
 
         private void StartBattle(Hero knight, params Monster[] goblins)
         {
@@ -123,6 +99,22 @@ namespace Game.Tests
             EndHeroesTurn();
             Assert.Equal(Cell(1, 1), goblin.NavigationAnchor.CurrentCell);
             Assert.Equal(19, knight.LifeComponent.Life);
+        }
+
+        [Fact]
+        public void AMonsterWalksAroundADeadHeroToTheLivingOne()
+        {
+            var knight = PlaceKnight(0, 1);
+            var mage = Place<Hero>("Views/Mage", 1, 1);
+            var goblin = Place<Monster>("Views/Goblin", 2, 1);
+            battleManager.StartBattle(new[] { knight, mage }, new[] { goblin });
+            Assert.True(FrameLoop.RunUntil(() => battleManager.IsInPhase(TurnPhase.HeroesTurn), 600));
+            mage.LifeComponent.Kill(default);
+
+            EndHeroesTurn();
+            // Three steps round the Mage's cell, to one of the two free cells next to the Knight.
+            Assert.Contains(goblin.NavigationAnchor.CurrentCell, new[] { Cell(0, 0), Cell(0, 2) });
+            Assert.Equal((19, 0), (knight.LifeComponent.Life, knight.LifeComponent.Armor));
         }
 
         [Fact]
