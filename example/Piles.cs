@@ -16,7 +16,7 @@ public static partial class Program
 	private static void GivePileCards(DecksManager decksManager, BattleManager battleManager, Hero knight, Hero mage)
 	{
 		GiveDeck(decksManager, knight, "Insight", "Sharpen", "Flurry", "Mirror", "SecondWind", "CallToArms", "Bash", "RecklessBlow", "HeavyStrike", "Shockwave");
-		GiveDeck(decksManager, mage, "ChainLightning");
+		GiveDeck(decksManager, mage, "ArcaneVolley");
 		battleManager.CardsManager.CardsSelectionHandler = (cards, minCount, maxCount) =>
 		{
 			List<CardInstance> chosen = cards.Take(minCount).ToList();
@@ -27,7 +27,7 @@ public static partial class Program
 
 	private static Monster[] AddBomber(NavigationGridComponentBase grid, Monster[] goblins)
 	{
-		return goblins.Append(Place<Monster>(grid, "GoblinBomber", "Goblin Bomber", 5, 3)).ToArray();
+		return goblins.Append(Place<Monster>(grid, "GoblinBomber", "Goblin Bomber", 5, 0)).ToArray();
 	}
 
 	/// <summary>

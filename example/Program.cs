@@ -18,6 +18,7 @@ public static partial class Program
 
 	public static void Main()
 	{
+		Boot();
 		// A fixed seed makes the shuffles, and so the run, the same every time.
 		Random.InitState(1);
 		var scene = new GameObject("Managers");
@@ -34,9 +35,11 @@ public static partial class Program
 		goblins = AddBomber(grid, goblins);
 		GiveDeck(decksManager, knight, "Strike", "Strike", "Strike", "Strike", "Focus", "Mend");
 		GiveDeck(decksManager, mage, "Spark", "Spark", "Spark", "Mend", "Mend", "Focus");
+		SetUpMovementAndPropagation(grid, decksManager, knight, mage);
 		GivePileCards(decksManager, battleManager, knight, mage);
 		charactersManager.RegisterCharacter(knight);
 		charactersManager.RegisterCharacter(mage);
+		AddDebugTools(scene);
 
 		battleManager.onBattleEnd.AddListener(result => Console.WriteLine("Battle over: " + result));
 		battleManager.StartBattle(new[] { knight, mage }, goblins);
@@ -48,6 +51,8 @@ public static partial class Program
 				break;
 			}
 			Console.WriteLine($"-- Turn {turn}: hand {string.Join(", ", battleManager.CardsManager.EnumerateCardInHands().Select(c => c.CardDescriptor.name))}");
+			PrintHand(battleManager, knight, mage);
+			ActiveDiscardOnce(battleManager);
 			foreach (Hero hero in new[] { knight, mage })
 			{
 				while (battleManager.IsInBattle() && PlayFirstPlayableCard(hero, battleManager))
@@ -98,6 +103,7 @@ public static partial class Program
 			TargetCandidates candidates = cardLogic.GetPotentialTargets(hero, battleManager);
 			Target target = candidates.targets.FirstOrDefault();
 			int lifeBefore = hero.LifeComponent.Life;
+			PrintPreview(battleManager, cardLogic, hero, target);
 			Console.WriteLine($"{hero.name} plays {card.CardDescriptor.name}" + (target?.character != null ? " on " + target.character.name : ""));
 			var piles = Piles(battleManager);
 			UniTask<bool> play = cardLogic.Play(hero, target != null ? new TargetList(target) : null, battleManager);
@@ -107,6 +113,7 @@ public static partial class Program
 			{
 				Console.WriteLine($"{hero.name} heals to {hero.LifeComponent.Life}/{hero.LifeComponent.MaxLife}");
 			}
+			ShowDebugGUI();
 			return play.GetAwaiter().GetResult();
 		}
 		return false;

@@ -44,6 +44,11 @@ namespace Battle
             }
         }
 
+        /// <summary>
+        /// The cells the heroes may still walk this battle, spent by moves that consume them.
+        /// </summary>
+        public int MovementPoints { get; private set; }
+
         public abstract CardsManagerBase CardsManagerBase { get; }
 
         public IAttributesComponent AttributesComponent => GetComponent<AttributesComponent>();
@@ -56,6 +61,11 @@ namespace Battle
         public DamagePropagationManagerBase DamagePropagationManager => GetComponent<DamagePropagationManagerBase>();
 
         public abstract void RequestEndHeroesTurn();
+
+        public void AddMovementPoints(int points)
+        {
+            MovementPoints += points;
+        }
 
         /// <summary>
         /// Hands the trigger record to the triggered effects of the monsters of the battle and of

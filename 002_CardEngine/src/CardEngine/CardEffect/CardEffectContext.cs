@@ -27,6 +27,7 @@ namespace CardEngine.CardEffect
             () => new CardEffectContext(), actionOnRelease: context => context.Reset());
 
         private readonly Dictionary<string, float> blackBoard = new Dictionary<string, float>();
+        private readonly Dictionary<Target, Dictionary<string, float>> targetBlackBoards = new Dictionary<Target, Dictionary<string, float>>();
         private readonly Dictionary<ICharacter, int> targetDamage = new Dictionary<ICharacter, int>();
 
         public TargetList targets;
@@ -96,6 +97,7 @@ namespace CardEngine.CardEffect
             context.targets = targets;
             context.immediate = immediate;
             context.QueueEffects = true;
+            context.OpenDebugContext(null);
             return context;
         }
 
@@ -112,6 +114,7 @@ namespace CardEngine.CardEffect
             context.QueueEffects = queueEffects;
             context.AdditionalVariables[TriggeredEffects.TriggerVariableName] = triggerData;
             context.AdditionalVariables["Self"] = new AdditionalVariablesHolder(typeof(ICharacter), character);
+            context.OpenDebugContext(triggerData);
             return context;
         }
 
@@ -130,6 +133,7 @@ namespace CardEngine.CardEffect
             context.AdditionalVariables[TriggeredEffects.TriggerVariableName] = triggerData;
             context.AdditionalVariables["Self"] = new AdditionalVariablesHolder(typeof(IWeapon), weapon);
             context.AdditionalVariables["Owner"] = new AdditionalVariablesHolder(typeof(ICharacter), owner);
+            context.OpenDebugContext(triggerData);
             return context;
         }
 
@@ -192,12 +196,46 @@ namespace CardEngine.CardEffect
 
         public static void ReleaseContext(CardEffectContext context)
         {
+            if (context.DebugContext != null)
+            {
+                GameManagers.TryGetManager<CardEffectDebugger>()?.ReleaseDebugContext(context.DebugContext);
+            }
             pool.Release(context);
         }
 
         public bool HasTargets()
         {
             return targets != null && targets.targets.Count > 0;
+        }
+
+        /// <summary>
+        /// Each target with a character takes the cell the character stands on now.
+        /// </summary>
+        public void UpdateTargetCells()
+        {
+            if (targets != null)
+            {
+                foreach (Target target in targets.targets)
+                {
+                    if (target.character != null)
+                    {
+                        target.cell = target.character.NavigationAnchor.CurrentCell;
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// A value of the blackboard of one target.
+        /// </summary>
+        public void AddValueToTargetBlackBoard(Target target, string valueName, float value)
+        {
+            if (!targetBlackBoards.TryGetValue(target, out Dictionary<string, float> targetBlackBoard))
+            {
+                targetBlackBoard = new Dictionary<string, float>();
+                targetBlackBoards.Add(target, targetBlackBoard);
+            }
+            targetBlackBoard[valueName] = value;
         }
 
         public void AddValueToBlackBoard(string valueName, float value)
@@ -225,9 +263,29 @@ namespace CardEngine.CardEffect
             targetDamage[character] = total + damage;
         }
 
+        /// <summary>
+        /// Records the effects of a context that is not immediate in the scene's card-effect debugger,
+        /// when it records: the context of a card played is a root, what it fires nests under it.
+        /// </summary>
+        private void OpenDebugContext(CardEffectTriggerBase triggerData)
+        {
+            CardEffectDebugger debugger = immediate ? null : GameManagers.TryGetManager<CardEffectDebugger>();
+            DebugContext = debugger != null ? debugger.CreateDebugContext() : null;
+            if (DebugContext != null)
+            {
+                DebugContext.SetCardUser(CardUser);
+                DebugContext.SetCardDescriptor(CardDescriptor);
+                if (triggerData != null)
+                {
+                    DebugContext.LogTriggerData(triggerData);
+                }
+            }
+        }
+
         protected override void Reset()
         {
             base.Reset();
+            targetBlackBoards.Clear();
             targets = null;
             cardLogic = null;
             earlyReturn = false;
