@@ -15,8 +15,30 @@ namespace Game.Tests
     /// next to it) against Goblins (8 life, walk 3 cells, bite 3 next to them; when hit they heal
     /// 1, when they die they deal 3 around them), on the 6x4 grid of Views/Battle.
     /// </summary>
-    public class BattleTests : CardBattle
+    public class BattleTests
     {
+        private readonly NavigationGridComponentBase grid;
+        private readonly BattleManager battleManager;
+
+        public BattleTests()
+        {
+            FrameLoop.Reset();
+            var scene = new GameObject("Managers");
+            scene.AddComponent<DecksManager>();
+            scene.AddComponent<CharactersManager>();
+            scene.AddComponent<CollisionManager>();
+            scene.AddComponent<PrefabPools>();
+            grid = Object.Instantiate(Resources.Load<GameObject>("Views/Battle")).GetComponent<NavigationGridComponentBase>();
+            battleManager = grid.GetComponentInChildren<BattleManager>();
+        }
+
+        private T Place<T>(string view, int x, int y) where T : Character
+        {
+            var character = Object.Instantiate(Resources.Load<GameObject>(view)).GetComponent<T>();
+            character.GetComponent<LocomotionComponent>().SnapToCell(Cell(x, y));
+            return character;
+        }
+
         private Hero PlaceKnight(int x, int y, int strikes = 6)
         {
             var knight = Place<Hero>("Views/Knight", x, y);
@@ -29,6 +51,8 @@ namespace Game.Tests
         }
 
         private NavigationNode Cell(int x, int y) => grid.GetNavigationNode(new GridNodeID(x, y));
+
+        private List<CardInstance> Hand => battleManager.CardsManager.EnumerateCardInHands().ToList();
 
         private void StartBattle(Hero knight, params Monster[] goblins)
         {

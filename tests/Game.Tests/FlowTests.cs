@@ -14,10 +14,10 @@ namespace Game.Tests
         public void AFlowCardPlayedFromTheHandAppliesItsEffectsToEachCharacterOfItsArea()
         {
             CardDescriptor shockwave = Card("Shockwave"), strike = Card("Strike");
-            var knight = PlaceHero("Views/Knight", 1, 1, shockwave, strike, strike, strike, strike);
-            var target = Place<Monster>("Views/Goblin", 2, 1);
-            var next = Place<Monster>("Views/Goblin", 3, 1);
-            var far = Place<Monster>("Views/Goblin", 5, 3);
+            var knight = PlaceHero("Knight", 1, 1, shockwave, strike, strike, strike, strike);
+            var target = Place<Monster>("Goblin", 2, 1);
+            var next = Place<Monster>("Goblin", 3, 1);
+            var far = Place<Monster>("Goblin", 5, 3);
             StartBattle(new[] { knight }, target, next, far);
 
             Play(shockwave, knight, target);
@@ -32,8 +32,8 @@ namespace Game.Tests
             CardDescriptor exhaustStrikes = Card("ExhaustStrikes", "[ { \"$type\": \"CardEngine.CardEffect.Loop\", \"loopPolicy\": \"WhileEffectConditionIsTrue\", " +
                 "\"effectConditions\": [ { \"$type\": \"CardEngine.CardCondition.HasCardInHand\", \"card\": \"Cards/Strike\" } ], " +
                 "\"effects\": [ { \"$type\": \"CardEngine.CardEffect.ExhaustCard\", \"exhaustType\": \"FromHand\", \"card\": \"Cards/Strike\" } ] } ]");
-            var knight = PlaceHero("Views/Knight", 1, 1, Card("Flurry"), exhaustStrikes, strike, strike, strike);
-            var goblin = Place<Monster>("Views/Goblin", 2, 1);
+            var knight = PlaceHero("Knight", 1, 1, Card("Flurry"), exhaustStrikes, strike, strike, strike);
+            var goblin = Place<Monster>("Goblin", 2, 1);
             StartBattle(new[] { knight }, goblin);
 
             Play(Card("Flurry"), knight, goblin);
@@ -47,8 +47,8 @@ namespace Game.Tests
         public void AnEarlyReturnStopsTheEffectsAfterIt()
         {
             CardDescriptor bash = Card("Bash");
-            var knight = PlaceHero("Views/Knight", 1, 1, bash, bash, Card("Mend"), Card("Mend"), Card("Mend"));
-            var goblin = Place<Monster>("Views/Goblin", 2, 1);
+            var knight = PlaceHero("Knight", 1, 1, bash, bash, Card("Mend"), Card("Mend"), Card("Mend"));
+            var goblin = Place<Monster>("Goblin", 2, 1);
             StartBattle(new[] { knight }, goblin);
 
             // Not upgraded: the sword's 4, then the early return.

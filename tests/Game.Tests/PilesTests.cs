@@ -12,26 +12,11 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// The scene of a battle as the start builds it, on the 6x4 grid of Views/Battle, with cards
-    /// written as JSON the way the shipped cards are. The heroes draw 5 cards at the start.
+    /// The battle grid's scene with decks of given cards, cards written as JSON the way the
+    /// shipped cards are. The heroes draw 5 cards at the start.
     /// </summary>
-    public abstract class CardBattle
+    public abstract class CardBattle : BattleGridTests
     {
-        protected readonly NavigationGridComponentBase grid;
-        protected readonly BattleManager battleManager;
-
-        protected CardBattle()
-        {
-            FrameLoop.Reset();
-            var scene = new GameObject("Managers");
-            scene.AddComponent<DecksManager>();
-            scene.AddComponent<CharactersManager>();
-            scene.AddComponent<CollisionManager>();
-            scene.AddComponent<PrefabPools>();
-            grid = Object.Instantiate(Resources.Load<GameObject>("Views/Battle")).GetComponent<NavigationGridComponentBase>();
-            battleManager = grid.GetComponentInChildren<BattleManager>();
-        }
-
         protected CardsManager Cards => battleManager.CardsManager;
 
         protected List<CardInstance> Hand => Cards.EnumerateCardInHands().ToList();
@@ -49,13 +34,6 @@ namespace Game.Tests
         }
 
         protected static CardDescriptor Card(string name) => Resources.Load<CardDescriptor>("Cards/" + name);
-
-        protected T Place<T>(string view, int x, int y) where T : Character
-        {
-            var character = Object.Instantiate(Resources.Load<GameObject>(view)).GetComponent<T>();
-            character.GetComponent<LocomotionComponent>().SnapToCell(grid.GetNavigationNode(new GridNodeID(x, y)));
-            return character;
-        }
 
         protected Hero PlaceHero(string view, int x, int y, params CardDescriptor[] deck)
         {
@@ -93,8 +71,8 @@ namespace Game.Tests
         public void ACardPilesCardPlayedFromTheHandCopiesACardOfTheHand()
         {
             CardDescriptor strike = Card("Strike");
-            var knight = PlaceHero("Views/Knight", 0, 1, Card("Mirror"), strike, strike, strike, strike);
-            StartBattle(new[] { knight }, Place<Monster>("Views/Goblin", 5, 1));
+            var knight = PlaceHero("Knight", 0, 1, Card("Mirror"), strike, strike, strike, strike);
+            StartBattle(new[] { knight }, Place<Monster>("Goblin", 5, 1));
             List<CardInstance> before = Hand;
 
             Play(Card("Mirror"), knight);
@@ -109,8 +87,8 @@ namespace Game.Tests
         public void SelectCardsFromStackShufflesTheDiscardPileUnderAShortDrawPile()
         {
             CardDescriptor strike = Card("Strike"), mend = Card("Mend"), focus = Card("Focus");
-            var knight = PlaceHero("Views/Knight", 0, 1, Card("Insight"), strike, strike, strike, strike);
-            StartBattle(new[] { knight }, Place<Monster>("Views/Goblin", 5, 1));
+            var knight = PlaceHero("Knight", 0, 1, Card("Insight"), strike, strike, strike, strike);
+            StartBattle(new[] { knight }, Place<Monster>("Goblin", 5, 1));
             Cards.AddCard(knight.DeckID, mend, CardDestination.Deck);
             Cards.AddCard(knight.DeckID, focus, CardDestination.Discard);
             Cards.AddCard(knight.DeckID, focus, CardDestination.Discard);
@@ -131,11 +109,11 @@ namespace Game.Tests
             CardDescriptor expression = Card("GenerateExpression", generate.Replace("{0}", "Mend").Replace("{1}", "\"quantityType\": \"Expression\", \"numberOfCopiesExpression\": { \"expressionString\": \"1 + 1\" }"));
             CardDescriptor perHero = Card("GeneratePerHero", generate.Replace("{0}", "Focus").Replace("{1}", "\"quantityType\": \"OnePerHeroes\""));
             CardDescriptor perOtherHero = Card("GeneratePerOtherHero", generate.Replace("{0}", "Spark").Replace("{1}", "\"quantityType\": \"OnePerOtherHeroes\""));
-            var knight = PlaceHero("Views/Knight", 0, 1, fixNumber, expression, perHero, perOtherHero, Card("Bash"));
-            var mage = PlaceHero("Views/Mage", 0, 2);
+            var knight = PlaceHero("Knight", 0, 1, fixNumber, expression, perHero, perOtherHero, Card("Bash"));
+            var mage = PlaceHero("Mage", 0, 2);
             GameManagers.GetManager<CharactersManager>().RegisterCharacter(knight);
             GameManagers.GetManager<CharactersManager>().RegisterCharacter(mage);
-            StartBattle(new[] { knight, mage }, Place<Monster>("Views/Goblin", 5, 1));
+            StartBattle(new[] { knight, mage }, Place<Monster>("Goblin", 5, 1));
 
             Play(fixNumber, knight);
             Play(expression, knight);
@@ -158,8 +136,8 @@ namespace Game.Tests
             CardDescriptor discard = Card("ChooseDiscard", drawAndChoose.Replace("{0}", "GotoDiscardStack"));
             CardDescriptor exhaust = Card("ChooseExhaust", drawAndChoose.Replace("{0}", "Exhausted"));
             CardDescriptor strike = Card("Strike"), mend = Card("Mend");
-            var knight = PlaceHero("Views/Knight", 0, 1, back, discard, exhaust, strike, strike);
-            StartBattle(new[] { knight }, Place<Monster>("Views/Goblin", 5, 1));
+            var knight = PlaceHero("Knight", 0, 1, back, discard, exhaust, strike, strike);
+            StartBattle(new[] { knight }, Place<Monster>("Goblin", 5, 1));
             for (int i = 0; i < 6; i++)
             {
                 Cards.AddCard(knight.DeckID, mend, CardDestination.Deck);
