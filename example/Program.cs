@@ -26,7 +26,11 @@ public static partial class Program
 		{
 			return;
 		}
-		SetUpMovementAndPropagation(battleManager.NavigationGridComponent, GameManagers.GetManager<DecksManager>(), heroes[0], heroes[1]);
+		var grid = battleManager.NavigationGridComponent;
+		var decksManager = GameManagers.GetManager<DecksManager>();
+		goblins = AddBomber(grid, goblins);
+		SetUpMovementAndPropagation(grid, decksManager, heroes[0], heroes[1]);
+		GivePileCards(decksManager, battleManager, heroes[0], heroes[1]);
 		AddDebugTools(GameManagers.GetManager<CharactersManager>().gameObject);
 		battleManager.onBattleEnd.AddListener(result => Console.WriteLine("Battle over: " + result));
 		StartBattleInSector(battleManager, heroes, goblins);
@@ -77,6 +81,21 @@ public static partial class Program
 	}
 
 	/// <summary>
+	/// Adds the cards to the hero's deck (a new deck for a hero with none).
+	/// </summary>
+	private static void GiveDeck(DecksManager decksManager, Hero hero, params string[] cards)
+	{
+		if (hero.DeckID == default)
+		{
+			hero.DeckID = DeckID.Generate();
+		}
+		foreach (string card in cards)
+		{
+			decksManager.AddCardToDeck(hero.DeckID, Resources.Load<CardDescriptor>("Cards/" + card), CardInstanceType.PermanentCard);
+		}
+	}
+
+	/// <summary>
 	/// The player's choice: the first card in hand this hero can play, on the first valid target.
 	/// </summary>
 	private static bool PlayFirstPlayableCard(Hero hero, BattleManager battleManager)
@@ -93,8 +112,10 @@ public static partial class Program
 			int lifeBefore = hero.LifeComponent.Life;
 			PrintPreview(battleManager, cardLogic, hero, target);
 			Console.WriteLine($"{hero.name} plays {card.CardDescriptor.name}" + (target?.character != null ? " on " + target.character.name : ""));
+			var piles = Piles(battleManager);
 			UniTask<bool> play = cardLogic.Play(hero, target != null ? new TargetList(target) : null, battleManager);
 			FrameLoop.RunUntil(() => play.Status != UniTaskStatus.Pending, 100000);
+			LogPiles(piles, card, battleManager);
 			if (hero.LifeComponent.Life > lifeBefore)
 			{
 				Console.WriteLine($"{hero.name} heals to {hero.LifeComponent.Life}/{hero.LifeComponent.MaxLife}");

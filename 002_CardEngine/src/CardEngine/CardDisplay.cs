@@ -415,7 +415,7 @@ namespace CardEngine
                     foreach (var character in validUsers)
                     {
                         var gameObject = Instantiate(badgesTemplate, heroBadgesLayout.transform);
-                        gameObject.GetComponentInChildren<LocalizeStringEvent>().StringReference = character.GetCharacterName();
+                        gameObject.GetComponentInChildren<LocalizeStringEvent>(true).StringReference = character.GetCharacterName();
                         gameObject.SetActive(true);
                     }
                     heroBadgesLayout.SetActive(true);
