@@ -92,7 +92,11 @@ namespace EVROLIN
 
         public void OnPositionChangedByCard()
         {
-            Debug.Log($"{name} stands on {NavigationAnchor.CurrentCell}");
+            // A preview copy moves without telling it.
+            if (OriginalCharacter == (ICharacter)this)
+            {
+                Debug.Log($"{name} stands on {NavigationAnchor.CurrentCell}");
+            }
         }
         public virtual LocalizedString GetCharacterName() => characterName;
     }

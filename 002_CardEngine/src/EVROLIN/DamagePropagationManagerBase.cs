@@ -382,7 +382,11 @@ namespace EVROLIN
         {
             if (character != null)
             {
-                Debug.Log($"Electricity strikes {character.name} on {character.NavigationAnchor.CurrentCell} for {electricDamage}");
+                // The preview battle strikes its copies without telling it.
+                if (!(battleManager is Battle.PreviewBattleManager))
+                {
+                    Debug.Log($"Electricity strikes {character.name} on {character.NavigationAnchor.CurrentCell} for {electricDamage}");
+                }
                 character.LifeComponent.ApplyDamage(new DamageContext(electricDamage, null, null, DamageType.Electric));
             }
         }

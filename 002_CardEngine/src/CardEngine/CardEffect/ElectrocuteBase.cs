@@ -65,9 +65,9 @@ namespace CardEngine.CardEffect {
 
             int range = electrocutionRange.Evaluate(new ContextAllocator<CardEffectExpressionContext>(() => { return new CardEffectExpressionContext(effectContext); }));
 
-            // A range of 0 stands for the global propagation distance in the text shown, while the
-            // raw 0 is what is passed to ElectrocuteFromCell.
-            int smartStringRange = range == 0 ? effectContext.DamagePropagationManager.ElectricityPropagationDistance : range;
+            // A range of 0 stands for the battle's propagation distance in the text shown (0 with no
+            // battle), while the raw 0 is what is passed to ElectrocuteFromCell.
+            int smartStringRange = range == 0 ? effectContext.DamagePropagationManager?.ElectricityPropagationDistance ?? 0 : range;
             int biggestSmartStringRange = smartStringRange;
 
             // With weapon damage chosen but no card user, no damage is dealt and no damage

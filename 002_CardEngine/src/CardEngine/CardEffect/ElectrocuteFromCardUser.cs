@@ -86,23 +86,26 @@ namespace CardEngine.CardEffect
             int range = electrocutionRange.Evaluate(new ExpressionEngine.ContextAllocator<CardEffectExpressionContext>(()=>new CardEffectExpressionContext(effectContext)));
             previewContext?.SetSmartStringArg(rangeToken, range);
             
-            // Weapon-based damage needs a card user. With None the block still runs, and it still
-            // reads CardUser for the starting cell.
+            // Weapon-based damage needs a card user. With None the block still runs for the text,
+            // and the chain, which starts from the user's cell, needs a user.
             if ( applyWeaponDamage == WeaponDamageType.None || effectContext.CardUser != null )
             {
                 int finalElectrocuteDamage = ComputeBaseDamage(effectContext);
-                var startingPosition = effectContext.CardUser.NavigationAnchor.CurrentCell.GetPosition();
-                // Previews always start from the user's cell; the weapon tip is only used as the
-                // visual start in real play.
-                if ( previewContext == null && startOnWeaponTip)
+                if (effectContext.CardUser != null)
                 {
-                    if (effectContext.Weapon != null)
+                    var startingPosition = effectContext.CardUser.NavigationAnchor.CurrentCell.GetPosition();
+                    // Previews always start from the user's cell; the weapon tip is only used as the
+                    // visual start in real play.
+                    if ( previewContext == null && startOnWeaponTip)
                     {
-                        startingPosition = effectContext.Weapon.GetWeaponTipTransform().position;
+                        if (effectContext.Weapon != null)
+                        {
+                            startingPosition = effectContext.Weapon.GetWeaponTipTransform().position;
+                        }
                     }
+                    effectContext.DamagePropagationManager.ElectrocuteFromCell( effectContext.CardUser.NavigationAnchor.CurrentCell, startingPosition,
+                        finalElectrocuteDamage, range, characterFilter, effectContext.characterDamaged, previewContext);
                 }
-                effectContext.DamagePropagationManager.ElectrocuteFromCell( effectContext.CardUser.NavigationAnchor.CurrentCell, startingPosition,
-                    finalElectrocuteDamage, range, characterFilter, effectContext.characterDamaged, previewContext);
                 previewContext?.SetSmartStringArg(descriptionToken,
                     string.Format("<color=red>{0}</color>", finalElectrocuteDamage));
             }

@@ -26,6 +26,11 @@ namespace CardEngine.CardEffect
 
         protected override async UniTask OnApplyEffect(CardEffectContext effectContext, PreviewContext previewContext, CancellationToken cancellationToken = default)
         {
+            // The text of a card shown with no user has no one to move.
+            if (effectContext.CardUser == null)
+            {
+                return;
+            }
             var destination = ComputeFleeDestination(effectContext, out var fleeRotation);
             // If no destination was found, the user's own cell comes back, so no move is made and
             // no triggers fire.
