@@ -62,6 +62,13 @@ public static partial class Program
 			int life = character.LifeComponent.Life;
 			changes.Add($"heal {character.name} by {heal} ({life} -> {life + heal})");
 		}
+		if (result.PathCells.Count > 0)
+		{
+			changes.Add($"move to {result.PathCells[result.PathCells.Count - 1]}");
+		}
+		changes.AddRange(result.PushDestinations.Select(cell => $"push to {cell}"));
+		changes.AddRange(result.Fires.Select(fire => $"burn {fire.Key} for {fire.Value}"));
+		changes.AddRange(result.Electrocutions.Select(hit => $"electrocute {hit.Key} for {hit.Value}"));
 		string on = target?.character != null ? " on " + target.character.name : "";
 		Console.WriteLine($"{cardLogic.CardDescriptor.name}{on} would " + (changes.Count > 0 ? string.Join(", ", changes) : "change no life"));
 	}

@@ -17,6 +17,7 @@ namespace Battle
     public class PreviewBattleManager : BattleManagerBase
     {
         private readonly Dictionary<ICharacter, PreviewCharacter> copies = new Dictionary<ICharacter, PreviewCharacter>();
+        private readonly List<GameObject> props = new List<GameObject>();
 
         public override CardsManagerBase CardsManagerBase => GetComponent<PreviewCardsManager>();
 
@@ -34,8 +35,8 @@ namespace Battle
         }
 
         /// <summary>
-        /// Gives each copy the attributes and the cell of the character it stands for, and this
-        /// battle the attributes of the real one.
+        /// Gives each copy the attributes and the cell of the character it stands for, this battle
+        /// the attributes of the real one, and its grid copies of the real one's props.
         /// </summary>
         public void Sync()
         {
@@ -51,6 +52,33 @@ namespace Battle
                 battleMonsters.Add(SyncCopy(monster, copies.TryGetValue(monster, out PreviewCharacter copy) ? copy : CreateCopy(monster)));
             }
             GetComponent<AttributesComponent>().CopyFrom(battle.GetComponent<AttributesComponent>());
+            SyncProps(battle.NavigationGridComponent);
+        }
+
+        /// <summary>
+        /// Makes again the preview copies (IPreviewComponentFactory) of the props standing on the
+        /// battle's grid, each on its cell, such as flammable props as they stand (idle or burned).
+        /// </summary>
+        private void SyncProps(NavigationGridComponentBase battleGrid)
+        {
+            foreach (GameObject prop in props)
+            {
+                prop.GetComponent<NavigationAnchorComponentBase>().SetCurrentCell(NavigationNode.invalid);
+                Destroy(prop);
+            }
+            props.Clear();
+            foreach (MonoBehaviour component in FindObjectsOfType<MonoBehaviour>())
+            {
+                if (component is IPreviewComponentFactory factory && component.TryGetComponent(out NavigationAnchorComponentBase anchor)
+                    && anchor.CurrentCell.IsValid() && anchor.CurrentCell.NavigationGridComponent == battleGrid)
+                {
+                    GameObject prop = new GameObject(component.name);
+                    prop.transform.SetParent(transform);
+                    prop.AddComponent<NavigationAnchorComponentBase>().SetCurrentCell(ToPreviewCell(anchor.CurrentCell));
+                    factory.CreatePreviewComponent(prop);
+                    props.Add(prop);
+                }
+            }
         }
 
         private PreviewCharacter CreateCopy(ICharacter character)
