@@ -4,6 +4,8 @@ using CardEngine;
 using CardEngine.CardEffect;
 using Cysharp.Threading.Tasks;
 using EVROLIN;
+using EVROLIN.Navigation;
+using EVROLIN.WorldMap;
 using UnityEngine;
 using Xunit;
 
@@ -55,6 +57,24 @@ namespace Game.Tests
             Assert.Equal(2, scene.goblin.LifeComponent.Life);
             Assert.False(died);
             Assert.True(scene.battleManager.IsInBattle());
+        }
+
+        [Fact]
+        public void APreviewOfAFireCardBurnsACopyOfAPropAndLeavesThePropUnburnt()
+        {
+            new GameObject("Pools").AddComponent<PrefabPools>();
+            NavigationGridComponentBase grid = scene.battleManager.NavigationGridComponent;
+            NavigationNode cell = grid.GetNavigationNode(new GridNodeID(2, 2));
+            var crate = grid.GetComponent<WorldMapComponent>().AddPrefabToWorldMap(Resources.Load<GameObject>("Views/Crate"), cell.GetPosition(), cell.GetRotation(), true).GetComponent<FlammableComponent>();
+            var firebomb = new CardLogic(scene.AddCard("Firebomb"));
+
+            // The crate is next to the goblin, within the bomb's reach; each preview burns a fresh copy.
+            for (int i = 0; i < 2; i++)
+            {
+                PreviewContext preview = scene.preview.PreviewCard(firebomb, scene.knight, new TargetList(new Target(scene.goblin)));
+                Assert.Equal(new[] { cell.GetPosition() }, preview.Fires.Select(fire => fire.Key.GetPosition()));
+            }
+            Assert.True(crate.IsIdle);
         }
 
         [Fact]
