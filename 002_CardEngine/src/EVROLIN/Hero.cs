@@ -52,7 +52,9 @@ namespace EVROLIN
         private void OnEnable()
         {
             if (IsPartOfTheGroup())
+            {
                 GameManagers.TryGetManager<CharactersManager>()?.RegisterCharacter(this);
+            }
         }
 
         public HeroType GetHeroType() => heroType;
@@ -74,7 +76,9 @@ namespace EVROLIN
         {
             var decksManager = GameManagers.GetManager<DecksManager>();
             foreach (var card in signatureCards)
+            {
                 decksManager.AddCardToDeck(DeckID, card, cardInstanceType);
+            }
         }
 
         /// <summary>
@@ -95,7 +99,9 @@ namespace EVROLIN
             saveData.deckId = DeckID;
             saveData.deck.Clear();
             foreach (var card in GameManagers.GetManager<DecksManager>().EnumerateCards(DeckID))
+            {
                 saveData.deck.Add(new RunSaveData.CardData { cardDescriptor = card.CardDescriptor.name, cardInstanceType = card.CardInstanceType, upgradeLevel = card.GetUpgradeLevel() });
+            }
             GetComponent<AttributesComponent>().WriteToSaveData(saveData.attributesSaveData, false);
             saveData.leftHandWeapon = WriteWeapon(leftHandWeapon);
             saveData.rightHandWeapon = WriteWeapon(rightHandWeapon);
@@ -115,7 +121,9 @@ namespace EVROLIN
             {
                 var cardInstance = decksManager.AddCardToDeck(DeckID, Resources.Load<CardDescriptor>("Cards/" + card.cardDescriptor), card.cardInstanceType);
                 if (card.upgradeLevel > 0)
+                {
                     cardInstance.UpgradeCard(card.upgradeLevel, LifeSpan.Permanent, 0);
+                }
             }
             GetComponent<AttributesComponent>().InitializeFromSaveData(saveData.attributesSaveData);
             leftHandWeapon = ReadWeapon(leftHandWeapon, saveData.leftHandWeapon);
@@ -125,7 +133,9 @@ namespace EVROLIN
         private static HeroWeapon.SaveData WriteWeapon(HeroWeapon weapon)
         {
             if (weapon == null)
+            {
                 return null;
+            }
             var saveData = new HeroWeapon.SaveData();
             weapon.WriteToSaveData(saveData);
             return saveData;
@@ -143,7 +153,9 @@ namespace EVROLIN
                 weapon = null;
             }
             if (saveData == null)
+            {
                 return null;
+            }
             if (weapon == null)
             {
                 weapon = Instantiate(SaveManager.Instance.FindPrefab(saveData.prefabId), transform).GetComponent<HeroWeapon>();

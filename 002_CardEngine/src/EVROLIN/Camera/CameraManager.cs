@@ -40,7 +40,9 @@ namespace EVROLIN.Camera
         public bool TryPushDefaultCameraMode()
         {
             if (!defaultMode.IsEmpty && modes.Contains(defaultMode))
+            {
                 return false;
+            }
             defaultMode = PushCameraMode();
             return true;
         }

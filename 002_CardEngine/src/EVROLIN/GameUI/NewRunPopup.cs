@@ -39,7 +39,9 @@ namespace EVROLIN.GameUI
 			selectedPier = popupParameters.defaultSelection;
 			piers.Clear();
 			if (popupParameters.defaultSelection != null)
+			{
 				piers.Add(popupParameters.defaultSelection);
+			}
 
 			var worldMap = GameManagers.WorldMap.GetComponent<WorldMapComponent>();
 			foreach (var cell in worldMap.HeightMap.Landmarks())
@@ -47,7 +49,9 @@ namespace EVROLIN.GameUI
 				var startingPosition = cell.landmark.prefab.GetComponentInChildren<StartingPosition>(true);
 				if (startingPosition != null && worldMap.GetSector(cell.coordinates).IsCharted()
 				    && (popupParameters.defaultSelection == null || popupParameters.defaultSelection.Coordinates != cell.coordinates))
+				{
 					piers.Add(worldMap.BuildPoiContentReference(cell, startingPosition));
+				}
 			}
 		}
 
@@ -67,7 +71,9 @@ namespace EVROLIN.GameUI
 			inventoryManager.RemoveWeapon(weapon);
 			parameters.hero.EquipWeapon(weapon, HeroWeapon.Hand.Any);
 			if (replaced != null)
+			{
 				inventoryManager.AddWeapon(replaced);
+			}
 		}
 
 		public void Confirm()

@@ -75,7 +75,9 @@ namespace EVROLIN.Save
             foreach (var heroData in heroes)
             {
                 if (heroData.heroObject != null)
+                {
                     heroData.heroObject.GetComponent<Hero>().WriteToSaveData(heroData);
+                }
             }
             GameManagers.TryGetManager<ProgressionManager>()?.WriteToSaveData(progressionManagerData);
         }

@@ -20,7 +20,9 @@ namespace EVROLIN.Save
         private void OnDestroy()
         {
             if (Instance == this)
+            {
                 Instance = null;
+            }
         }
 
         /// <summary>

@@ -26,17 +26,23 @@ namespace EVROLIN.WorldMap
         {
             var worldMap = GameManagers.WorldMap.GetComponent<WorldMapComponent>();
             if (worldMap.IsStreaming)
+            {
                 return;
+            }
 
             var grid = worldMap.GetComponent<NavigationGridComponentBase>();
             foreach (var (waiting, onLeave) in waitingObjects)
             {
                 if (waiting == null || waiting.transform.parent != waitingArea)
+                {
                     continue;
+                }
 
                 waiting.transform.SetParent(worldMap.transform, true);
                 if (waiting.TryGetComponent<LocomotionComponent>(out var locomotion))
+                {
                     locomotion.SnapToCell(grid.FindNodeFromPosition(waiting.transform.position));
+                }
                 onLeave?.Invoke();
             }
             Destroy(gameObject);

@@ -49,7 +49,9 @@ namespace EVROLIN.WorldMap
             foreach (var cell in worldMap.HeightMap.Landmarks())
             {
                 if (cell.coordinates == coordinates)
+                {
                     return worldMap.BuildPoiContentReference(cell, cell.landmark.prefab.transform);
+                }
             }
             return null;
         }

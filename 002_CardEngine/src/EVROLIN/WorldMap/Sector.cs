@@ -31,13 +31,17 @@ namespace EVROLIN.WorldMap
             var clearedSectors = RunSaveData.ActiveSave.clearedSectors;
             clearedSectors.Remove(coordinates);
             if (cleared)
+            {
                 clearedSectors.Add(coordinates);
+            }
         }
 
         public void AddToCastAwayHeroes(Hero hero)
         {
             if (!waitingHeroes.Contains(hero))
+            {
                 waitingHeroes.Add(hero);
+            }
         }
 
         public void RemoveFromCastAwayHeroes(Hero hero)

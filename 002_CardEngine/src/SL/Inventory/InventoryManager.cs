@@ -42,7 +42,9 @@ namespace SL.Inventory
         public void ClearInventory()
         {
             foreach (var weapon in weapons)
+            {
                 Destroy(weapon.gameObject);
+            }
             weapons.Clear();
             itemCards.Clear();
         }
