@@ -43,7 +43,9 @@ namespace SL.Inventory
         public void ClearInventory()
         {
             foreach (var weapon in weapons)
+            {
                 Destroy(weapon.gameObject);
+            }
             weapons.Clear();
             itemCards.Clear();
             items.Clear();
