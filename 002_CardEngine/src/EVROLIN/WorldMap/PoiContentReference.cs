@@ -62,7 +62,7 @@ namespace EVROLIN.WorldMap
         public GameObject PoiPrefab => content;
 
         /// <summary>
-        /// The tile of the height map the landmark stands on.
+        /// The tile of the height map the landmark stands on, or null when the height map has none there.
         /// </summary>
         public HeightMapCell PoiCell
         {
@@ -73,7 +73,7 @@ namespace EVROLIN.WorldMap
                     if (cell.coordinates == coordinates)
                         return cell;
                 }
-                return new HeightMapCell { coordinates = coordinates };
+                return null;
             }
         }
     }
