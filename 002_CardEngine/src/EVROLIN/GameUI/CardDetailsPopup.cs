@@ -188,7 +188,7 @@ namespace EVROLIN.GameUI
 			// disabled button.
 			foreach (RunSaveData.HeroData heroData in progressionManager.RunSaveData.EnumerateHeroData())
 			{
-				if (deckToSkip.IsSet() && heroData.deckID == deckToSkip)
+				if (deckToSkip.IsSet() && heroData.deckId == deckToSkip)
 				{
 					continue;
 				}
@@ -215,7 +215,7 @@ namespace EVROLIN.GameUI
 					if (addToHeroDeck)
 					{
 						b.interactable = true;
-						b.onClick.AddListener(() => onButtonClick(heroData.deckID));
+						b.onClick.AddListener(() => onButtonClick(heroData.deckId));
 					}
 					else
 					{
