@@ -126,6 +126,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AMonsterWalksAroundADeadHeroToTheLivingOne()
+        {
+            var knight = PlaceKnight(0, 1);
+            var mage = Place<Hero>("Views/Mage", 1, 1);
+            var goblin = Place<Monster>("Views/Goblin", 2, 1);
+            battleManager.StartBattle(new[] { knight, mage }, new[] { goblin });
+            Assert.True(FrameLoop.RunUntil(() => battleManager.IsInPhase(TurnPhase.HeroesTurn), 600));
+            mage.LifeComponent.Kill(default);
+
+            EndHeroesTurn();
+            // Three steps round the Mage's cell, to one of the two free cells next to the Knight.
+            Assert.Contains(goblin.NavigationAnchor.CurrentCell, new[] { Cell(0, 0), Cell(0, 2) });
+            Assert.Equal((19, 0), (knight.LifeComponent.Life, knight.LifeComponent.Armor));
+        }
+
+        [Fact]
         public void ACardIsRefusedToAUserItsUserKindRejectsAndWithoutAValidTarget()
         {
             var knight = PlaceKnight(1, 1);
