@@ -104,8 +104,12 @@ namespace UnityEngine.Localization
 			return (string)entries[entry];
 		}
 
-		/// <summary>Adds the variable, or replaces the one already under that name.</summary>
-		public new void Add(string name, IVariable variable) => this[name] = variable;
+		/// <summary>Adds the variable, or replaces the one already under that name; the text is refreshed.</summary>
+		public new void Add(string name, IVariable variable)
+		{
+			this[name] = variable;
+			RefreshString();
+		}
 	}
 }
 

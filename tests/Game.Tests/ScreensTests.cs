@@ -145,7 +145,7 @@ namespace Game.Tests
             Assert.Equal(new[] { "Magic wand", "Deals 3 magic damage.", "Magic damage: the magic of the weapon the hero uses." }, Texts(popup).Take(3));
             // Both heroes have a free left hand: one button each, the Knight's first.
             Button[] buttons = popup.GetComponentsInChildren<Button>();
-            Assert.Equal(2, buttons.Length);
+            Assert.Equal(new[] { "Equip on Knight", "Equip on Mage" }, buttons.Select(button => button.GetComponentInChildren<TextMeshProUGUI>().text));
             buttons[0].onClick.Invoke();
             FrameLoop.RunFrame();
             Assert.Same(wand, knight.LeftHandWeapon);
