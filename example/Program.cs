@@ -55,7 +55,7 @@ public static partial class Program
 			ActiveDiscardOnce(battleManager);
 			if (turn == 1)
 			{
-				ShowScreens(knight, mage);
+				ShowScreens(knight, mage, goblins[0]);
 			}
 			foreach (Hero hero in new[] { knight, mage })
 			{

@@ -1,6 +1,6 @@
-// The screens of the start: after the first turn's draw the player opens, as the game's buttons would, the hero details
-// of the Knight, the weapon details of the Mage's wand and the deck transfer from the Mage to the Knight (answered
-// "keep"); each screen prints its texts and its buttons. The health bars over the characters print their own changes.
+// The screens of the start: after the first turn's draw the player opens, as the game's buttons would, a Goblin's
+// character panel, the hero details of the Knight, the weapon details of the Mage's wand and the deck transfer from
+// the Mage to the Knight (answered "keep"); each screen prints its texts and its buttons. The health bars over the characters print their own changes.
 using System;
 using EVROLIN;
 using GameUI;
@@ -11,15 +11,18 @@ using Object = UnityEngine.Object;
 
 public static partial class Program
 {
-	private static void ShowScreens(Hero knight, Hero mage)
+	private static void ShowScreens(Hero knight, Hero mage, Monster goblin)
 	{
 		if (GameManagers.TryGetManager<PrefabPreviewManager>() == null)
 		{
 			new GameObject("PrefabPreviewManager").AddComponent<PrefabPreviewManager>();
 		}
 
-		// The battle's character panel shows the Knight; its details button opens the hero details.
+		// The battle's character panel shows the character the player clicks: a Goblin, then the Knight, whose details
+		// button opens the hero details.
 		var panel = Object.Instantiate(Resources.Load<CharacterInformation>("Views/UI/CharacterInformation"));
+		panel.DisplayCharacterInformation(goblin, showStatsPanel: true);
+		PrintScreen("Character panel", panel.gameObject);
 		panel.DisplayCharacterInformation(knight);
 		var heroDetails = Popup.CreateAndOpen(Resources.Load<HeroDetailsPopup>("Views/UI/HeroDetailsPopup"), new HeroDetailsPopup.PopupParameters { characterInformation = panel });
 		PrintScreen("Hero details", heroDetails.gameObject);

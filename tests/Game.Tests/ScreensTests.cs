@@ -76,6 +76,29 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheCharacterPanelListsAMonstersNextActionAndDropsItForTheNextCharacter()
+        {
+            var goblin = Place<Monster>("Views/Goblin", 5, 1);
+            var knight = Place<Hero>("Views/Knight", 0, 1);
+            var panel = Object.Instantiate(Resources.Load<CharacterInformation>("Views/UI/CharacterInformation"));
+            int recruits = 0;
+
+            panel.DisplayCharacterInformation(goblin, showStatsPanel: true, onRecruit: () => recruits++);
+            Assert.Contains("Goblin Bite", Texts(panel));
+            Assert.Contains("Deal <color=red>3</color> damage to a hero within 1 cell.", Texts(panel));
+            // Threat is shown for heroes only.
+            Assert.False(panel.transform.Find("ArmorAndAggro/Aggro").gameObject.activeSelf);
+            panel.GetComponentsInChildren<Button>().Single().onClick.Invoke();
+            Assert.Equal(1, recruits);
+
+            panel.DisplayCharacterInformation(knight, showStatsPanel: true);
+            FrameLoop.RunFrame();
+            Assert.DoesNotContain("Goblin Bite", Texts(panel));
+            Assert.Empty(panel.GetComponentsInChildren<Button>());
+            Assert.True(panel.transform.Find("ArmorAndAggro/Aggro").gameObject.activeSelf);
+        }
+
+        [Fact]
         public void AHealthBarFollowsDamageInTheHeroesTurnAndGoesAwayOnDeath()
         {
             var knight = Place<Hero>("Views/Knight", 0, 1);

@@ -1,5 +1,6 @@
 namespace GameUI
 {
+    using System.Collections.Generic;
     using CardEngine;
     using CardEngine.CardEffect;
     using EVROLIN;
@@ -20,6 +21,11 @@ namespace GameUI
         {
             actionName.StringReference = action.CardName;
             actionDescription.StringReference = action.CardSummary;
+            // The numbers of the action's text, as the monster would play it.
+            var args = new Dictionary<string, string>();
+            actionDescription.StringReference.Arguments = new object[] { args };
+            new CardInstance(default, CardInstanceId.Generate(), action, CardInstanceType.PreviewCard).PrepareSmartStringArgs(actionDescription.StringReference, args, monster, null, GameManagers.TryGetManager<Battle.BattleManager>());
+            actionDescription.StringReference.RefreshString();
         }
 
         public void Setup(Monster monster, CharacterTriggeredEffects passiveSkill)
