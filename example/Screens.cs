@@ -1,6 +1,7 @@
 // The screens of the start: after the first turn's draw the player opens, as the game's buttons would, a Goblin's
 // character panel, the hero details of the Knight, the weapon details of the Mage's wand and the deck transfer from
-// the Mage to the Knight (answered "keep"); each screen prints its texts and its buttons. The health bars over the characters print their own changes.
+// the Mage to the Knight (answered "keep"); each screen prints its texts and its buttons. The health bars over the
+// characters print their own changes.
 using System;
 using EVROLIN;
 using GameUI;
