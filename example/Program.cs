@@ -1,6 +1,6 @@
-// The start: plays the Unity player's part. It builds the scene a battle stands on from the shipped data (the managers,
-// the grid, two heroes with a deck each, two goblins), runs the frame loop, and gives the player's input with fixed
-// choices: in the heroes' turn each hero plays the first playable card on its first valid target until none is left.
+// The start: plays the Unity player's part. It builds the run's scene from the shipped data (Run.cs: the managers, the
+// island, the heroes of the run, two goblins), runs the frame loop, and gives the player's input with fixed choices:
+// in the heroes' turn each hero plays the first playable card on its first valid target until none is left.
 using System;
 using System.Linq;
 using Battle;
@@ -21,28 +21,19 @@ public static partial class Program
 		Boot();
 		// A fixed seed makes the shuffles, and so the run, the same every time.
 		Random.InitState(1);
-		var scene = new GameObject("Managers");
-		var decksManager = scene.AddComponent<DecksManager>();
-		var charactersManager = scene.AddComponent<CharactersManager>();
-		scene.AddComponent<CollisionManager>();
-		scene.AddComponent<PrefabPools>();
-		var grid = Object.Instantiate(Resources.Load<GameObject>("Views/Battle")).GetComponent<NavigationGridComponentBase>();
-		var battleManager = grid.GetComponentInChildren<BattleManager>();
-
-		var knight = Place<Hero>(grid, "Knight", "Knight", 0, 1);
-		var mage = Place<Hero>(grid, "Mage", "Mage", 0, 2);
-		var goblins = new[] { Place<Monster>(grid, "Goblin", "Goblin 1", 5, 1), Place<Monster>(grid, "Goblin", "Goblin 2", 5, 2) };
+		BattleManager battleManager = StartRun(out Hero[] heroes, out Monster[] goblins);
+		if (battleManager == null)
+		{
+			return;
+		}
+		var grid = battleManager.NavigationGridComponent;
+		var decksManager = GameManagers.GetManager<DecksManager>();
 		goblins = AddBomber(grid, goblins);
-		GiveDeck(decksManager, knight, "Strike", "Strike", "Strike", "Strike", "Focus", "Mend");
-		GiveDeck(decksManager, mage, "Spark", "Spark", "Spark", "Mend", "Mend", "Focus");
-		SetUpMovementAndPropagation(grid, decksManager, knight, mage);
-		GivePileCards(decksManager, battleManager, knight, mage);
-		charactersManager.RegisterCharacter(knight);
-		charactersManager.RegisterCharacter(mage);
-		AddDebugTools(scene);
-
+		SetUpMovementAndPropagation(grid, decksManager, heroes[0], heroes[1]);
+		GivePileCards(decksManager, battleManager, heroes[0], heroes[1]);
+		AddDebugTools(GameManagers.GetManager<CharactersManager>().gameObject);
 		battleManager.onBattleEnd.AddListener(result => Console.WriteLine("Battle over: " + result));
-		battleManager.StartBattle(new[] { knight, mage }, goblins);
+		StartBattleInSector(battleManager, heroes, goblins);
 		for (int turn = 1; turn <= MaxTurns; turn++)
 		{
 			FrameLoop.RunUntil(() => !battleManager.IsInBattle() || battleManager.IsInPhase(TurnPhase.HeroesTurn), 100000);
@@ -51,13 +42,13 @@ public static partial class Program
 				break;
 			}
 			Console.WriteLine($"-- Turn {turn}: hand {string.Join(", ", battleManager.CardsManager.EnumerateCardInHands().Select(c => c.CardDescriptor.name))}");
-			PrintHand(battleManager, knight, mage);
+			PrintHand(battleManager, heroes[0], heroes[1]);
 			ActiveDiscardOnce(battleManager);
 			if (turn == 1)
 			{
-				ShowScreens(knight, mage, goblins[0]);
+				ShowScreens(battleManager, heroes[0], heroes[1], goblins[0]);
 			}
-			foreach (Hero hero in new[] { knight, mage })
+			foreach (Hero hero in heroes)
 			{
 				while (battleManager.IsInBattle() && PlayFirstPlayableCard(hero, battleManager))
 				{
@@ -70,6 +61,7 @@ public static partial class Program
 			}
 		}
 		Console.WriteLine(battleManager.IsInBattle() ? $"No winner after {MaxTurns} turns." : "Winner: " + battleManager.Result);
+		EndRun(battleManager);
 	}
 
 	private static T Place<T>(NavigationGridComponentBase grid, string view, string name, int x, int y) where T : Character
@@ -77,15 +69,26 @@ public static partial class Program
 		var character = Object.Instantiate(Resources.Load<GameObject>("Views/" + view)).GetComponent<T>();
 		character.name = name;
 		character.GetComponent<LocomotionComponent>().SnapToCell(grid.GetNavigationNode(new GridNodeID(x, y)));
-		var life = character.LifeComponent;
-		life.onDamage.AddListener(damage => Console.WriteLine($"{character.name} takes {damage} damage ({life.Life}/{life.MaxLife})"));
-		life.onDie.AddListener(() => Console.WriteLine($"{character.name} dies"));
+		Watch(character);
 		return character;
 	}
 
+	private static void Watch(Character character)
+	{
+		var life = character.LifeComponent;
+		life.onDamage.AddListener(damage => Console.WriteLine($"{character.name} takes {damage} damage ({life.Life}/{life.MaxLife})"));
+		life.onDie.AddListener(() => Console.WriteLine($"{character.name} dies"));
+	}
+
+	/// <summary>
+	/// Adds the cards to the hero's deck (a new deck for a hero with none).
+	/// </summary>
 	private static void GiveDeck(DecksManager decksManager, Hero hero, params string[] cards)
 	{
-		hero.DeckID = DeckID.Generate();
+		if (hero.DeckID == default)
+		{
+			hero.DeckID = DeckID.Generate();
+		}
 		foreach (string card in cards)
 		{
 			decksManager.AddCardToDeck(hero.DeckID, Resources.Load<CardDescriptor>("Cards/" + card), CardInstanceType.PermanentCard);

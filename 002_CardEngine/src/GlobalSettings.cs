@@ -12,6 +12,8 @@ public static class GlobalSettings
     private static HelpSettings helpSettings;
     private static CardEngineSettings cardEngine;
     private static UISettings uiSettings;
+    private static GeneralSettings settings;
+    private static GameplaySettings gameplaySettings;
 
     public static GameplayAttributesSettings GameplayAttributes => gameplayAttributes ??= Resources.Load<GameplayAttributesSettings>("Settings/GameplayAttributes");
 
@@ -20,4 +22,7 @@ public static class GlobalSettings
     public static CardEngineSettings CardEngine => cardEngine ??= Resources.Load<CardEngineSettings>("Settings/CardEngine");
 
     public static UISettings UISettings => uiSettings ??= Resources.Load<UISettings>("Settings/UISettings");
+    public static GeneralSettings Settings => settings ??= Resources.Load<GeneralSettings>("Settings/General");
+
+    public static GameplaySettings GameplaySettings => gameplaySettings ??= Resources.Load<GameplaySettings>("Settings/Gameplay");
 }

@@ -34,5 +34,8 @@ namespace UnityEngine
 		/// <summary>The live components of that type on active objects, enabled ones for behaviours, in creation order.</summary>
 		public static T[] FindObjectsOfType<T>() where T : Object =>
 			FrameLoop.live.Where(c => !c.isDestroyed && (c is Behaviour b ? b.isActiveAndEnabled : c.gameObject.activeInHierarchy)).OfType<T>().ToArray();
+	
+		/// <summary>The first of FindObjectsOfType, or null.</summary>
+		public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
 	}
 }

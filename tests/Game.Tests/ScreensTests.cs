@@ -4,7 +4,8 @@ using Battle;
 using CardEngine;
 using EVROLIN;
 using EVROLIN.Navigation;
-using EVROLIN.Save;
+using EVROLIN.GameUI;
+using EVROLIN.Progression;
 using GameUI;
 using TMPro;
 using UltimateHealthbarKit;
@@ -182,20 +183,28 @@ namespace Game.Tests
             var popup = Popup.CreateAndOpen(Resources.Load<UpgradeCardPreviewPopup>("Views/UI/UpgradeCardPreviewPopup"), new UpgradeCardPreviewPopup.Parameters { cardDescriptor = Resources.Load<CardDescriptor>("Cards/Strike") });
             FrameLoop.RunFrame();
 
-            Assert.Equal(new[] { "Strike", "Strike+" }, new[] { "Current/Name", "Upgraded/Name" }.Select(name => popup.transform.Find(name).GetComponent<TextMeshProUGUI>().text));
+            Assert.Equal(new[] { "Strike", "Strike+" }, popup.GetComponentsInChildren<CardDisplay>().Select(card => card.transform.Find("Name").GetComponent<TextMeshProUGUI>().text));
         }
 
         [Fact]
-        public void ACardIsMarkedDiscoveredOnceInTheGlobalSave()
+        public void TheCardDetailsShowTheCardAndMarkItDiscoveredOnceInTheGlobalSave()
         {
-            var save = new GlobalSaveData();
-            var strike = Resources.Load<CardDescriptor>("Cards/Strike");
+            var progression = new GameObject("Progression").AddComponent<ProgressionManager>();
+            var knight = Place<Hero>("Views/Knight", 0, 1);
+            knight.DeckID = DeckID.Generate();
+            CardInstance strike = GameManagers.GetManager<DecksManager>().AddCardToDeck(knight.DeckID, Resources.Load<CardDescriptor>("Cards/Strike"), CardInstanceType.PermanentCard);
+            var shown = strike.gameObject.GetComponent<CardDisplay>();
+            shown.Setup(strike);
 
-            save.AddToDiscoveredCards(strike);
-            save.AddToDiscoveredCards(Resources.Load<CardDescriptor>("Cards/Spark"));
-            save.AddToDiscoveredCards(strike);
+            for (int i = 0; i < 2; i++)
+            {
+                var popup = Popup.CreateAndOpen(Resources.Load<CardDetailsPopup>("Views/UI/CardDetailsPopup"), new CardDetailsPopupParameters { cardDisplay = shown });
+                Assert.Same(strike, popup.GetComponentInChildren<CardDisplay>().CardInstance);
+                Assert.Equal(new[] { "Preview upgrade" }, popup.GetComponentsInChildren<Button>().Select(button => button.GetComponentInChildren<TextMeshProUGUI>().text));
+                popup.Close();
+            }
 
-            Assert.Equal(new[] { "Strike", "Spark" }, save.discoveredCards);
+            Assert.Single(progression.GlobalSaveData.discoveredCards, "Strike");
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using EVROLIN.Save;
 using UnityEngine;
 
 namespace GameplayAttributes
@@ -34,6 +35,10 @@ namespace GameplayAttributes
         public void OnBattleEnd() => Collection.OnBattleEnd();
 
         public void CopyFrom(AttributesComponent other) => Collection.CopyFrom(other.Collection);
+
+        public void WriteToSaveData(AttributesSaveData saveData, bool includeBattleModifiers) => Collection.WriteToSaveData(saveData, includeBattleModifiers);
+
+        public void InitializeFromSaveData(AttributesSaveData saveData) => Collection.InitializeFromSaveData(saveData);
 
         public void AddBaseValueChangedListener(AttributeDescriptor attribute, Action<AttributeDescriptor> listener) => Collection.AddBaseValueChangedListener(attribute, listener);
 
