@@ -2,9 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Battle;
 using CardEngine;
-using Cysharp.Threading.Tasks;
 using EVROLIN;
-using EVROLIN.Navigation;
 using UnityEngine;
 using Xunit;
 
@@ -15,49 +13,11 @@ namespace Game.Tests
     /// next to it) against Goblins (8 life, walk 3 cells, bite 3 next to them; when hit they heal
     /// 1, when they die they deal 3 around them), on the 6x4 grid of Views/Battle.
     /// </summary>
-    public class BattleTests
+    public class BattleTests : BattleGridTests
     {
-        private readonly NavigationGridComponentBase grid;
-        private readonly BattleManager battleManager;
-
-        public BattleTests()
-        {
-            FrameLoop.Reset();
-            var scene = new GameObject("Managers");
-            scene.AddComponent<DecksManager>();
-            scene.AddComponent<CharactersManager>();
-            scene.AddComponent<CollisionManager>();
-            scene.AddComponent<PrefabPools>();
-            grid = Object.Instantiate(Resources.Load<GameObject>("Views/Battle")).GetComponent<NavigationGridComponentBase>();
-            battleManager = grid.GetComponentInChildren<BattleManager>();
-        }
-
-        private T Place<T>(string view, int x, int y) where T : Character
-        {
-            var character = Object.Instantiate(Resources.Load<GameObject>(view)).GetComponent<T>();
-            character.GetComponent<LocomotionComponent>().SnapToCell(Cell(x, y));
-            return character;
-        }
-
         private Hero PlaceKnight(int x, int y, int strikes = 6)
         {
-            var knight = Place<Hero>("Views/Knight", x, y);
-            knight.DeckID = DeckID.Generate();
-            for (int i = 0; i < strikes; i++)
-            {
-                GameManagers.GetManager<DecksManager>().AddCardToDeck(knight.DeckID, Resources.Load<CardDescriptor>("Cards/Strike"), CardInstanceType.PermanentCard);
-            }
-            return knight;
-        }
-
-        private NavigationNode Cell(int x, int y) => grid.GetNavigationNode(new GridNodeID(x, y));
-
-        private List<CardInstance> Hand => battleManager.CardsManager.EnumerateCardInHands().ToList();
-
-        private void StartBattle(Hero knight, params Monster[] goblins)
-        {
-            battleManager.StartBattle(new[] { knight }, goblins);
-            Assert.True(FrameLoop.RunUntil(() => battleManager.IsInPhase(TurnPhase.HeroesTurn), 600));
+            return PlaceHero("Knight", x, y, Enumerable.Repeat(Resources.Load<CardDescriptor>("Cards/Strike"), strikes).ToArray());
         }
 
         private void EndHeroesTurn()
@@ -67,20 +27,13 @@ namespace Game.Tests
             Assert.True(FrameLoop.RunUntil(() => battleManager.IsInPhase(TurnPhase.HeroesTurn), 1200));
         }
 
-        private bool Play(CardInstance card, ICharacter user, ICharacter target)
-        {
-            UniTask<bool> play = new CardLogic(card).Play(user, target != null ? new TargetList(new Target(target)) : null, battleManager);
-            Assert.True(FrameLoop.RunUntil(() => play.Status != UniTaskStatus.Pending, 600));
-            return play.GetAwaiter().GetResult();
-        }
-
         [Fact]
         public void ATurnDrawsWaitsForTheEndOfTheHeroesTurnThenTheMonstersAct()
         {
             var knight = PlaceKnight(1, 1);
-            var goblin = Place<Monster>("Views/Goblin", 3, 1);
+            var goblin = Place<Monster>("Goblin", 3, 1);
 
-            StartBattle(knight, goblin);
+            StartBattle(new[] { knight }, goblin);
             Assert.Equal(5, Hand.Count);
             Assert.False(new CardLogic(Hand[0]).CanBePlayedBy(knight, battleManager));
             FrameLoop.RunFrames(60);
@@ -98,8 +51,8 @@ namespace Game.Tests
         public void PlayingACardAppliesItsDamageToItsTargetThenDiscardsIt()
         {
             var knight = PlaceKnight(1, 1);
-            var goblin = Place<Monster>("Views/Goblin", 2, 1);
-            StartBattle(knight, goblin);
+            var goblin = Place<Monster>("Goblin", 2, 1);
+            StartBattle(new[] { knight }, goblin);
             var strike = Hand[0];
 
             Assert.True(Play(strike, knight, goblin));
@@ -113,8 +66,8 @@ namespace Game.Tests
         public void AMonsterWalksTowardTheNearestHeroAndActsOnlyWhenItReachesIt()
         {
             var knight = PlaceKnight(0, 1);
-            var goblin = Place<Monster>("Views/Goblin", 5, 1);
-            StartBattle(knight, goblin);
+            var goblin = Place<Monster>("Goblin", 5, 1);
+            StartBattle(new[] { knight }, goblin);
 
             EndHeroesTurn();
             Assert.Equal(Cell(2, 1), goblin.NavigationAnchor.CurrentCell);
@@ -129,10 +82,9 @@ namespace Game.Tests
         public void AMonsterWalksAroundADeadHeroToTheLivingOne()
         {
             var knight = PlaceKnight(0, 1);
-            var mage = Place<Hero>("Views/Mage", 1, 1);
-            var goblin = Place<Monster>("Views/Goblin", 2, 1);
-            battleManager.StartBattle(new[] { knight, mage }, new[] { goblin });
-            Assert.True(FrameLoop.RunUntil(() => battleManager.IsInPhase(TurnPhase.HeroesTurn), 600));
+            var mage = Place<Hero>("Mage", 1, 1);
+            var goblin = Place<Monster>("Goblin", 2, 1);
+            StartBattle(new[] { knight, mage }, goblin);
             mage.LifeComponent.Kill(default);
 
             EndHeroesTurn();
@@ -145,8 +97,8 @@ namespace Game.Tests
         public void ACardIsRefusedToAUserItsUserKindRejectsAndWithoutAValidTarget()
         {
             var knight = PlaceKnight(1, 1);
-            var goblin = Place<Monster>("Views/Goblin", 3, 1);
-            StartBattle(knight, goblin);
+            var goblin = Place<Monster>("Goblin", 3, 1);
+            StartBattle(new[] { knight }, goblin);
             var strike = Hand[0];
 
             Assert.False(Play(strike, goblin, goblin));
@@ -161,10 +113,10 @@ namespace Game.Tests
         public void DamageAndDeathAreHandedToTheTriggeredEffectsOfTheCharacters()
         {
             var knight = PlaceKnight(1, 1);
-            var goblin = Place<Monster>("Views/Goblin", 2, 1);
+            var goblin = Place<Monster>("Goblin", 2, 1);
             var results = new List<BattleResult>();
             battleManager.onBattleEnd.AddListener(results.Add);
-            StartBattle(knight, goblin);
+            StartBattle(new[] { knight }, goblin);
 
             Assert.True(Play(Hand[0], knight, goblin));
             Assert.True(Play(Hand[0], knight, goblin));

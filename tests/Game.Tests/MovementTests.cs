@@ -1,70 +1,11 @@
-using System.Linq;
-using Battle;
-using CardEngine;
-using Cysharp.Threading.Tasks;
 using EVROLIN;
-using EVROLIN.Navigation;
 using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>
-    /// A hero with a deck of one card against Goblins, on the 6x4 grid of Views/Battle (water on
-    /// the cells (3,0), (3,1), (4,1) and (3,2)); the card is played from the hand in the heroes' turn.
-    /// </summary>
-    public abstract class BattleGridTests
-    {
-        protected readonly NavigationGridComponentBase grid;
-        protected readonly BattleManager battleManager;
-
-        protected BattleGridTests()
-        {
-            FrameLoop.Reset();
-            var scene = new GameObject("Managers");
-            scene.AddComponent<DecksManager>();
-            scene.AddComponent<CharactersManager>();
-            scene.AddComponent<CollisionManager>();
-            scene.AddComponent<PrefabPools>();
-            grid = Object.Instantiate(Resources.Load<GameObject>("Views/Battle")).GetComponent<NavigationGridComponentBase>();
-            battleManager = grid.GetComponentInChildren<BattleManager>();
-        }
-
-        protected T Place<T>(string view, int x, int y) where T : Character
-        {
-            var character = Object.Instantiate(Resources.Load<GameObject>("Views/" + view)).GetComponent<T>();
-            character.GetComponent<LocomotionComponent>().SnapToCell(Cell(x, y));
-            return character;
-        }
-
-        protected NavigationNode Cell(int x, int y) => grid.GetNavigationNode(new GridNodeID(x, y));
-
-        /// <summary>
-        /// Starts the battle of the hero, whose deck is made of the card only, against the goblins.
-        /// </summary>
-        protected void StartBattle(Hero hero, string card, params Monster[] goblins)
-        {
-            hero.DeckID = DeckID.Generate();
-            for (int i = 0; i < 6; i++)
-            {
-                GameManagers.GetManager<DecksManager>().AddCardToDeck(hero.DeckID, Resources.Load<CardDescriptor>("Cards/" + card), CardInstanceType.PermanentCard);
-            }
-            battleManager.StartBattle(new[] { hero }, goblins);
-            Assert.True(FrameLoop.RunUntil(() => battleManager.IsInPhase(TurnPhase.HeroesTurn), 600));
-        }
-
-        protected void Play(Hero hero, ICharacter target)
-        {
-            var card = battleManager.CardsManager.EnumerateCardInHands().First();
-            UniTask<bool> play = new CardLogic(card).Play(hero, target != null ? new TargetList(new Target(target)) : null, battleManager);
-            Assert.True(FrameLoop.RunUntil(() => play.Status != UniTaskStatus.Pending, 1200));
-            Assert.True(play.GetAwaiter().GetResult());
-        }
-    }
-
     public class MovementTests : BattleGridTests
     {
-
         [Fact]
         public void ChargeWalksTheUserToTheLastFreeCellBeforeItsTarget()
         {

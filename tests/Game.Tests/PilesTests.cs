@@ -1,11 +1,8 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Battle;
 using CardEngine;
-using Cysharp.Threading.Tasks;
 using EVROLIN;
-using EVROLIN.Navigation;
 using UnityEngine;
 using Xunit;
 
@@ -18,8 +15,6 @@ namespace Game.Tests
     public abstract class CardBattle : BattleGridTests
     {
         protected CardsManager Cards => battleManager.CardsManager;
-
-        protected List<CardInstance> Hand => Cards.EnumerateCardInHands().ToList();
 
         /// <summary>
         /// A card of the given effects (a JSON array), for any hero, without target.
@@ -35,31 +30,9 @@ namespace Game.Tests
 
         protected static CardDescriptor Card(string name) => Resources.Load<CardDescriptor>("Cards/" + name);
 
-        protected Hero PlaceHero(string view, int x, int y, params CardDescriptor[] deck)
-        {
-            var hero = Place<Hero>(view, x, y);
-            hero.DeckID = DeckID.Generate();
-            foreach (CardDescriptor card in deck)
-            {
-                GameManagers.GetManager<DecksManager>().AddCardToDeck(hero.DeckID, card, CardInstanceType.PermanentCard);
-            }
-            return hero;
-        }
-
-        protected void StartBattle(Hero[] heroes, params Monster[] monsters)
-        {
-            battleManager.StartBattle(heroes, monsters);
-            Assert.True(FrameLoop.RunUntil(() => battleManager.IsInPhase(TurnPhase.HeroesTurn), 600));
-        }
-
         protected CardInstance InHand(CardDescriptor card) => Hand.First(cardInstance => cardInstance.CardDescriptor == card);
 
-        protected void Play(CardDescriptor card, ICharacter user, ICharacter target = null)
-        {
-            UniTask<bool> play = new CardLogic(InHand(card)).Play(user, target != null ? new TargetList(new Target(target)) : null, battleManager);
-            Assert.True(FrameLoop.RunUntil(() => play.Status != UniTaskStatus.Pending, 600));
-            Assert.True(play.GetAwaiter().GetResult());
-        }
+        protected void Play(CardDescriptor card, ICharacter user, ICharacter target = null) => Assert.True(Play(InHand(card), user, target));
 
         protected (int hand, int draw, int discard, int exhaust) Counts(CardDescriptor card) =>
             (Cards.CountCardsInHand(card), Cards.CountCardsInDeck(card), Cards.CountCardsInDiscard(card), Cards.EnumerateCardInExhaust().Count(c => c.CardDescriptor == card));

@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
-using Battle;
 using CardEngine;
 using EVROLIN;
-using EVROLIN.Navigation;
 using EVROLIN.GameUI;
 using EVROLIN.Progression;
 using GameUI;
@@ -19,30 +17,8 @@ namespace Game.Tests
     /// The screens as the start opens them: popups made from their views under Views/UI, over the
     /// Knight (20 life, 2 armor, a sword) and the Mage (14 life, a wand) of the battle.
     /// </summary>
-    public class ScreensTests
+    public class ScreensTests : BattleGridTests
     {
-        private readonly BattleManager battleManager;
-        private readonly NavigationGridComponentBase grid;
-
-        public ScreensTests()
-        {
-            FrameLoop.Reset();
-            var scene = new GameObject("Managers");
-            scene.AddComponent<DecksManager>();
-            scene.AddComponent<CharactersManager>();
-            scene.AddComponent<CollisionManager>();
-            scene.AddComponent<PrefabPools>();
-            grid = Object.Instantiate(Resources.Load<GameObject>("Views/Battle")).GetComponent<NavigationGridComponentBase>();
-            battleManager = grid.GetComponentInChildren<BattleManager>();
-        }
-
-        private T Place<T>(string view, int x, int y) where T : Character
-        {
-            var character = Object.Instantiate(Resources.Load<GameObject>(view)).GetComponent<T>();
-            character.GetComponent<LocomotionComponent>().SnapToCell(grid.GetNavigationNode(new GridNodeID(x, y)));
-            return character;
-        }
-
         private static List<string> Texts(Component screen)
         {
             return screen.GetComponentsInChildren<TextMeshProUGUI>().Select(text => text.text).Where(text => text != "").ToList();
@@ -51,7 +27,7 @@ namespace Game.Tests
         [Fact]
         public void HeroDetailsOpenedThroughCreateAndOpenShowTheHeroAndItsWeaponsHelp()
         {
-            var knight = Place<Hero>("Views/Knight", 0, 1);
+            var knight = Place<Hero>("Knight", 0, 1);
             var panel = Object.Instantiate(Resources.Load<CharacterInformation>("Views/UI/CharacterInformation"));
             panel.DisplayCharacterInformation(knight);
             bool? canceled = null;
@@ -79,8 +55,8 @@ namespace Game.Tests
         [Fact]
         public void TheCharacterPanelListsAMonstersNextActionAndDropsItForTheNextCharacter()
         {
-            var goblin = Place<Monster>("Views/Goblin", 5, 1);
-            var knight = Place<Hero>("Views/Knight", 0, 1);
+            var goblin = Place<Monster>("Goblin", 5, 1);
+            var knight = Place<Hero>("Knight", 0, 1);
             var panel = Object.Instantiate(Resources.Load<CharacterInformation>("Views/UI/CharacterInformation"));
             int recruits = 0;
 
@@ -102,11 +78,10 @@ namespace Game.Tests
         [Fact]
         public void AHealthBarFollowsDamageInTheHeroesTurnAndGoesAwayOnDeath()
         {
-            var knight = Place<Hero>("Views/Knight", 0, 1);
+            var knight = Place<Hero>("Knight", 0, 1);
             knight.DeckID = DeckID.Generate();
-            var goblin = Place<Monster>("Views/Goblin", 5, 1);
-            battleManager.StartBattle(new[] { knight }, new[] { goblin });
-            Assert.True(FrameLoop.RunUntil(() => battleManager.IsInPhase(TurnPhase.HeroesTurn), 600));
+            var goblin = Place<Monster>("Goblin", 5, 1);
+            StartBattle(new[] { knight }, goblin);
             FrameLoop.RunFrame();
 
             Healthbar bar = goblin.GetComponentInChildren<Healthbar>();
@@ -126,8 +101,8 @@ namespace Game.Tests
         public void TheDeckTransferGreysOutTheCardsTheOtherHeroCannotPlayAndKeepDeclinesTheTransfer()
         {
             var decksManager = GameManagers.GetManager<DecksManager>();
-            var knight = Place<Hero>("Views/Knight", 0, 1);
-            var mage = Place<Hero>("Views/Mage", 0, 2);
+            var knight = Place<Hero>("Knight", 0, 1);
+            var mage = Place<Hero>("Mage", 0, 2);
             mage.DeckID = DeckID.Generate();
             foreach (string card in new[] { "Spark", "Mend", "Spark", "Strike" })
             {
@@ -156,8 +131,8 @@ namespace Game.Tests
         {
             new GameObject("Previews").AddComponent<PrefabPreviewManager>();
             var charactersManager = GameManagers.GetManager<CharactersManager>();
-            var knight = Place<Hero>("Views/Knight", 0, 1);
-            var mage = Place<Hero>("Views/Mage", 0, 2);
+            var knight = Place<Hero>("Knight", 0, 1);
+            var mage = Place<Hero>("Mage", 0, 2);
             charactersManager.RegisterCharacter(knight);
             charactersManager.RegisterCharacter(mage);
             var wand = (HeroWeapon)mage.RightHandWeapon;
@@ -190,7 +165,7 @@ namespace Game.Tests
         public void TheCardDetailsShowTheCardAndMarkItDiscoveredOnceInTheGlobalSave()
         {
             var progression = new GameObject("Progression").AddComponent<ProgressionManager>();
-            var knight = Place<Hero>("Views/Knight", 0, 1);
+            var knight = Place<Hero>("Knight", 0, 1);
             knight.DeckID = DeckID.Generate();
             CardInstance strike = GameManagers.GetManager<DecksManager>().AddCardToDeck(knight.DeckID, Resources.Load<CardDescriptor>("Cards/Strike"), CardInstanceType.PermanentCard);
             var shown = strike.gameObject.GetComponent<CardDisplay>();

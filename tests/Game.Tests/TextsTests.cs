@@ -5,7 +5,6 @@ using CardEngine;
 using Cysharp.Threading.Tasks;
 using EVROLIN;
 using EVROLIN.GameUI;
-using EVROLIN.Navigation;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Localization;
@@ -17,47 +16,24 @@ namespace Game.Tests
     /// The scene of the start, with its preview battle: a Knight (sword of 4) with a deck of six
     /// Strikes, and a Goblin (8 life) next to him; the battle is in the heroes' turn.
     /// </summary>
-    public class TextsScene
+    public class TextsScene : BattleGridTests
     {
-        public readonly BattleManager battleManager;
         public readonly PreviewBattleManager preview;
         public readonly Hero knight;
         public readonly Monster goblin;
 
-        public TextsScene()
+        public TextsScene() : base(pools: false)
         {
-            FrameLoop.Reset();
-            var scene = new GameObject("Managers");
-            scene.AddComponent<DecksManager>();
-            var charactersManager = scene.AddComponent<CharactersManager>();
-            scene.AddComponent<CollisionManager>();
-            var grid = Object.Instantiate(Resources.Load<GameObject>("Views/Battle")).GetComponent<NavigationGridComponentBase>();
-            battleManager = grid.GetComponentInChildren<BattleManager>();
             preview = battleManager.BattlePreview.GetComponent<PreviewBattleManager>();
-            knight = Place<Hero>(grid, "Views/Knight", 1, 1);
-            goblin = Place<Monster>(grid, "Views/Goblin", 2, 1);
-            charactersManager.RegisterCharacter(knight);
-            knight.DeckID = DeckID.Generate();
-            for (int i = 0; i < 6; i++)
-            {
-                AddCard("Strike");
-            }
-            battleManager.StartBattle(new[] { knight }, new[] { goblin });
-            Assert.True(FrameLoop.RunUntil(() => battleManager.IsInPhase(TurnPhase.HeroesTurn), 600));
+            knight = Place<Hero>("Knight", 1, 1);
+            goblin = Place<Monster>("Goblin", 2, 1);
+            GameManagers.GetManager<CharactersManager>().RegisterCharacter(knight);
+            StartBattle(knight, "Strike", goblin);
         }
-
-        public List<CardInstance> Hand => battleManager.CardsManager.EnumerateCardInHands().ToList();
 
         public CardInstance AddCard(string card)
         {
             return GameManagers.GetManager<DecksManager>().AddCardToDeck(knight.DeckID, Resources.Load<CardDescriptor>("Cards/" + card), CardInstanceType.PermanentCard);
-        }
-
-        private static T Place<T>(NavigationGridComponentBase grid, string view, int x, int y) where T : Character
-        {
-            var character = Object.Instantiate(Resources.Load<GameObject>(view)).GetComponent<T>();
-            character.GetComponent<LocomotionComponent>().SnapToCell(grid.GetNavigationNode(new GridNodeID(x, y)));
-            return character;
         }
     }
 
