@@ -46,7 +46,7 @@ public static partial class Program
 			ActiveDiscardOnce(battleManager);
 			if (turn == 1)
 			{
-				ShowScreens(heroes[0], heroes[1]);
+				ShowScreens(battleManager, heroes[0], heroes[1], goblins[0]);
 			}
 			foreach (Hero hero in heroes)
 			{

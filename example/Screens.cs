@@ -1,8 +1,14 @@
-// The screens of the start: after the first turn's draw the player opens, as the game's buttons would, the hero details
-// of the Knight, the weapon details of the Mage's wand and the deck transfer from the Mage to the Knight (answered
-// "keep"); each screen prints its texts and its buttons. The health bars over the characters print their own changes.
+// The screens of the start: after the first turn's draw the player opens, as the game's buttons would, the card
+// details of the first card in hand and its upgrade preview, a Goblin's character panel, the hero details of the Knight, the weapon details of the Mage's wand and the deck transfer from
+// the Mage to the Knight (answered "keep"); each screen prints its texts and its buttons. The health bars over the
+// characters print their own changes.
 using System;
+using System.Linq;
+using Battle;
+using CardEngine;
 using EVROLIN;
+using EVROLIN.GameUI;
+using EVROLIN.Progression;
 using GameUI;
 using TMPro;
 using UnityEngine;
@@ -11,15 +17,30 @@ using Object = UnityEngine.Object;
 
 public static partial class Program
 {
-	private static void ShowScreens(Hero knight, Hero mage)
+	private static void ShowScreens(BattleManager battleManager, Hero knight, Hero mage, Monster goblin)
 	{
 		if (GameManagers.TryGetManager<PrefabPreviewManager>() == null)
 		{
 			new GameObject("PrefabPreviewManager").AddComponent<PrefabPreviewManager>();
 		}
 
-		// The battle's character panel shows the Knight; its details button opens the hero details.
+		// The first card in hand, clicked: its details, then its upgrade preview from the details' button.
+		CardInstance card = battleManager.CardsManager.EnumerateCardInHands().First();
+		var cardDetails = Popup.CreateAndOpen(Resources.Load<CardDetailsPopup>("Views/UI/CardDetailsPopup"), new CardDetailsPopupParameters { cardDisplay = card.gameObject.GetComponent<CardDisplay>() });
+		PrintScreen("Card details", cardDetails.gameObject);
+		Console.WriteLine("Discovered cards: " + string.Join(", ", GameManagers.GetManager<ProgressionManager>().GlobalSaveData.discoveredCards));
+		Console.WriteLine("The player clicks Preview upgrade");
+		cardDetails.GetComponentInChildren<Button>().onClick.Invoke();
+		var upgradePreview = Object.FindObjectOfType<UpgradeCardPreviewPopup>();
+		PrintScreen("Upgrade preview", upgradePreview.gameObject);
+		upgradePreview.Close();
+		cardDetails.Close();
+
+		// The battle's character panel shows the character the player clicks: a Goblin, then the Knight, whose details
+		// button opens the hero details.
 		var panel = Object.Instantiate(Resources.Load<CharacterInformation>("Views/UI/CharacterInformation"));
+		panel.DisplayCharacterInformation(goblin, showStatsPanel: true);
+		PrintScreen("Character panel", panel.gameObject);
 		panel.DisplayCharacterInformation(knight);
 		var heroDetails = Popup.CreateAndOpen(Resources.Load<HeroDetailsPopup>("Views/UI/HeroDetailsPopup"), new HeroDetailsPopup.PopupParameters { characterInformation = panel });
 		PrintScreen("Hero details", heroDetails.gameObject);

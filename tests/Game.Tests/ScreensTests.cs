@@ -1,10 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
-using Battle;
 using CardEngine;
 using EVROLIN;
-using EVROLIN.Navigation;
-using EVROLIN.Save;
+using EVROLIN.GameUI;
+using EVROLIN.Progression;
 using GameUI;
 using TMPro;
 using UltimateHealthbarKit;
@@ -18,30 +17,8 @@ namespace Game.Tests
     /// The screens as the start opens them: popups made from their views under Views/UI, over the
     /// Knight (20 life, 2 armor, a sword) and the Mage (14 life, a wand) of the battle.
     /// </summary>
-    public class ScreensTests
+    public class ScreensTests : BattleGridTests
     {
-        private readonly BattleManager battleManager;
-        private readonly NavigationGridComponentBase grid;
-
-        public ScreensTests()
-        {
-            FrameLoop.Reset();
-            var scene = new GameObject("Managers");
-            scene.AddComponent<DecksManager>();
-            scene.AddComponent<CharactersManager>();
-            scene.AddComponent<CollisionManager>();
-            scene.AddComponent<PrefabPools>();
-            grid = Object.Instantiate(Resources.Load<GameObject>("Views/Battle")).GetComponent<NavigationGridComponentBase>();
-            battleManager = grid.GetComponentInChildren<BattleManager>();
-        }
-
-        private T Place<T>(string view, int x, int y) where T : Character
-        {
-            var character = Object.Instantiate(Resources.Load<GameObject>(view)).GetComponent<T>();
-            character.GetComponent<LocomotionComponent>().SnapToCell(grid.GetNavigationNode(new GridNodeID(x, y)));
-            return character;
-        }
-
         private static List<string> Texts(Component screen)
         {
             return screen.GetComponentsInChildren<TextMeshProUGUI>().Select(text => text.text).Where(text => text != "").ToList();
@@ -50,7 +27,7 @@ namespace Game.Tests
         [Fact]
         public void HeroDetailsOpenedThroughCreateAndOpenShowTheHeroAndItsWeaponsHelp()
         {
-            var knight = Place<Hero>("Views/Knight", 0, 1);
+            var knight = Place<Hero>("Knight", 0, 1);
             var panel = Object.Instantiate(Resources.Load<CharacterInformation>("Views/UI/CharacterInformation"));
             panel.DisplayCharacterInformation(knight);
             bool? canceled = null;
@@ -76,13 +53,35 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheCharacterPanelListsAMonstersNextActionAndDropsItForTheNextCharacter()
+        {
+            var goblin = Place<Monster>("Goblin", 5, 1);
+            var knight = Place<Hero>("Knight", 0, 1);
+            var panel = Object.Instantiate(Resources.Load<CharacterInformation>("Views/UI/CharacterInformation"));
+            int recruits = 0;
+
+            panel.DisplayCharacterInformation(goblin, showStatsPanel: true, onRecruit: () => recruits++);
+            Assert.Contains("Goblin Bite", Texts(panel));
+            Assert.Contains("Deal <color=red>3</color> damage to a hero within 1 cell.", Texts(panel));
+            // Threat is shown for heroes only.
+            Assert.False(panel.transform.Find("ArmorAndAggro/Aggro").gameObject.activeSelf);
+            panel.GetComponentsInChildren<Button>().Single().onClick.Invoke();
+            Assert.Equal(1, recruits);
+
+            panel.DisplayCharacterInformation(knight, showStatsPanel: true);
+            FrameLoop.RunFrame();
+            Assert.DoesNotContain("Goblin Bite", Texts(panel));
+            Assert.Empty(panel.GetComponentsInChildren<Button>());
+            Assert.True(panel.transform.Find("ArmorAndAggro/Aggro").gameObject.activeSelf);
+        }
+
+        [Fact]
         public void AHealthBarFollowsDamageInTheHeroesTurnAndGoesAwayOnDeath()
         {
-            var knight = Place<Hero>("Views/Knight", 0, 1);
+            var knight = Place<Hero>("Knight", 0, 1);
             knight.DeckID = DeckID.Generate();
-            var goblin = Place<Monster>("Views/Goblin", 5, 1);
-            battleManager.StartBattle(new[] { knight }, new[] { goblin });
-            Assert.True(FrameLoop.RunUntil(() => battleManager.IsInPhase(TurnPhase.HeroesTurn), 600));
+            var goblin = Place<Monster>("Goblin", 5, 1);
+            StartBattle(new[] { knight }, goblin);
             FrameLoop.RunFrame();
 
             Healthbar bar = goblin.GetComponentInChildren<Healthbar>();
@@ -102,8 +101,8 @@ namespace Game.Tests
         public void TheDeckTransferGreysOutTheCardsTheOtherHeroCannotPlayAndKeepDeclinesTheTransfer()
         {
             var decksManager = GameManagers.GetManager<DecksManager>();
-            var knight = Place<Hero>("Views/Knight", 0, 1);
-            var mage = Place<Hero>("Views/Mage", 0, 2);
+            var knight = Place<Hero>("Knight", 0, 1);
+            var mage = Place<Hero>("Mage", 0, 2);
             mage.DeckID = DeckID.Generate();
             foreach (string card in new[] { "Spark", "Mend", "Spark", "Strike" })
             {
@@ -132,8 +131,8 @@ namespace Game.Tests
         {
             new GameObject("Previews").AddComponent<PrefabPreviewManager>();
             var charactersManager = GameManagers.GetManager<CharactersManager>();
-            var knight = Place<Hero>("Views/Knight", 0, 1);
-            var mage = Place<Hero>("Views/Mage", 0, 2);
+            var knight = Place<Hero>("Knight", 0, 1);
+            var mage = Place<Hero>("Mage", 0, 2);
             charactersManager.RegisterCharacter(knight);
             charactersManager.RegisterCharacter(mage);
             var wand = (HeroWeapon)mage.RightHandWeapon;
@@ -145,7 +144,7 @@ namespace Game.Tests
             Assert.Equal(new[] { "Magic wand", "Deals 3 magic damage.", "Magic damage: the magic of the weapon the hero uses." }, Texts(popup).Take(3));
             // Both heroes have a free left hand: one button each, the Knight's first.
             Button[] buttons = popup.GetComponentsInChildren<Button>();
-            Assert.Equal(2, buttons.Length);
+            Assert.Equal(new[] { "Equip on Knight", "Equip on Mage" }, buttons.Select(button => button.GetComponentInChildren<TextMeshProUGUI>().text));
             buttons[0].onClick.Invoke();
             FrameLoop.RunFrame();
             Assert.Same(wand, knight.LeftHandWeapon);
@@ -159,20 +158,28 @@ namespace Game.Tests
             var popup = Popup.CreateAndOpen(Resources.Load<UpgradeCardPreviewPopup>("Views/UI/UpgradeCardPreviewPopup"), new UpgradeCardPreviewPopup.Parameters { cardDescriptor = Resources.Load<CardDescriptor>("Cards/Strike") });
             FrameLoop.RunFrame();
 
-            Assert.Equal(new[] { "Strike", "Strike+" }, new[] { "Current/Name", "Upgraded/Name" }.Select(name => popup.transform.Find(name).GetComponent<TextMeshProUGUI>().text));
+            Assert.Equal(new[] { "Strike", "Strike+" }, popup.GetComponentsInChildren<CardDisplay>().Select(card => card.transform.Find("Name").GetComponent<TextMeshProUGUI>().text));
         }
 
         [Fact]
-        public void ACardIsMarkedDiscoveredOnceInTheGlobalSave()
+        public void TheCardDetailsShowTheCardAndMarkItDiscoveredOnceInTheGlobalSave()
         {
-            var save = new GlobalSaveData();
-            var strike = Resources.Load<CardDescriptor>("Cards/Strike");
+            var progression = new GameObject("Progression").AddComponent<ProgressionManager>();
+            var knight = Place<Hero>("Knight", 0, 1);
+            knight.DeckID = DeckID.Generate();
+            CardInstance strike = GameManagers.GetManager<DecksManager>().AddCardToDeck(knight.DeckID, Resources.Load<CardDescriptor>("Cards/Strike"), CardInstanceType.PermanentCard);
+            var shown = strike.gameObject.GetComponent<CardDisplay>();
+            shown.Setup(strike);
 
-            save.AddToDiscoveredCards(strike);
-            save.AddToDiscoveredCards(Resources.Load<CardDescriptor>("Cards/Spark"));
-            save.AddToDiscoveredCards(strike);
+            for (int i = 0; i < 2; i++)
+            {
+                var popup = Popup.CreateAndOpen(Resources.Load<CardDetailsPopup>("Views/UI/CardDetailsPopup"), new CardDetailsPopupParameters { cardDisplay = shown });
+                Assert.Same(strike, popup.GetComponentInChildren<CardDisplay>().CardInstance);
+                Assert.Equal(new[] { "Preview upgrade" }, popup.GetComponentsInChildren<Button>().Select(button => button.GetComponentInChildren<TextMeshProUGUI>().text));
+                popup.Close();
+            }
 
-            Assert.Equal(new[] { "Strike", "Spark" }, save.discoveredCards);
+            Assert.Single(progression.GlobalSaveData.discoveredCards, "Strike");
         }
     }
 }

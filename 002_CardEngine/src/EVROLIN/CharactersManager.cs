@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using EVROLIN.Navigation;
 using EVROLIN.Progression;
+using EVROLIN.Save;
 using EVROLIN.WorldMap;
 using UnityEngine;
 using UnityEngine.Events;
@@ -99,6 +100,14 @@ namespace EVROLIN
         {
             longDistanceDestination = null;
             onLongDistanceMoveStopped.Invoke();
+        }
+
+        /// <summary>
+        /// The hero made from the prefab with this id, or null.
+        /// </summary>
+        public Character FindCharacterFromOriginalPrefab(string prefabId)
+        {
+            return heroes.Find(hero => hero.GetPrefabId() == prefabId);
         }
     }
 }

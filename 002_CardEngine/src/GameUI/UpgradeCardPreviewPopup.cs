@@ -5,7 +5,7 @@ namespace GameUI
     using UnityEngine;
 
     /// <summary>
-    /// Shows a card as it is and as one more upgrade level would make it.
+    /// Shows a card as it is and as one more upgrade level would make it, each as its own card view.
     /// </summary>
     public class UpgradeCardPreviewPopup : PopupWithParameters<UpgradeCardPreviewPopup.Parameters>
     {
@@ -16,16 +16,23 @@ namespace GameUI
         }
 
         [SerializeField]
-        private CardDisplay currentCard;
+        private Transform currentCardSlot;
         [SerializeField]
-        private CardDisplay upgradedCard;
+        private Transform upgradedCardSlot;
 
         public override void Open(GameObject parent, Parameters popupParameters)
         {
-            currentCard.Setup(new CardInstance(default, CardInstanceId.Generate(), popupParameters.cardDescriptor, CardInstanceType.PreviewCard));
+            var current = new CardInstance(default, CardInstanceId.Generate(), popupParameters.cardDescriptor, CardInstanceType.PreviewCard);
             var upgraded = new CardInstance(default, CardInstanceId.Generate(), popupParameters.cardDescriptor, CardInstanceType.PreviewCard);
             upgraded.UpgradeCard(1, LifeSpan.Permanent, 0);
-            upgradedCard.Setup(upgraded);
+            Show(current, currentCardSlot);
+            Show(upgraded, upgradedCardSlot);
+        }
+
+        private static void Show(CardInstance card, Transform slot)
+        {
+            card.gameObject.transform.SetParent(slot, false);
+            card.gameObject.GetComponent<CardDisplay>().Setup(card);
         }
     }
 }
