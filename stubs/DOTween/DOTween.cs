@@ -73,13 +73,6 @@ namespace DG.Tweening
 			return transform.DOScale(Vector3.one * endValue, duration);
 		}
 
-		/// <summary>Scales by up to <paramref name="punch"/> and back, <paramref name="vibrato"/> times, fading out.</summary>
-		public static Tweener DOPunchScale(this Transform transform, Vector3 punch, float duration, int vibrato = 10, float elasticity = 1f)
-		{
-			Vector3 start = transform.localScale;
-			return new Tweener(duration, t => transform.localScale = start + punch * (Mathf.Sin(t * vibrato * Mathf.PI) * (1f - t)));
-		}
-
 		public static Tweener DOFade(this CanvasGroup group, float endValue, float duration)
 		{
 			float start = group.alpha;

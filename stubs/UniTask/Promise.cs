@@ -1,4 +1,4 @@
-// Stand-in for UniTask's completion sources and the async method builders that let UniTask, UniTask<T> and UniTaskVoid be
+// Stand-in for UniTask's completion sources and the async method builders that let UniTask and UniTask<T> be
 // returned by async methods; a continuation runs synchronously when the awaited task completes.
 using System;
 using System.Collections.Generic;
@@ -60,18 +60,6 @@ namespace Cysharp.Threading.Tasks
 
 		public UniTask Task => new UniTask(promise);
 		public bool TrySetResult() => promise.TrySetResult();
-		public bool TrySetCanceled(CancellationToken cancellationToken = default) => promise.TrySetCanceled(cancellationToken);
-		public bool TrySetException(Exception exception) => promise.TrySetException(exception);
-	}
-
-	public class UniTaskCompletionSource<T>
-	{
-		private readonly Promise<T> promise = new Promise<T>();
-
-		public UniTask<T> Task => new UniTask<T>(promise);
-		public bool TrySetResult(T result) => promise.TrySetResult(result);
-		public bool TrySetCanceled(CancellationToken cancellationToken = default) => promise.TrySetCanceled(cancellationToken);
-		public bool TrySetException(Exception exception) => promise.TrySetException(exception);
 	}
 }
 
@@ -154,29 +142,5 @@ namespace Cysharp.Threading.Tasks.CompilerServices
 			promise ??= new Promise<T>();
 			awaiter.UnsafeOnCompleted(Runner<TStateMachine>.Continuation(ref next, ref stateMachine));
 		}
-	}
-
-	public struct AsyncUniTaskVoidMethodBuilder
-	{
-		private Action next;
-
-		public static AsyncUniTaskVoidMethodBuilder Create() => default;
-		public UniTaskVoid Task => default;
-		public void Start<TStateMachine>(ref TStateMachine stateMachine) where TStateMachine : IAsyncStateMachine => stateMachine.MoveNext();
-		public void SetStateMachine(IAsyncStateMachine stateMachine) { }
-		public void SetResult() { }
-
-		public void SetException(Exception exception)
-		{
-			if (!(exception is OperationCanceledException)) UnityEngine.Debug.LogException(exception);
-		}
-
-		public void AwaitOnCompleted<TAwaiter, TStateMachine>(ref TAwaiter awaiter, ref TStateMachine stateMachine)
-			where TAwaiter : INotifyCompletion where TStateMachine : IAsyncStateMachine
-			=> awaiter.OnCompleted(Runner<TStateMachine>.Continuation(ref next, ref stateMachine));
-
-		public void AwaitUnsafeOnCompleted<TAwaiter, TStateMachine>(ref TAwaiter awaiter, ref TStateMachine stateMachine)
-			where TAwaiter : ICriticalNotifyCompletion where TStateMachine : IAsyncStateMachine
-			=> awaiter.UnsafeOnCompleted(Runner<TStateMachine>.Continuation(ref next, ref stateMachine));
 	}
 }

@@ -41,25 +41,11 @@ namespace Cysharp.Threading.Tasks
 
 		public static UniTask CompletedTask => default;
 
-		public static UniTask<T> FromResult<T>(T value) => new UniTask<T>(value);
-
 		public static UniTask WaitUntil(Func<bool> predicate, PlayerLoopTiming timing = PlayerLoopTiming.Update, CancellationToken cancellationToken = default, bool cancelImmediately = false)
 			=> Wait(predicate, cancellationToken, cancelImmediately);
 
 		public static UniTask WaitWhile(Func<bool> predicate, PlayerLoopTiming timing = PlayerLoopTiming.Update, CancellationToken cancellationToken = default, bool cancelImmediately = false)
 			=> Wait(() => !predicate(), cancellationToken, cancelImmediately);
-
-		/// <summary>Resumes on the next frame.</summary>
-		public static UniTask Yield() => NextFrame();
-
-		public static UniTask NextFrame(CancellationToken cancellationToken = default)
-		{
-			int frame = UnityEngine.Time.frameCount;
-			return Wait(() => UnityEngine.Time.frameCount > frame, cancellationToken, false);
-		}
-
-		public static UniTask Delay(int millisecondsDelay, bool ignoreTimeScale = false, PlayerLoopTiming delayTiming = PlayerLoopTiming.Update, CancellationToken cancellationToken = default, bool cancelImmediately = false)
-			=> WaitForSeconds(millisecondsDelay / 1000f, ignoreTimeScale, delayTiming, cancellationToken, cancelImmediately);
 
 		public static UniTask Delay(TimeSpan delayTimeSpan, bool ignoreTimeScale = false, PlayerLoopTiming delayTiming = PlayerLoopTiming.Update, CancellationToken cancellationToken = default, bool cancelImmediately = false)
 			=> WaitForSeconds((float)delayTimeSpan.TotalSeconds, ignoreTimeScale, delayTiming, cancellationToken, cancelImmediately);
@@ -71,13 +57,6 @@ namespace Cysharp.Threading.Tasks
 			int frame = UnityEngine.Time.frameCount;
 			return Wait(() => UnityEngine.Time.time >= end && UnityEngine.Time.frameCount > frame, cancellationToken, cancelImmediately);
 		}
-
-		public static async UniTask WhenAll(params UniTask[] tasks)
-		{
-			foreach (UniTask task in tasks) await task;
-		}
-
-		public static UniTask WhenAll(IEnumerable<UniTask> tasks) => WhenAll(new List<UniTask>(tasks).ToArray());
 
 		/// <summary>Completes once <paramref name="done"/> holds: at once if it already does, else at the first frame it does.</summary>
 		private static UniTask Wait(Func<bool> done, CancellationToken token, bool cancelImmediately)
@@ -169,13 +148,6 @@ namespace Cysharp.Threading.Tasks
 		}
 	}
 
-	/// <summary>A fire-and-forget async method: an exception it throws is logged.</summary>
-	[AsyncMethodBuilder(typeof(AsyncUniTaskVoidMethodBuilder))]
-	public readonly struct UniTaskVoid
-	{
-		public void Forget() { }
-	}
-
 	public static class UniTaskExtensions
 	{
 		/// <summary>Lets the task run on without awaiting it; an exception other than cancellation is logged.</summary>
@@ -184,13 +156,6 @@ namespace Cysharp.Threading.Tasks
 			UniTask.Awaiter awaiter = task.GetAwaiter();
 			if (awaiter.IsCompleted) Log(awaiter.GetResult);
 			else awaiter.OnCompleted(() => Log(awaiter.GetResult));
-		}
-
-		public static void Forget<T>(this UniTask<T> task)
-		{
-			UniTask<T>.Awaiter awaiter = task.GetAwaiter();
-			if (awaiter.IsCompleted) Log(() => awaiter.GetResult());
-			else awaiter.OnCompleted(() => Log(() => awaiter.GetResult()));
 		}
 
 		private static void Log(Action getResult)

@@ -4,14 +4,10 @@ namespace UnityEngine
 	public static class Application
 	{
 		public static bool isPlaying = true;
-		public static bool isEditor => false;
 		public static string persistentDataPath => System.AppContext.BaseDirectory;
-		public static string dataPath => System.AppContext.BaseDirectory;
 		/// <summary>Shipped with the game's data, under Resources/StreamingAssets.</summary>
 		public static string streamingAssetsPath => System.IO.Path.Combine(System.AppContext.BaseDirectory, "Resources", "StreamingAssets");
 		public static event Events.UnityAction onBeforeRender;
-		public static int targetFrameRate = 60;
-		public static void Quit() { }
 
 		internal static void BeforeRender() => onBeforeRender?.Invoke();
 

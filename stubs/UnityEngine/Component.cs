@@ -25,7 +25,6 @@ namespace UnityEngine
 
 		public T GetComponent<T>() => owner.GetComponent<T>();
 		public Component GetComponent(Type type) => owner.GetComponent(type);
-		public T[] GetComponents<T>() => owner.GetComponents<T>();
 		public bool TryGetComponent<T>(out T component) => owner.TryGetComponent(out component);
 		public T GetComponentInChildren<T>(bool includeInactive = false) => owner.GetComponentInChildren<T>(includeInactive);
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => owner.GetComponentsInChildren<T>(includeInactive);
@@ -97,15 +96,6 @@ namespace UnityEngine
 			coroutine.Step();
 			return coroutine;
 		}
-
-		public void StopCoroutine(Coroutine routine)
-		{
-			if (routine != null) routine.done = true;
-		}
-
-		public void StopCoroutine(IEnumerator routine) => FrameLoop.StopCoroutines(this, routine);
-
-		public void StopAllCoroutines() => FrameLoop.StopCoroutines(this, null);
 
 		/// <summary>Whether Start has been sent.</summary>
 		public bool didStart => started;

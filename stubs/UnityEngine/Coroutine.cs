@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Coroutine and the yield instructions (WaitForSeconds, WaitUntil, WaitWhile): a coroutine runs
+// Stand-in for UnityEngine.Coroutine and the yield instruction WaitForSeconds: a coroutine runs
 // its IEnumerator up to the next yield once per frame; a yielded IEnumerator runs nested, a yielded Coroutine is waited for.
 using System;
 using System.Collections;
@@ -18,39 +18,6 @@ namespace UnityEngine
 		{
 			this.seconds = seconds;
 		}
-	}
-
-	/// <summary>A yield instruction that keeps the coroutine waiting while keepWaiting is true, checked once a frame.</summary>
-	public abstract class CustomYieldInstruction : IEnumerator
-	{
-		public abstract bool keepWaiting { get; }
-		public object Current => null;
-		public bool MoveNext() => keepWaiting;
-		public virtual void Reset() { }
-	}
-
-	public sealed class WaitUntil : CustomYieldInstruction
-	{
-		private readonly Func<bool> predicate;
-
-		public WaitUntil(Func<bool> predicate)
-		{
-			this.predicate = predicate;
-		}
-
-		public override bool keepWaiting => !predicate();
-	}
-
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		private readonly Func<bool> predicate;
-
-		public WaitWhile(Func<bool> predicate)
-		{
-			this.predicate = predicate;
-		}
-
-		public override bool keepWaiting => predicate();
 	}
 
 	public sealed class Coroutine : YieldInstruction

@@ -11,10 +11,6 @@ namespace UnityEngine
 		internal bool isTemplate;
 		internal bool active = true;
 
-		public GameObject() : this("New Game Object")
-		{
-		}
-
 		public GameObject(string name) : this(name, typeof(Transform), false)
 		{
 			transform.Wake();
@@ -28,7 +24,6 @@ namespace UnityEngine
 		}
 
 		public Transform transform => (Transform)components[0];
-		public GameObject gameObject => this;
 		public bool activeSelf => active;
 		public bool activeInHierarchy => active && (transform.parentTransform == null || transform.parentTransform.gameObject.activeInHierarchy);
 
@@ -129,8 +124,6 @@ namespace UnityEngine
 			}
 			return default;
 		}
-
-		public T[] GetComponents<T>() => Collect<T>(false, true, false).ToArray();
 
 		public bool TryGetComponent<T>(out T component)
 		{

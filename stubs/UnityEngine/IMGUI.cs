@@ -52,7 +52,7 @@ namespace UnityEngine
 		}
 	}
 
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+	public enum TextAnchor { MiddleCenter }
 
 	public class GUIStyle
 	{
@@ -106,7 +106,6 @@ namespace UnityEngine
 		public static void FlexibleSpace() { }
 		public static void BeginHorizontal(params GUILayoutOption[] options) => GUIRecord.BeginRow();
 		public static void EndHorizontal() => GUIRecord.EndRow();
-		public static void BeginVertical(params GUILayoutOption[] options) { }
 		public static void BeginVertical(string style, params GUILayoutOption[] options) { }
 		public static void EndVertical() { }
 		public static Vector2 BeginScrollView(Vector2 scrollPosition, params GUILayoutOption[] options) => scrollPosition;

@@ -25,8 +25,6 @@ namespace UnityEngine
 			if (obj != null && !FrameLoop.toDestroy.Contains(obj)) FrameLoop.toDestroy.Add(obj);
 		}
 
-		public static void DestroyImmediate(Object obj) => DestroyNow(obj);
-
 		internal static void DestroyNow(Object obj)
 		{
 			if (ReferenceEquals(obj, null) || obj.isDestroyed) return;

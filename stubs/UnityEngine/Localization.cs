@@ -149,10 +149,6 @@ namespace UnityEngine.Localization.SmartFormat.PersistentVariables
 		public object GetSourceValue() => Value;
 	}
 
-	public class IntVariable : Variable<int> { }
-
-	public class BoolVariable : Variable<bool> { }
-
 	public class StringVariable : Variable<string> { }
 }
 

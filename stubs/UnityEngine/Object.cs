@@ -11,8 +11,6 @@ namespace UnityEngine
 
 		public virtual string name { get; set; } = "";
 
-		public int GetInstanceID() => instanceId;
-
 		public override string ToString() => name + " (" + GetType().Name + ")";
 
 		public override bool Equals(object other) => other is Object o ? this == o : other == null && isDestroyed;

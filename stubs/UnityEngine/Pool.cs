@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Pool: object pools and the shared collection pools (ListPool, HashSetPool, DictionaryPool, GenericPool).
+// Stand-in for UnityEngine.Pool: object pools and the shared list pool (ListPool).
 using System;
 using System.Collections.Generic;
 
@@ -6,8 +6,6 @@ namespace UnityEngine.Pool
 {
 	public interface IObjectPool<T> where T : class
 	{
-		T Get();
-		PooledObject<T> Get(out T v);
 		void Release(T element);
 	}
 
@@ -71,21 +69,8 @@ namespace UnityEngine.Pool
 	{
 		private static readonly ObjectPool<TCollection> pool = new ObjectPool<TCollection>(() => new TCollection(), null, c => c.Clear());
 
-		public static TCollection Get() => pool.Get();
 		public static PooledObject<TCollection> Get(out TCollection value) => pool.Get(out value);
-		public static void Release(TCollection toRelease) => pool.Release(toRelease);
 	}
 
 	public class ListPool<T> : CollectionPool<List<T>, T> { }
-	public class HashSetPool<T> : CollectionPool<HashSet<T>, T> { }
-	public class DictionaryPool<TKey, TValue> : CollectionPool<Dictionary<TKey, TValue>, KeyValuePair<TKey, TValue>> { }
-
-	public static class GenericPool<T> where T : class, new()
-	{
-		private static readonly ObjectPool<T> pool = new ObjectPool<T>(() => new T());
-
-		public static T Get() => pool.Get();
-		public static PooledObject<T> Get(out T value) => pool.Get(out value);
-		public static void Release(T toRelease) => pool.Release(toRelease);
-	}
 }

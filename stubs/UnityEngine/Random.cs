@@ -10,17 +10,11 @@ namespace UnityEngine
 
 		/// <summary>An int in [minInclusive, maxExclusive), or minInclusive when the range is empty.</summary>
 		public static int Range(int minInclusive, int maxExclusive) => maxExclusive <= minInclusive ? minInclusive : generator.Next(minInclusive, maxExclusive);
-
-		/// <summary>A float in [minInclusive, maxInclusive].</summary>
-		public static float Range(float minInclusive, float maxInclusive) => minInclusive + (float)generator.NextDouble() * (maxInclusive - minInclusive);
-
-		public static float value => (float)generator.NextDouble();
 	}
 
 	/// <summary>A fixed screen: nothing is shown.</summary>
 	public static class Screen
 	{
 		public static int width => 1920;
-		public static int height => 1080;
 	}
 }

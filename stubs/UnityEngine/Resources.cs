@@ -15,8 +15,6 @@ namespace UnityEngine
 
 		public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
 
-		public static Object Load(string path) => Load(path, typeof(Object));
-
 		public static Object Load(string path, Type type)
 		{
 			if (string.IsNullOrEmpty(path)) return null;
@@ -30,20 +28,5 @@ namespace UnityEngine
 			if (asset is GameObject go && typeof(Component).IsAssignableFrom(type)) return go.GetComponent(type);
 			return type.IsInstanceOfType(asset) ? asset : null;
 		}
-
-		public static T[] LoadAll<T>(string path) where T : Object
-		{
-			var all = new List<T>();
-			string folder = Path.Combine(Root, path);
-			if (!Directory.Exists(folder)) return all.ToArray();
-			foreach (string file in Directory.GetFiles(folder, "*.json", SearchOption.AllDirectories))
-			{
-				string assetPath = Path.GetRelativePath(Root, file).Replace('\\', '/');
-				if (Load(assetPath.Substring(0, assetPath.Length - 5), typeof(T)) is T t) all.Add(t);
-			}
-			return all.ToArray();
-		}
-
-		public static void UnloadAsset(Object asset) { }
 	}
 }

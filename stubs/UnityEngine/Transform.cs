@@ -53,7 +53,6 @@ namespace UnityEngine
 		internal Vector3 lossyScale => parentTransform == null ? localScale : Vector3.Scale(parentTransform.lossyScale, localScale);
 
 		public Vector3 forward => rotation * Vector3.forward;
-		public Vector3 up => rotation * Vector3.up;
 
 		public void SetPositionAndRotation(Vector3 position, Quaternion rotation)
 		{
@@ -102,10 +101,9 @@ namespace UnityEngine
 		private static Vector3 Divide(Vector3 a, Vector3 b) => new Vector3(b.x != 0f ? a.x / b.x : 0f, b.y != 0f ? a.y / b.y : 0f, b.z != 0f ? a.z / b.z : 0f);
 	}
 
-	/// <summary>A UI transform: a rectangle around the pivot, placed by its anchored position.</summary>
+	/// <summary>A UI transform: a rectangle around the pivot.</summary>
 	public class RectTransform : Transform
 	{
-		public Vector2 anchoredPosition;
 		public Vector2 sizeDelta;
 		public Vector2 pivot = new Vector2(0.5f, 0.5f);
 

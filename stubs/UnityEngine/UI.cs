@@ -19,7 +19,6 @@ namespace UnityEngine.UI
 
 	public class Graphic : MonoBehaviour
 	{
-		public bool raycastTarget = true;
 	}
 
 	public class Image : Graphic
