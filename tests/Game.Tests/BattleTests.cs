@@ -79,18 +79,29 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AMonsterWalksAroundADeadHeroToTheLivingOne()
+        public void AMonsterStepsOntoADeadCharactersCellToReachAHeroBoxedInByTheDead()
         {
             var knight = PlaceKnight(0, 1);
-            var mage = Place<Hero>("Mage", 1, 1);
-            var goblin = Place<Monster>("Goblin", 2, 1);
+            var mage = Place<Hero>("Mage", 0, 2);
+            var deadGoblins = new[] { Place<Monster>("Goblin", 0, 0), Place<Monster>("Goblin", 1, 1) };
+            var goblin = Place<Monster>("Goblin", 2, 2);
             StartBattle(new[] { knight, mage }, goblin);
-            mage.LifeComponent.Kill(default);
+            foreach (var dead in deadGoblins.Append<Character>(mage))
+            {
+                dead.LifeComponent.Kill(default);
+            }
 
             EndHeroesTurn();
-            // Three steps round the Mage's cell, to one of the two free cells next to the Knight.
-            Assert.Contains(goblin.NavigationAnchor.CurrentCell, new[] { Cell(0, 0), Cell(0, 2) });
+            // Two steps, onto the dead goblin's cell next to the Knight, then a bite.
+            Assert.Equal(Cell(1, 1), goblin.NavigationAnchor.CurrentCell);
             Assert.Equal((19, 0), (knight.LifeComponent.Life, knight.LifeComponent.Armor));
+
+            for (int strike = 0; strike < 3; strike++)
+            {
+                Assert.True(Play(Hand[0], knight, goblin));
+            }
+            Assert.True(FrameLoop.RunUntil(() => !battleManager.IsInBattle(), 60));
+            Assert.Equal(BattleResult.HeroesWon, battleManager.Result);
         }
 
         [Fact]

@@ -60,12 +60,14 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void APreviewOfAFireCardBurnsACopyOfAPropAndLeavesThePropUnburnt()
+        public void APreviewBurnsAndGrowsOnCopiesOfThePropsAndLeavesThePropsUnchanged()
         {
             new GameObject("Pools").AddComponent<PrefabPools>();
             NavigationGridComponentBase grid = scene.battleManager.NavigationGridComponent;
             NavigationNode cell = grid.GetNavigationNode(new GridNodeID(2, 2));
             var crate = grid.GetComponent<WorldMapComponent>().AddPrefabToWorldMap(Resources.Load<GameObject>("Views/Crate"), cell.GetPosition(), cell.GetRotation(), true).GetComponent<FlammableComponent>();
+            NavigationNode bushCell = grid.GetNavigationNode(new GridNodeID(5, 1));
+            grid.GetComponent<WorldMapComponent>().AddPrefabToWorldMap(Resources.Load<GameObject>("Views/Vegetation"), bushCell.GetPosition(), bushCell.GetRotation(), true);
             var firebomb = new CardLogic(scene.AddCard("Firebomb"));
 
             // The crate is next to the goblin, within the bomb's reach; each preview burns a fresh copy.
@@ -75,6 +77,13 @@ namespace Game.Tests
                 Assert.Equal(new[] { cell.GetPosition() }, preview.Fires.Select(fire => fire.Key.GetPosition()));
             }
             Assert.True(crate.IsIdle);
+
+            // The growth would go round the water from the goblin to the cell below the bush; the
+            // grid keeps the bush alone.
+            PreviewContext growth = scene.preview.PreviewCard(new CardLogic(scene.AddCard("Overgrowth")), scene.knight, new TargetList(new Target(scene.goblin)));
+            var way = new[] { (2, 1), (2, 2), (2, 3), (3, 3), (4, 3), (5, 3), (5, 2) };
+            Assert.Equal(way, growth.RangeCells.Select(node => ((int)node.GetPosition().x, (int)node.GetPosition().z)));
+            Assert.Equal(new[] { bushCell }, way.Append((5, 1)).Select(xy => grid.GetNavigationNode(new GridNodeID(xy.Item1, xy.Item2))).Where(node => node.HasFlag(CellFlags.Vegetation)));
         }
 
         [Fact]

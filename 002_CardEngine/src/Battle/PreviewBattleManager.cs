@@ -74,7 +74,9 @@ namespace Battle
                 {
                     GameObject prop = new GameObject(component.name);
                     prop.transform.SetParent(transform);
-                    prop.AddComponent<NavigationAnchorComponentBase>().SetCurrentCell(ToPreviewCell(anchor.CurrentCell));
+                    NavigationAnchorComponentBase propAnchor = prop.AddComponent<NavigationAnchorComponentBase>();
+                    propAnchor.CopyFrom(anchor);
+                    propAnchor.SetCurrentCell(ToPreviewCell(anchor.CurrentCell));
                     factory.CreatePreviewComponent(prop);
                     props.Add(prop);
                 }

@@ -20,9 +20,14 @@ namespace EVROLIN.Navigation
 
         public NavigationGridComponentBase NavigationGridComponent => navigationGridComponent;
 
-        internal CellFlags CellFlags => cellFlags;
+        /// <summary>
+        /// A dead character stays anchored on its cell, but neither marks nor blocks it.
+        /// </summary>
+        internal CellFlags CellFlags => IsDeadCharacter() ? CellFlags.None : cellFlags;
 
-        internal bool BlockCell => blockCell;
+        internal bool BlockCell => blockCell && !IsDeadCharacter();
+
+        private bool IsDeadCharacter() => TryGetComponent<Character>(out var character) && character.LifeComponent.IsDead();
 
         public float GetHeight() => height;
 
@@ -58,6 +63,16 @@ namespace EVROLIN.Navigation
         protected virtual void OnDestroy()
         {
             SetCurrentCell(NavigationNode.invalid);
+        }
+
+        /// <summary>
+        /// Takes the height, cell flags and cell blocking of another anchor.
+        /// </summary>
+        public void CopyFrom(NavigationAnchorComponentBase anchor)
+        {
+            height = anchor.height;
+            cellFlags = anchor.cellFlags;
+            blockCell = anchor.blockCell;
         }
 
         public void SetCurrentCell(NavigationNode cell)
