@@ -24,6 +24,7 @@ public static partial class Program
 		BattleManager battleManager = StartRun(out Hero[] heroes, out Monster[] goblins);
 		if (battleManager == null)
 		{
+			Quit();
 			return;
 		}
 		var grid = battleManager.NavigationGridComponent;
@@ -62,6 +63,7 @@ public static partial class Program
 		}
 		Console.WriteLine(battleManager.IsInBattle() ? $"No winner after {MaxTurns} turns." : "Winner: " + battleManager.Result);
 		EndRun(battleManager);
+		Quit();
 	}
 
 	private static T Place<T>(NavigationGridComponentBase grid, string view, string name, int x, int y) where T : Character

@@ -40,6 +40,7 @@ public static partial class Program
 				PrintHero(hero, worldMap);
 			}
 			ShowRestoredCamp(worldMap);
+			Console.WriteLine("Discovered cards: " + string.Join(", ", progressionManager.GlobalSaveData.discoveredCards));
 			return null;
 		}
 
@@ -104,6 +105,16 @@ public static partial class Program
 		Sector sector = battleManager.BattleSector;
 		Console.WriteLine($"Sector {sector.Coordinates} cleared: {sector.IsCleared()}");
 		Console.WriteLine($"Autosave written: {ES3.KeyExists(nameof(RunSaveData))}, {RunSaveData.ActiveSave.HeroDataCount} heroes, {RunSaveData.ActiveSave.runDuration:0.0} s played");
+	}
+
+	/// <summary>
+	/// The player quits: every object of the scene is destroyed and gets OnDestroy, where the progression writes the
+	/// global save.
+	/// </summary>
+	private static void Quit()
+	{
+		FrameLoop.Reset();
+		Console.WriteLine("Quit; discovered cards in the global save: " + string.Join(", ", ES3.Load<GlobalSaveData>(ProgressionManager.GlobalSaveDataSaveKey).discoveredCards));
 	}
 
 	private static void PrintHero(Hero hero, WorldMapComponent worldMap)

@@ -123,6 +123,17 @@ namespace Game.Tests
             Assert.True(Map.GetSector(new TypedCoordinates<TileCoordinates>(5, 1)).IsCleared());
         }
 
+        [Fact]
+        public void ACardDiscoveredInARunIsInTheGlobalSaveOnceTheRunsSceneIsDestroyed()
+        {
+            Progression.GlobalSaveData.AddToDiscoveredCards(Resources.Load<CardDescriptor>("Cards/Charge"));
+            Assert.False(ES3.KeyExists(ProgressionManager.GlobalSaveDataSaveKey));
+
+            FrameLoop.Reset();
+
+            Assert.Equal(new[] { "Charge" }, ES3.Load<GlobalSaveData>(ProgressionManager.GlobalSaveDataSaveKey).discoveredCards);
+        }
+
         [Theory]
         [InlineData(true)]
         [InlineData(false)]
