@@ -5,9 +5,9 @@
 // Opened again, the fire is out and the player dismisses the camper, who waits at the camp again. At the island's lit
 // fire (Views/Landmarks/Fire at (4, 10)) the player investigates: the hero-tracking map opens. Then a place of the
 // uncharted sector (1, 1) is marked: its screen marker is printed (and, first, one pinned to the edge for a place
-// behind the camera), its icon clicked, the Knight walks there and the marker goes away when he comes near. Last, a
-// crystal is activated and the statue shows its state. Run again, the restored run shows the fire used and the crystal
-// activated.
+// behind the camera, and the camp's, a landmark's, with the icon of its map part), its icon clicked, the Knight walks
+// there and the marker goes away when he comes near. Last, a crystal is activated and the statue shows its state. Run
+// again, the restored run shows the fire used and the crystal activated.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -111,10 +111,14 @@ public static partial class Program
 		var markersManager = GameManagers.GetManager<PlayerMarkersManager>();
 		// A place behind the camera, marked by the player and then unmarked: its marker waits at the screen's edge.
 		var behind = new MarkerData(new TypedCoordinates<TileCoordinates>(1, 0), true);
-		markersManager.AddMarker(behind);
-		FrameLoop.RunFrames(2);
-		PrintMarker(Object.FindObjectsOfType<PlayerMarker>().First(m => m.isActiveAndEnabled && m.MarkerData == behind));
+		Mark(markersManager, behind);
 		markersManager.RemoveMarker(behind);
+		// The camp, a landmark known in full, marked and then unmarked: its marker shows the icon of the landmark's map part.
+		HeightMapCell campCell = worldMap.HeightMap.Landmarks().First(c => c.landmark.name == "Camp");
+		var camp = new MarkerData(worldMap.BuildPoiContentReference(campCell, campCell.landmark.prefab.transform));
+		var campIcon = Mark(markersManager, camp).GetComponentInChildren<InventoryMapPoi>();
+		Console.WriteLine($"The camp's marker shows its map part's icon {campCell.landmark.InventoryMapPoiContainers.First().poiPrefab.name}: {campIcon.name}, sprite {campIcon.GetComponent<Image>().sprite.name}");
+		markersManager.RemoveMarker(camp);
 		var place = new MarkerData(new TypedCoordinates<TileCoordinates>(9, 8));
 		markersManager.AddMarker(place);
 		FrameLoop.RunFrames(2);
@@ -129,6 +133,18 @@ public static partial class Program
 		Console.WriteLine($"Marker of {place.coordinates} removed when the Knight reached tile {worldMap.ConvertToTileCoordinates(knight.transform.position)}");
 		FrameLoop.RunUntil(() => stopped, 2000);
 		Console.WriteLine($"The Knight stops at tile {worldMap.ConvertToTileCoordinates(knight.transform.position)}");
+	}
+
+	/// <summary>
+	/// The player marks the place; the start prints its marker.
+	/// </summary>
+	private static PlayerMarker Mark(PlayerMarkersManager markersManager, MarkerData marked)
+	{
+		markersManager.AddMarker(marked);
+		FrameLoop.RunFrames(2);
+		PlayerMarker marker = Object.FindObjectsOfType<PlayerMarker>().First(m => m.isActiveAndEnabled && m.MarkerData == marked);
+		PrintMarker(marker);
+		return marker;
 	}
 
 	private static void PrintMarker(PlayerMarker marker)

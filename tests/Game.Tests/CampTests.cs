@@ -144,6 +144,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AMarkerForALandmarkShowsTheIconOfTheLandmarksMapPart()
+        {
+            Onboard();
+            HeightMapCell cell = Map.HeightMap.Landmarks().First(c => c.coordinates == CampTile);
+            var camp = new MarkerData(Map.BuildPoiContentReference(cell, cell.landmark.prefab.transform));
+            GameManagers.GetManager<PlayerMarkersManager>().AddMarker(camp);
+            FrameLoop.RunFrames(2);
+
+            PlayerMarker marker = Object.FindObjectsOfType<PlayerMarker>().First(m => m.isActiveAndEnabled && m.MarkerData == camp);
+            InventoryMapPoi icon = marker.GetComponentInChildren<InventoryMapPoi>();
+            Assert.True(icon.gameObject.activeSelf);
+            Assert.NotNull(icon.GetComponent<InventoryMapPoiCampFire>());
+        }
+
+        [Fact]
         public void AFireOutOfHoursRefusesToBeUsedAndOnlyOffersRelighting()
         {
             Onboard();

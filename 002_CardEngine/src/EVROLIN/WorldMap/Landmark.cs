@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using EVROLIN.GameUI;
 using UnityEngine;
@@ -6,12 +5,12 @@ using UnityEngine;
 namespace EVROLIN.WorldMap
 {
     /// <summary>
-    /// A place of interest standing on a tile: a pier, a camp, a crystal...
+    /// A place of interest standing on a tile: a pier, a camp, a crystal... It sits on the root of
+    /// the landmark's view.
     /// </summary>
-    [Serializable]
-    public class Landmark
+    public class Landmark : MonoBehaviour
     {
-        public GameObject prefab;
+        public GameObject prefab => gameObject;
 
         /// <summary>
         /// The parts of the landmark shown on the map.

@@ -76,5 +76,20 @@ namespace EVROLIN.WorldMap
                 return null;
             }
         }
+
+        /// <summary>
+        /// Two references are equal when they point at the same part on the same tile, so one rebuilt
+        /// from the landmark matches the one a marker holds.
+        /// </summary>
+        public static bool operator ==(PoiContentReference a, PoiContentReference b)
+        {
+            return ReferenceEquals(a, b) || (!(a is null) && !(b is null) && a.coordinates == b.coordinates && a.content == b.content);
+        }
+
+        public static bool operator !=(PoiContentReference a, PoiContentReference b) => !(a == b);
+
+        public override bool Equals(object obj) => obj is PoiContentReference other && this == other;
+
+        public override int GetHashCode() => coordinates.GetHashCode();
     }
 }
