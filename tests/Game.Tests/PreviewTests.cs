@@ -27,15 +27,18 @@ namespace Game.Tests
             var args = new Dictionary<string, string>();
             PreviewContext preview = scene.preview.PreviewCard(new CardLogic(hand[0]), scene.knight, new TargetList(new Target(scene.goblin)), args);
 
-            Assert.Equal(4, preview.Damages[scene.goblin]);
+            // The Goblin heals 1 when hurt: the preview records the net loss.
+            Assert.Equal(3, preview.Damages[scene.goblin]);
             Assert.Empty(preview.Deaths);
             Assert.Equal("<color=red>4</color>", args["damage"]);
-            Assert.Equal(new[] { scene.goblin.NavigationAnchor.CurrentCell.GetPosition() }, preview.RangeCells.Select(cell => cell.GetPosition()));
+            // The Strike's range, then the heal's.
+            Vector3 goblinCell = scene.goblin.NavigationAnchor.CurrentCell.GetPosition();
+            Assert.Equal(new[] { goblinCell, goblinCell }, preview.RangeCells.Select(cell => cell.GetPosition()));
             Assert.Equal(8, scene.goblin.LifeComponent.Life);
             Assert.Equal(hand, scene.Hand);
 
             // Each preview starts again from the battle as it stands.
-            Assert.Equal(4, PreviewStrike().Damages[scene.goblin]);
+            Assert.Equal(3, PreviewStrike().Damages[scene.goblin]);
         }
 
         [Fact]
@@ -54,7 +57,10 @@ namespace Game.Tests
 
             Assert.Equal(new ICharacter[] { scene.goblin }, preview.Deaths);
             Assert.Equal(2, preview.Damages[scene.goblin]);
+            // The Goblin's death blast hits the Knight next to it: 3, less the Knight's 2 armor.
+            Assert.Equal(1, preview.Damages[scene.knight]);
             Assert.Equal(2, scene.goblin.LifeComponent.Life);
+            Assert.Equal(20, scene.knight.LifeComponent.Life);
             Assert.False(died);
             Assert.True(scene.battleManager.IsInBattle());
         }

@@ -69,7 +69,8 @@ namespace Battle
 
         /// <summary>
         /// Hands the trigger record to the triggered effects of the monsters of the battle and of
-        /// the weapons the heroes hold, in battle order, and waits for the effects it fires. A context
+        /// the weapons the heroes hold, in battle order (a preview copy fires those of the character it
+        /// stands for, as their owner), and waits for the effects it fires. A context
         /// that queues no effect fires none.
         /// </summary>
         public async UniTask ApplyTriggeredEffects(CardEffectTriggerBase trigger, CardEffectContext effectContext = null,
@@ -85,22 +86,22 @@ namespace Battle
             characters.AddRange(battleMonsters);
             foreach (ICharacter character in characters)
             {
-                if (character is Monster monster)
+                if (character.OriginalCharacter is Monster monster)
                 {
                     foreach (CharacterTriggeredEffects triggeredEffects in monster.TriggeredEffects)
                     {
                         if (triggeredEffects.IsTriggeredBy(trigger))
                         {
-                            CardEffectContext context = CardEffectContext.CreateCharacterTriggeredEffectContext(monster, trigger, this, immediate);
+                            CardEffectContext context = CardEffectContext.CreateCharacterTriggeredEffectContext(character, trigger, this, immediate);
                             await triggeredEffects.ApplyEffects(context, cancellationToken, previewContext);
                             CardEffectContext.ReleaseContext(context);
                         }
                     }
                 }
-                else if (character is Hero hero)
+                else if (character.OriginalCharacter is Hero hero)
                 {
-                    await ApplyWeaponTriggeredEffects(hero.RightHandWeapon as HeroWeapon, hero, trigger, immediate, cancellationToken, previewContext);
-                    await ApplyWeaponTriggeredEffects(hero.LeftHandWeapon as HeroWeapon, hero, trigger, immediate, cancellationToken, previewContext);
+                    await ApplyWeaponTriggeredEffects(hero.RightHandWeapon as HeroWeapon, character, trigger, immediate, cancellationToken, previewContext);
+                    await ApplyWeaponTriggeredEffects(hero.LeftHandWeapon as HeroWeapon, character, trigger, immediate, cancellationToken, previewContext);
                 }
             }
         }
