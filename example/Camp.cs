@@ -120,10 +120,7 @@ public static partial class Program
 		Console.WriteLine($"The camp's marker shows its map part's icon {campCell.landmark.InventoryMapPoiContainers.First().poiPrefab.name}: {campIcon.name}, sprite {campIcon.GetComponent<Image>().sprite.name}");
 		markersManager.RemoveMarker(camp);
 		var place = new MarkerData(new TypedCoordinates<TileCoordinates>(9, 8));
-		markersManager.AddMarker(place);
-		FrameLoop.RunFrames(2);
-		InventoryMapPoi icon = Object.FindObjectsOfType<InventoryMapPoi>().First(i => i.isActiveAndEnabled && i.MarkerData == place);
-		PrintMarker(icon.GetComponentInParent<PlayerMarker>());
+		InventoryMapPoi icon = Mark(markersManager, place).GetComponentInChildren<InventoryMapPoi>();
 		Click(icon.transform);
 		var outline = icon.transform.Find("Marked").GetComponent<MPUIKIT.MPImageBasic>();
 		Console.WriteLine($"The icon is outlined as the destination: {outline.gameObject.activeSelf}, stroke {outline.StrokeWidth}");
