@@ -46,6 +46,11 @@ namespace ExpressionEngine
                 {
                     foreach (SOWithPrefix soWithPrefix in knownScriptableObjects)
                     {
+                        // An entry whose asset was left unassigned names nothing.
+                        if (soWithPrefix.ScriptableObject == null)
+                        {
+                            continue;
+                        }
                         // With duplicate keys, the first entry wins and every later one only logs
                         // an error.
                         if (!knownScriptableObjectsDictionnary.ContainsKey(soWithPrefix.SOName))

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using ExpressionEngine.Internal;
 using UnityEngine;
@@ -33,7 +34,7 @@ namespace ExpressionEngine
         /// </summary>
         public ValueExpression(ReturnType defaultValue)
         {
-            expressionString = string.Format("{0}", defaultValue);
+            expressionString = string.Format(CultureInfo.InvariantCulture, "{0}", defaultValue);
         }
         
         public ValueExpression()

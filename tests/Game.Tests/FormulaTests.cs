@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
 using ExpressionEngine;
 using UnityEngine;
 using Xunit;
@@ -148,9 +150,37 @@ namespace Game.Tests
 			Assert.Equal(new ScriptableObject[] { sword }, found);
 		}
 
+		[Fact]
+		public void SettingsSkipAnUnassignedEntry()
+		{
+			Directory.CreateDirectory(Path.Combine(Resources.Root, "Tests"));
+			File.WriteAllText(Path.Combine(Resources.Root, "Tests", "ExpressionsSettings.json"), "{ \"knownScriptableObjects\": [ " +
+				"{ \"Prefix\": \"Cards\" }, { \"Prefix\": \"Cards\", \"ScriptableObject\": \"Cards/Strike\" } ] }");
+			var settings = Resources.Load<ExpressionsManagerSettings>("Tests/ExpressionsSettings");
+			Assert.Equal(new[] { "Cards/Strike" }, settings.KnownScriptableObjectsDictionnary.Keys);
+		}
+
+		[Fact]
+		public void DefaultValueIsReadWhateverTheCulture()
+		{
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			var comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+			comma.NumberFormat.NumberDecimalSeparator = ",";
+			CultureInfo.CurrentCulture = comma;
+			try
+			{
+				Assert.Equal(1.5f, new FloatExpression<Hero>(1.5f).Evaluate(() => new Hero()));
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+			}
+		}
+
 		[Theory]
 		[InlineData("Level +", "line 1:7 mismatched input '<EOF>'")]
 		[InlineData("Level * * 2", "line 1:8 unexpected input '*'")]
+		[InlineData("(Level * ) + 1", "line 1:14 missing ')' at '<EOF>'")]
 		[InlineData("Levl", "Unknown name 'Levl'")]
 		[InlineData("Stats.Mana", "'Stats' has no property or field 'Mana'")]
 		[InlineData("[Items/Shield]", "Unknown ScriptableObject 'Items/Shield'")]
