@@ -38,7 +38,7 @@ internal class CameraAutoFramingComponent : MonoBehaviour
             // Fit width if we consider width
             ignoreCharacterWidth
                 ? yZoom
-                : width * 0.5f / Mathf.Tan(camera.fieldOfView * camera.aspect * 0.5f * Mathf.Deg2Rad),
+                : width * 0.5f / (Mathf.Tan(camera.fieldOfView * 0.5f * Mathf.Deg2Rad) * camera.aspect),
             // Fit height
             yZoom
         );

@@ -148,8 +148,8 @@ namespace Game.Tests
             (float distance, float height) wide = Frame(new Vector3(8f, 1f, 1f));
             (float distance, float height) tall = Frame(new Vector3(1f, 8f, 1f));
 
-            // Half the width over the tangent of half the horizontal field (60 degrees times the 16:9 aspect).
-            Assert.Equal(4f / Mathf.Tan(60f * 16f / 9f * 0.5f * Mathf.Deg2Rad), wide.distance, 3);
+            // Half the width over the tangent of half the horizontal field: that of half the vertical 60 degrees times the 16:9 aspect.
+            Assert.Equal(4f / (Mathf.Tan(30f * Mathf.Deg2Rad) * 16f / 9f), wide.distance, 3);
             Assert.True(wide.height > 0.5f);
             // Half the height over the tangent of half the vertical field.
             Assert.Equal(4f / Mathf.Tan(30f * Mathf.Deg2Rad), tall.distance, 3);

@@ -26,6 +26,39 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ACharacterInTheAreasOfTwoTargetsGetsTheEffectsOnce()
+        {
+            CardDescriptor aroundEveryone = Card("AroundEveryone", "[ { \"$type\": \"CardEngine.CardEffect.TryAddTargetCharacters\", \"targetCandidatesCollector\": \"AllCharacters\" }, " +
+                "{ \"$type\": \"CardEngine.CardEffect.EffectArea\", \"characterFilter\": \"Monster\", \"effectRange\": { \"rangeType\": \"Radius\", \"effectRange\": { \"expressionString\": \"2\" } }, " +
+                "\"areaEffects\": [ { \"$type\": \"CardEngine.CardEffect.ApplyDamage\", \"damage\": 2 } ] } ]");
+            var knight = PlaceHero("Knight", 0, 1, aroundEveryone, aroundEveryone, aroundEveryone, aroundEveryone, aroundEveryone);
+            var goblin = Place<Monster>("Goblin", 2, 1);
+            var next = Place<Monster>("Goblin", 2, 2);
+            StartBattle(new[] { knight }, goblin, next);
+
+            // Each Goblin lies in its own area and in the other's.
+            Play(aroundEveryone, knight);
+
+            Assert.Equal((7, 7), (goblin.LifeComponent.Life, next.LifeComponent.Life));
+        }
+
+        [Fact]
+        public void AHeightAdvantageAddsNothingToTheDamageOfACardWithoutWeapon()
+        {
+            CardDescriptor hit = Card("HeightHit", "[ { \"$type\": \"CardEngine.CardEffect.ForEachCharacter\", \"heroes\": false, \"monsters\": true, " +
+                "\"effects\": [ { \"$type\": \"CardEngine.CardEffect.TryAddTargetCharacters\", \"targetCandidatesCollector\": \"CharacterExpression\", \"targetCandidate\": { \"expressionString\": \"CurrentCharacter\" } } ] }, " +
+                "{ \"$type\": \"CardEngine.CardEffect.ApplyDamage\", \"damage\": 2, \"targetDamageModifiers\": [ { \"$type\": \"CardEngine.CardEffect.DamageModifier.ApplyHeightAdvantage\" } ] } ]");
+            var knight = PlaceHero("Knight", 1, 1, hit, hit, hit, hit, hit);
+            var goblin = Place<Monster>("Goblin", 2, 1);
+            StartBattle(new[] { knight }, goblin);
+
+            // A card for any hero uses none of the Knight's weapons.
+            Play(hit, knight);
+
+            Assert.Equal(8 - 2 + 1, goblin.LifeComponent.Life);
+        }
+
+        [Fact]
         public void ALoopRunsItsCountOrWhileItsConditionsHold()
         {
             CardDescriptor strike = Card("Strike");

@@ -1,10 +1,11 @@
+using CardEngine;
 using EVROLIN;
 using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
 {
-    public class MovementTests : BattleGridTests
+    public class MovementTests : CardBattle
     {
         [Fact]
         public void ChargeWalksTheUserToTheLastFreeCellBeforeItsTarget()
@@ -57,6 +58,23 @@ namespace Game.Tests
             Play(mage, null);
 
             Assert.Equal(Cell(1, 2), mage.NavigationAnchor.CurrentCell);
+        }
+
+        [Fact]
+        public void AMoveThatFindsNoPathTakesNoMovementPoint()
+        {
+            // The way to a cell a monster holds is closed: the move, partial paths allowed, fails.
+            CardDescriptor toMonster = Card("MoveToMonster", "[ { \"$type\": \"CardEngine.CardEffect.ForEachCharacter\", \"heroes\": false, \"monsters\": true, " +
+                "\"effects\": [ { \"$type\": \"CardEngine.CardEffect.MoveCharacterToCell\", \"allowPartialPathWhenOccupied\": true, \"consumeMovementPoints\": true, " +
+                "\"character\": { \"expressionString\": \"CardUser\" }, \"destinationCell\": { \"expressionString\": \"CurrentCharacter.NavigationAnchor.CurrentCell\" } } ] } ]");
+            var knight = PlaceHero("Knight", 0, 0, toMonster, toMonster, toMonster, toMonster, toMonster);
+            StartBattle(new[] { knight }, Place<Monster>("Goblin", 5, 3));
+            int points = battleManager.MovementPoints;
+
+            Play(toMonster, knight);
+
+            Assert.Equal(points, battleManager.MovementPoints);
+            Assert.Equal(Cell(0, 0), knight.NavigationAnchor.CurrentCell);
         }
 
         [Fact]

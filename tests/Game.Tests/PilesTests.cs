@@ -1,9 +1,14 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using CardEngine;
+using CardEngine.CardEffect;
+using CardEngine.CardEffect.CardsSelectors;
+using Cysharp.Threading.Tasks;
 using EVROLIN;
 using UnityEngine;
+using UnityEngine.Localization;
 using Xunit;
 
 namespace Game.Tests
@@ -97,6 +102,37 @@ namespace Game.Tests
             Assert.Equal(new ICharacter[] { knight, mage }, Hand.Where(card => card.CardDescriptor == Card("Focus")).Select(card => card.GetValidUsers().Single()));
             Assert.Equal(new ICharacter[] { mage }, InHand(Card("Spark")).GetValidUsers());
             Assert.All(Hand.Where(card => card.CardDescriptor != Card("Bash")), card => Assert.Equal(CardInstanceType.BattleCard, card.CardInstanceType));
+        }
+
+        /// <summary>
+        /// Runs the selector on a hand of five Strikes without a list for the selected cards; gives
+        /// the cards it leaves.
+        /// </summary>
+        private List<CardInstance> SelectWithoutSelectedList(CardsSelector selector)
+        {
+            CardDescriptor strike = Card("Strike");
+            var knight = PlaceHero("Knight", 0, 1, strike, strike, strike, strike, strike);
+            StartBattle(new[] { knight }, Place<Monster>("Goblin", 5, 1));
+            var unselected = new List<CardInstance>();
+            CardEffectContext context = CardEffectContext.CreateCardEffectContext(new CardLogic(Hand[0]), knight, null, battleManager);
+            UniTask select = selector.SelectCards(context, null, null, unselected);
+            Assert.True(FrameLoop.RunUntil(() => select.Status != UniTaskStatus.Pending, 600));
+            select.GetAwaiter().GetResult();
+            return unselected;
+        }
+
+        [Fact]
+        public void ARandomSelectionWithoutASelectedListLeavesTheOtherCards()
+        {
+            Assert.Equal(4, SelectWithoutSelectedList(new RandomCardsFromHand()).Count);
+        }
+
+        [Fact]
+        public void APlayersSelectionWithoutASelectedListLeavesTheOtherCards()
+        {
+            var selector = new SelectCardsFromHand();
+            typeof(CardsSelectorWithUserSelection).GetField("selectionText", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(selector, new LocalizedString());
+            Assert.Equal(4, SelectWithoutSelectedList(selector).Count);
         }
 
         [Fact]

@@ -66,6 +66,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ACardForOneHeroShowsOneBadgeWhenItIsSetUpAgain()
+        {
+            CardInstance card = scene.Hand[0];
+            card.AddMandatoryUser(scene.knight);
+            Show(card);
+            CardDisplay display = Show(card);
+
+            Transform badges = display.transform.Find("HeroBadges");
+            Assert.Single(badges.Cast<Transform>(), badge => badge.name != "BadgeTemplate");
+        }
+
+        [Fact]
         public void ASmartArgumentTheGameDoesNotGiveStaysAsWrittenInTheEntry()
         {
             // Without a user, a weapon's damage is unknown: only the range is filled.

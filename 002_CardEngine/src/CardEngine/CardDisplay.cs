@@ -409,8 +409,15 @@ namespace CardEngine
                 // Badge have the priority over weapon icon.
                 if(cardInstance.HasUserRestriction())
                 {
-                    // One badge is made per allowed user. Old badges are not cleared here, so
-                    // calling this again adds more.
+                    // One badge is made per allowed user, after the badges of an earlier call are
+                    // removed (the template stays).
+                    foreach (Transform child in heroBadgesLayout.transform)
+                    {
+                        if (child.gameObject != badgesTemplate)
+                        {
+                            Destroy(child.gameObject);
+                        }
+                    }
                     var validUsers = cardInstance.GetValidUsers();
                     foreach (var character in validUsers)
                     {

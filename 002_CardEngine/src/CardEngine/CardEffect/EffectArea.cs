@@ -145,11 +145,11 @@ namespace CardEngine.CardEffect
                                 return !character.LifeComponent.IsDead();
                             });
                             
-                            // A character reached from several targets or cells is added once per
-                            // occurrence and so gets the effects again.
+                            // A character reached from several targets or cells is added only once,
+                            // so it gets the effects once.
                             foreach (var character in characters)
                             {
-                                if (character.MatchFilter(characterFilter))
+                                if (character.MatchFilter(characterFilter) && !targetsInRange.Exists(inRange => inRange.character == character))
                                 {
                                     targetsInRange.Add(new Target(character));
                                 }

@@ -29,14 +29,26 @@ namespace CardEngine.CardEffect
             }
 
             var takeDamageTrigger = Triggers.TriggerPool.Acquire<Triggers.OnCharacterTakeDamage>().Init(effectContext.CardUser, damageContext, isLethal: true);
-            await effectContext.BattleManager.ApplyTriggeredEffects(takeDamageTrigger, effectContext, cancellationToken, previewEffectRange);
-            // Each trigger is released only after its effects finish awaiting, since those effects
-            // may still read it.
-            Triggers.TriggerPool.Release(takeDamageTrigger);
+            try
+            {
+                await effectContext.BattleManager.ApplyTriggeredEffects(takeDamageTrigger, effectContext, cancellationToken, previewEffectRange);
+            }
+            finally
+            {
+                // Each trigger is released only after its effects finish awaiting, since those
+                // effects may still read it, and also when they throw or are cancelled.
+                Triggers.TriggerPool.Release(takeDamageTrigger);
+            }
 
             var dieTrigger = Triggers.TriggerPool.Acquire<Triggers.OnCharacterDie>().Init(effectContext.CardUser, damageContext);
-            await effectContext.BattleManager.ApplyTriggeredEffects(dieTrigger, effectContext, cancellationToken, previewEffectRange);
-            Triggers.TriggerPool.Release(dieTrigger);
+            try
+            {
+                await effectContext.BattleManager.ApplyTriggeredEffects(dieTrigger, effectContext, cancellationToken, previewEffectRange);
+            }
+            finally
+            {
+                Triggers.TriggerPool.Release(dieTrigger);
+            }
         }
     }
 }

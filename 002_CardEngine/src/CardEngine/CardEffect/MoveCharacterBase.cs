@@ -109,16 +109,25 @@ namespace CardEngine.CardEffect
                 if (characterToMove.MatchFilter(CharacterFilter.Monster))
                 {
                     var triggerData = Triggers.TriggerPool.Acquire<Triggers.OnMonsterMove>().Init(characterToMove, desiredPath);
-                    await effectContext.BattleManager.ApplyTriggeredEffects(triggerData, effectContext, cancellationToken);
-                    Triggers.TriggerPool.Release(triggerData);
+                    try
+                    {
+                        await effectContext.BattleManager.ApplyTriggeredEffects(triggerData, effectContext, cancellationToken);
+                    }
+                    finally
+                    {
+                        Triggers.TriggerPool.Release(triggerData);
+                    }
                 }
             }
 
-            // With partial paths allowed, a negative distance is not logged but still goes to the
-            // movement points and the blackboard.
-            if (distanceTraveled < 0 && !allowPartialPathWhenOccupied)
+            // With partial paths allowed, a negative distance is not logged; it never goes to the
+            // movement points or the blackboard.
+            if (distanceTraveled < 0)
             {
-                Debug.LogError("Can't find a path to the target cell");
+                if (!allowPartialPathWhenOccupied)
+                {
+                    Debug.LogError("Can't find a path to the target cell");
+                }
             }
             else
             {

@@ -23,7 +23,7 @@ namespace CardEngine.CardEffect
                 // waited on.
                 if(effectContext.CardsManager is CardsManager cardsManager)
                 {
-                    await UniTask.WaitUntil(() => !cardsManager.IsTweening());
+                    await UniTask.WaitUntil(() => !cardsManager.IsTweening(), cancellationToken: cancellationToken);
                 }
             }
         }

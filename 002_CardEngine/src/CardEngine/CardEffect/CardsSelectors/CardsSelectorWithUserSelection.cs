@@ -55,9 +55,8 @@ namespace CardEngine.CardEffect.CardsSelectors
                     }
                 }
 
-                // selectedCards must not be null here. It is cleared before the player is
-                // prompted.
-                selectedCards.Clear();
+                // selectedCards, when given, is cleared before the player is prompted.
+                selectedCards?.Clear();
 
                 // With no eligible card, the prompt is skipped and the method returns at once with
                 // nothing selected.

@@ -33,9 +33,7 @@ namespace CardEngine.CardEffect.CardsSelectors
                     }
                 }
 
-                // Unlike the other calls on selectedCards, this one has no null check, so
-                // selectedCards must not be null here.
-                selectedCards.Clear();
+                selectedCards?.Clear();
 
                 if (availableCards.Count > 0)
                 {
@@ -45,7 +43,7 @@ namespace CardEngine.CardEffect.CardsSelectors
 
                     // Stops early when cards run out. For example, cardCount 3 with 2 matching
                     // cards selects both.
-                    while (selectedCards.Count < cardToSelect && availableCards.Count > 0)
+                    for (int selectedCount = 0; selectedCount < cardToSelect && availableCards.Count > 0; selectedCount++)
                     {
                         int selectedIndex = UnityEngine.Random.Range(0, availableCards.Count);
                         selectedCards?.Add(availableCards[selectedIndex]);

@@ -12,11 +12,14 @@ namespace CardEngine.CardEffect.DamageModifier
     {
         protected override float OnApply(float damage, CardEffectContext effectContext, PreviewContext previewContext, Target target)
         {
-            // The difference is rounded. Being below the target adds nothing. For example, a gap
-            // of 2 with an attribute of 3 adds 6.
-            int heightDif = Mathf.RoundToInt(effectContext.CardUser.NavigationAnchor.CurrentCell.GetPosition().y - target.cell.GetPosition().y);
-            damage += Math.Max(heightDif, 0) * effectContext.Weapon.AttributesComponent.GetCurrentValue(
-                GlobalSettings.GameplayAttributes.heightAdvantage);
+            // The difference is rounded. Being below the target, or having no weapon, adds nothing.
+            // For example, a gap of 2 with an attribute of 3 adds 6.
+            if (effectContext.Weapon != null)
+            {
+                int heightDif = Mathf.RoundToInt(effectContext.CardUser.NavigationAnchor.CurrentCell.GetPosition().y - target.cell.GetPosition().y);
+                damage += Math.Max(heightDif, 0) * effectContext.Weapon.AttributesComponent.GetCurrentValue(
+                    GlobalSettings.GameplayAttributes.heightAdvantage);
+            }
             return damage;
         }
     }
