@@ -37,7 +37,7 @@ internal class GameplayAttributeDisplay : MonoBehaviour
         {
             if (attribute)
             {
-                localizeStringEvent.StringReference.Add(attributeNameVariableName, attribute.attributeName);
+                localizeStringEvent.StringReference[attributeNameVariableName] = attribute.attributeName;
             }
             else
             {
@@ -80,9 +80,9 @@ internal class GameplayAttributeDisplay : MonoBehaviour
             }
 
             localizeStringEvent = GetComponent<LocalizeStringEvent>();
-            // Variables are added to the LocalizedString so the localized text can refer to them
-            // by name.
-            localizeStringEvent.StringReference.Add(attributeNameVariableName, attribute.attributeName);
+            // Variables are set on the LocalizedString so the localized text can refer to them
+            // by name; a second registration replaces them.
+            localizeStringEvent.StringReference[attributeNameVariableName] = attribute.attributeName;
 
             if (showBaseValue)
             {
@@ -101,6 +101,15 @@ internal class GameplayAttributeDisplay : MonoBehaviour
     private void Start()
     {
         RegisterToAttributesComponent();
+    }
+
+    private void OnDestroy()
+    {
+        if (attributesComponent)
+        {
+            attributesComponent.RemoveBaseValueChangedListener(OnAttributeChanged);
+            attributesComponent.RemoveCurrentValueChangedListener(OnAttributeChanged);
+        }
     }
 
     private void OnAttributeChanged(AttributeDescriptor attributeDescriptor)
@@ -178,9 +187,9 @@ internal class GameplayAttributeDisplay : MonoBehaviour
                 value = ApplyUnit(attribute.GetLocalizedValue(baseValue));
             }
 
-            // Re-adding replaces the variable under the same name, and RefreshString forces the
+            // Setting replaces the variable under the same name, and RefreshString forces the
             // text to update at once.
-            localizeStringEvent.StringReference.Add(valueVariableName, new StringVariable { Value = value });
+            localizeStringEvent.StringReference[valueVariableName] = new StringVariable { Value = value };
             localizeStringEvent.StringReference.RefreshString();
         }
 

@@ -35,7 +35,7 @@ public static class GitUtils
     {
         try
         {
-            var process = new Process
+            using var process = new Process
             {
                 StartInfo =
                 {

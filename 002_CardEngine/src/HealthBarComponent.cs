@@ -99,8 +99,8 @@ public class HealthBarComponent : MonoBehaviour
         // Only characters are updated; without a Character the bar stays as Start left it.
         if (character)
         {
-            // Leaving battle or dying hides the bar whatever the show flags say.
-            if (battleManager.IsInBattle() && !lifeComponent.IsDead())
+            // Leaving battle (or having none) or dying hides the bar whatever the show flags say.
+            if (battleManager && battleManager.IsInBattle() && !lifeComponent.IsDead())
             {
                 var shouldShow = showAlways;
 

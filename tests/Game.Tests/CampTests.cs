@@ -213,5 +213,25 @@ namespace Game.Tests
             FrameLoop.RunFrame();
             Assert.Equal(sprite, icon.GetComponent<Image>().sprite.name);
         }
+
+        [Fact]
+        public void ADestroyedMapIconNoLongerFollowsTheMarks()
+        {
+            var markers = new GameObject("Markers").AddComponent<PlayerMarkersManager>();
+            var place = new MarkerData(new TypedCoordinates<TileCoordinates>(9, 8));
+            var icon = Object.Instantiate(Resources.Load<InventoryMapPoi>("Views/UI/MapPoi"));
+            icon.Setup(place);
+            GameObject marked = icon.transform.Find("Marked").gameObject;
+            markers.AddMarker(place);
+            Assert.True(marked.activeSelf);
+            markers.RemoveMarker(place);
+            Assert.False(marked.activeSelf);
+
+            Object.Destroy(icon.gameObject);
+            FrameLoop.RunFrame();
+            markers.AddMarker(place);
+
+            Assert.False(marked.activeSelf);
+        }
     }
 }

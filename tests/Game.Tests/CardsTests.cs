@@ -1,8 +1,10 @@
 using System.Collections.Generic;
 using CardEngine;
 using Cysharp.Threading.Tasks;
+using EVROLIN;
 using GameplayAttributes;
 using UnityEngine;
+using UnityEngine.Localization;
 using Xunit;
 
 namespace Game.Tests
@@ -99,6 +101,20 @@ namespace Game.Tests
             cardsManager.EndBattle();
             Assert.Equal(0, cardsManager.CountCardsInDiscard());
             Assert.DoesNotContain(decksManager.EnumerateCards(deck), card => card.Ephemeral);
+        }
+
+        [Fact]
+        public void AnActiveDiscardSummaryIsWrittenWithoutAPreviewBattle()
+        {
+            StartBattle(1);
+            new GameObject("Characters").AddComponent<CharactersManager>();
+            var activeDiscard = Resources.Load<ActiveDiscardDescriptor>("ActiveDiscards/DrawOne");
+            var args = new Dictionary<string, string>();
+            var summary = new LocalizedString(activeDiscard.summary.TableReference, activeDiscard.summary.TableEntryReference) { Arguments = new object[] { args } };
+
+            activeDiscard.PrepareSmartStringArgs(summary, args, cardsManager);
+
+            Assert.Equal("Discard it to draw 1 card.", summary.GetLocalizedString());
         }
     }
 }

@@ -1,11 +1,14 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using Battle;
 using CardEngine;
 using CardEngine.CardEffect;
 using Cysharp.Threading.Tasks;
 using EVROLIN;
 using EVROLIN.Navigation;
 using EVROLIN.WorldMap;
+using ExpressionEngine;
 using UnityEngine;
 using Xunit;
 
@@ -106,6 +109,28 @@ namespace Game.Tests
             Assert.Equal(scene.Hand, previewCards.EnumerateCardInHands());
             Assert.Null(GameManagers.GetManager<DecksManager>().GetCardInstance(made.CardInstanceId));
             Assert.Equal(6, scene.battleManager.CardsManager.CountCardsInHand() + scene.battleManager.CardsManager.CountCardsInDeck());
+        }
+
+        [Fact]
+        public void APreviewOfADrawOfAGivenCardDrawsOnlyInThePreviewBattle()
+        {
+            var draw = new DrawSpecificCard();
+            foreach (var (field, value) in new (string, object)[] { ("cardToDraw", scene.Hand[0].CardDescriptor), ("drawCountToken", "card"),
+                ("numberOfCardsToDraw", new IntExpression<CardEffectExpressionContext>(1)) })
+            {
+                typeof(DrawSpecificCard).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(draw, value);
+            }
+
+            // The text of the card, as prepared on the battle, then its preview in the preview battle.
+            foreach (BattleManagerBase battle in new BattleManagerBase[] { scene.battleManager, scene.preview })
+            {
+                CardEffectContext context = CardEffectContext.CreateActiveDiscardContext(battle, new TargetList(), true);
+                draw.ApplyEffectImmediate(context, new PreviewContext(true, false, null, new Dictionary<string, string>()));
+                CardEffectContext.ReleaseContext(context);
+            }
+
+            Assert.Equal(5, scene.Hand.Count);
+            Assert.Equal(6, scene.battleManager.BattlePreview.CountCardsInHand());
         }
     }
 }

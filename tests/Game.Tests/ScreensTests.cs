@@ -5,9 +5,12 @@ using EVROLIN;
 using EVROLIN.GameUI;
 using EVROLIN.Progression;
 using GameUI;
+using GameplayAttributes;
+using GameplayAttributes.Modifiers;
 using TMPro;
 using UltimateHealthbarKit;
 using UnityEngine;
+using UnityEngine.Localization.Components;
 using UnityEngine.UI;
 using Xunit;
 
@@ -180,6 +183,25 @@ namespace Game.Tests
             }
 
             Assert.Single(progression.GlobalSaveData.discoveredCards, "Strike");
+        }
+
+        [Fact]
+        public void AClosedCharacterPanelNoLongerFollowsTheCharactersAttributes()
+        {
+            var knight = Place<Hero>("Knight", 0, 1);
+            var panel = Object.Instantiate(Resources.Load<CharacterInformation>("Views/UI/CharacterInformation"));
+            panel.DisplayCharacterInformation(knight, showStatsPanel: true);
+            FrameLoop.RunFrame();
+            var movement = panel.transform.Find("StatsPanel/MovementRange").GetComponent<LocalizeStringEvent>().StringReference;
+            Assert.Equal("Movement: 3", movement.GetLocalizedString());
+
+            Object.Destroy(panel.gameObject);
+            FrameLoop.RunFrame();
+            knight.GetComponent<AttributesComponent>().AddModifier(new ValueModifier(GlobalSettings.GameplayAttributes.movementRange, 2,
+                ValueModifier.Operation.Add, Modifier.Target.CurrentValue, LifeSpan.Permanent, 1));
+
+            // The destroyed display's text is left as it was.
+            Assert.Equal("Movement: 3", movement.GetLocalizedString());
         }
     }
 }

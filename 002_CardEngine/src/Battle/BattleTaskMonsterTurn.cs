@@ -90,10 +90,16 @@ namespace Battle
                     var triggerData = TriggerPool.Acquire<OnMonsterMove>()
                     .Init(currentEnemyToUpdate, currentEnemyToUpdate.GetComponent<LocomotionComponent>().GetMovementTrajectory());
                     
-                    await BattleManager.ApplyTriggeredEffects(triggerData, cancellationToken: cancellationToken);
-                    // The pooled trigger is released only after all triggered effects have been
-                    // awaited.
-                    TriggerPool.Release(triggerData);
+                    try
+                    {
+                        await BattleManager.ApplyTriggeredEffects(triggerData, cancellationToken: cancellationToken);
+                    }
+                    finally
+                    {
+                        // The pooled trigger is released once all triggered effects have been
+                        // awaited, or the wait was cancelled or threw.
+                        TriggerPool.Release(triggerData);
+                    }
                 }
 
                 await UniTask.WaitUntil(() => CanProcessToNextMonster(currentEnemyToUpdate, nextEnemyToUpdate), cancellationToken: cancellationToken);

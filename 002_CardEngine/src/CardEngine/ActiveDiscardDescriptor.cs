@@ -32,9 +32,11 @@ namespace CardEngine
                 ? GameManagers.GetManager<BattleManager>().BattlePreview.GetComponent<BattleManagerBase>()
                 : null;
             // The preview battle is reset before the effects run, so earlier simulated moves and
-            // preview cards do not leak into this text. This line reads BattlePreview without the
-            // null check used above.
-            cardsManager.BattleManager.BattlePreview.Sync( CardLogic.PreviewConfig);
+            // preview cards do not leak into this text.
+            if (battlePreview != null)
+            {
+                cardsManager.BattleManager.BattlePreview.Sync( CardLogic.PreviewConfig);
+            }
             
             var heroes = new TargetList();
             foreach (var hero in cardsManager.CharactersManager.Heroes)
@@ -77,14 +79,19 @@ namespace CardEngine
                 heroes.targets.Add(new Target(hero));
             }
             var effectContext = CardEffectContext.CreateActiveDiscardContext(battleManager, cardLogic, heroes, false);
-            foreach (var effect in activeDiscardEffects)
+            try
             {
-                // Effects are awaited one at a time, in the order they appear in the asset.
-                await effect.ApplyEffect(effectContext, cancellationToken, null);
+                foreach (var effect in activeDiscardEffects)
+                {
+                    // Effects are awaited one at a time, in the order they appear in the asset.
+                    await effect.ApplyEffect(effectContext, cancellationToken, null);
+                }
             }
-            // Not reached when an effect throws or the token cancels, so the context is then not
-            // released.
-            CardEffectContext.ReleaseContext(effectContext);
+            finally
+            {
+                // Also reached when an effect throws or the token cancels.
+                CardEffectContext.ReleaseContext(effectContext);
+            }
         }
 
         public void CollectHelpData(HelpDataCollection helpDatas)

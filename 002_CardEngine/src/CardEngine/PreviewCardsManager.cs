@@ -105,8 +105,9 @@ namespace CardEngine
                 if (cardToDraw > 0)
                 {
                     // The deck view already includes earlier simulated moves, so a card drawn once
-                    // is not found here a second time.
-                    foreach (var cardInstance in EnumerateCardInDeck())
+                    // is not found here a second time. It is copied first, as MoveCard writes the
+                    // cardsChange it reads.
+                    foreach (var cardInstance in new List<CardInstance>(EnumerateCardInDeck()))
                     {
                         if (cardInstance.CardDescriptor == drawSpecificCard)
                         {
@@ -128,7 +129,7 @@ namespace CardEngine
                 // when drawing from the draw stack alone was not requested.
                 if (!drawOnlyFromDrawStack && cardToDraw > 0)
                 {
-                    foreach (var cardInstance in EnumerateCardInDiscard())
+                    foreach (var cardInstance in new List<CardInstance>(EnumerateCardInDiscard()))
                     {
                         if (cardInstance.CardDescriptor == drawSpecificCard)
                         {
@@ -187,9 +188,8 @@ namespace CardEngine
         {
             foreach (var cardInstance in source)
             {
-                // A card is kept unless it has a recorded destination that differs from this pile.
-                if(!(cardsChange.TryGetValue(cardInstance.CardInstanceId, out var newLocation) && 
-                     newLocation != sourceType))
+                // A card with a recorded destination is left to the second loop.
+                if(!cardsChange.ContainsKey(cardInstance.CardInstanceId))
                 {
                     yield return cardInstance;
                 }

@@ -23,6 +23,7 @@ namespace EVROLIN
 
         private float burnTime;
         private ParticleSystem fireFx;
+        private Tween scaleTween;
 
         private IPrefabPools prefabPools;
 
@@ -49,6 +50,7 @@ namespace EVROLIN
                 fireFx = null;
             }
 
+            scaleTween?.Kill();
             transform.localScale = originalScale;
         }
 
@@ -115,7 +117,7 @@ namespace EVROLIN
                 burnTime = 0.0f;
 
                 // Scale effect
-                transform.DOScale(0.0f, fireDuration);
+                scaleTween = transform.DOScale(0.0f, fireDuration);
                 return true;
             }
             else

@@ -41,6 +41,14 @@ namespace EVROLIN
             }
         }
 
+        void OnDestroy()
+        {
+            if (attributesProvider is IAttributesProvider attributesProvider2 && attributesProvider2.AttributesComponent is AttributesComponent attributesComponent)
+            {
+                attributesComponent.RemoveCurrentValueChangedListener(attributes, OnAttributeChange);
+            }
+        }
+
         void OnEnable()
         {
             transform.localScale = Vector3.one * ComputeScale();

@@ -84,9 +84,9 @@ namespace EVROLIN {
                         float simulationStep = 0.1f;
                         for (float t = 0; t < maxDuration; t += simulationStep) {
                             foreach (ParticleSystem ps in particles) {
-                                // Restart is true, so each call simulates one step from the start
-                                // rather than moving on from the previous frame.
-                                ps.Simulate(simulationStep, withChildren: true, restart: true);
+                                // Only the first step restarts; each later one moves on from the
+                                // previous step.
+                                ps.Simulate(simulationStep, withChildren: true, restart: t == 0);
                             }
                             // Yielding renders a frame at each step, so every simulated state is
                             // drawn.

@@ -29,8 +29,13 @@ namespace CardEngine.CardEffect
             try
             {
                 int drawCount = numberOfCardsToDraw.Evaluate(() => new CardEffectExpressionContext(effectContext));
-                // Runs in preview too; the draw below also executes then, unlike in Draw.
                 previewContext?.SetSmartStringArg(drawCountToken, drawCount);
+                // A preview draws only in the preview battle, whose cards manager records the
+                // moves; a text prepared on the real battle draws nothing.
+                if (previewContext != null && !(effectContext.CardsManager is PreviewCardsManager))
+                {
+                    return;
+                }
                 DeckID deckOrigin = new DeckID();
                 if (drawOnlyFromCardUserDeck)
                 {

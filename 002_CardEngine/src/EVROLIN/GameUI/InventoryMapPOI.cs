@@ -60,6 +60,15 @@ namespace EVROLIN.GameUI
 	        markedIcon.SetActive(false);
         }
 
+        private void OnDestroy()
+        {
+	        if (playersMarkersManager != null)
+	        {
+		        playersMarkersManager.onMarked.RemoveListener(OnMarked);
+		        playersMarkersManager.onUnMarked.RemoveListener(OnUnMarked);
+	        }
+        }
+
         private Action<InventoryMapPoi> onClickAction = null;
         public void Setup(MarkerData markerData, bool displayMarkedStatus = true, Action<InventoryMapPoi> onClick = null ,RectTransform map = null)
         {

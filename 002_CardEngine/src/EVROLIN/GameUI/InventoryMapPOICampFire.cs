@@ -40,8 +40,8 @@ namespace EVROLIN.GameUI
             CampFire c = poi.MarkerData.contentRef.PoiPrefab.GetComponentInChildren<CampFire>();
             if (c)
             {
-                if (c.CampFireType == CampFireType.CampingHeroes && 
-                    SaveDataSingleton<RunSaveData>.ActiveSave.recruitedCampFires.Contains(poi.MarkerData.coordinates) == false)
+                if (c.CampFireType == CampFireType.CampingHeroes && (SaveDataSingleton<RunSaveData>.ActiveSave == null ||
+                    SaveDataSingleton<RunSaveData>.ActiveSave.recruitedCampFires.Contains(poi.MarkerData.coordinates) == false))
                 {
                     campFireIcon.sprite = withHeroIcon;
                 }
