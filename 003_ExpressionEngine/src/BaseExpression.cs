@@ -116,10 +116,9 @@ namespace ExpressionEngine
 			{
 				parsedExpression = Compile(expressionString);
 			}
-			LambdaExpressionVistor lambdaExpressionVistor;
-			ParameterExpression parameterExpression = Expression.Parameter(typeof(TContext), "ctx");
-			ParameterExpression parameterExpression2 = Expression.Parameter(typeof(Dictionary<string, IAdditionalVariableInfo>), "params");
-			lambdaExpressionVistor = new LambdaExpressionVistor(parameterExpression, options, additionalVariables, parameterExpression2, typeof(TResult));
+			ParameterExpression contextParameter = Expression.Parameter(typeof(TContext), "ctx");
+			ParameterExpression paramsParameter = Expression.Parameter(typeof(Dictionary<string, IAdditionalVariableInfo>), "params");
+			LambdaExpressionVistor lambdaExpressionVistor = new LambdaExpressionVistor(contextParameter, options, additionalVariables, paramsParameter, typeof(TResult));
 			parsedExpression.Accept(lambdaExpressionVistor);
 			Expression expression = lambdaExpressionVistor.Result;
 			// A result of a different type is wrapped in Expression.Convert when assignable or an
@@ -145,8 +144,8 @@ namespace ExpressionEngine
 			return Expression
 				.Lambda<Func<TContext, Dictionary<string, IAdditionalVariableInfo>, TResult>>(expression, new ParameterExpression[2]
 				{
-					parameterExpression,
-					parameterExpression2
+					contextParameter,
+					paramsParameter
 				})
 				.Compile();
 		}
@@ -159,10 +158,10 @@ namespace ExpressionEngine
 		protected static LogicalExpression Compile(string expression)
 		{
 			ExpressionEngineLexer lexer = new ExpressionEngineLexer(CharStreams.fromString(expression));
-			var eventListener = new ErrorListener<int>();
+			var lexerErrorListener = new ErrorListener<int>();
 			// This listener stays attached through lexer.Reset, so it collects lexer errors from
 			// both passes.
-			lexer.AddErrorListener(eventListener);
+			lexer.AddErrorListener(lexerErrorListener);
 			
 			CommonTokenStream tokens = new CommonTokenStream(lexer);
 			ExpressionEngineParser parser = new ExpressionEngineParser(tokens);
@@ -205,16 +204,16 @@ namespace ExpressionEngine
 				parser.SetSyntaxicAglomerationMode(true);
 				
 				parser.AddErrorListener(secondChanceErrorListener);
-				var parserContext2 = parser.expression();
-				logicalExpression = parserContext2.value;
+				var parserContext = parser.expression();
+				logicalExpression = parserContext.value;
 			}
 			// Any reported message fails the compile, even when the SLL pass succeeded, for
 			// example on lexer-only errors.
-			if (secondChanceErrorListener.Errors.Count > 0 || eventListener.Errors.Count > 0)
+			if (secondChanceErrorListener.Errors.Count > 0 || lexerErrorListener.Errors.Count > 0)
 			{
 				// Union drops repeated message strings, so an error reported in both passes with
 				// identical text appears once.
-				throw new EvaluationException(string.Join(Environment.NewLine, eventListener.Errors.Select(e => e.ToString()).Union(secondChanceErrorListener.Errors.Select(e => e.ToString()))));
+				throw new EvaluationException(string.Join(Environment.NewLine, lexerErrorListener.Errors.Select(e => e.ToString()).Union(secondChanceErrorListener.Errors.Select(e => e.ToString()))));
 			}
 
 			return logicalExpression;
@@ -229,8 +228,8 @@ namespace ExpressionEngine
 			{
 				parsedExpression = Compile(expressionString);
 			}
-			ScriptableObjectVisitor expressionVistor = new ScriptableObjectVisitor(onScriptableObjectFound);
-			parsedExpression.Accept(expressionVistor);
+			ScriptableObjectVisitor scriptableObjectVisitor = new ScriptableObjectVisitor(onScriptableObjectFound);
+			parsedExpression.Accept(scriptableObjectVisitor);
 		}
 
 		public override string ToString()

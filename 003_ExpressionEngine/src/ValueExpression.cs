@@ -190,9 +190,9 @@ namespace ExpressionEngine
 	        {
 		        context = contextAllocator.Allocate();
 	        }
-	        if (context is IAdditionalVariablesProvider icontextinfo)
+	        if (context is IAdditionalVariablesProvider variablesProvider)
 	        {
-		        additionalParams = icontextinfo.AdditionalVariables;
+		        additionalParams = variablesProvider.AdditionalVariables;
 	        }
 
 	        // Only NullReferenceException is caught: it is logged with the formula text and
