@@ -56,7 +56,7 @@ namespace GameUI
         private CanvasGroup textPopupCanvasGroup;
 
         private IntVariable hoursLeft;
-        private Tweener punchTwneener;
+        private Tweener punchTweener;
         private LocalizeStringEvent clockText;
         private LocalizeStringEvent restButtonText;
         private CampFire campFire;
@@ -259,7 +259,7 @@ namespace GameUI
 
         private void OnDestroy()
         {
-            punchTwneener?.Kill();
+            punchTweener?.Kill();
             // Leaving the fire is tied to the popup being destroyed, and is skipped if the fire
             // object is already gone.
             if (campFire)
@@ -347,11 +347,11 @@ namespace GameUI
         {
             // Kills any running punch and resets the scale first, so repeated punches never build
             // up scale from a half-finished tween.
-            punchTwneener?.Kill();
+            punchTweener?.Kill();
             clock.transform.localScale = Vector3.one;
-            punchTwneener = clock.transform.DOPunchScale(Vector3.one * 0.2f, 3, 2, 0.2f).OnComplete(() =>
+            punchTweener = clock.transform.DOPunchScale(Vector3.one * 0.2f, 3, 2, 0.2f).OnComplete(() =>
             {
-                punchTwneener = null;    
+                punchTweener = null;    
             });
         }
     }
