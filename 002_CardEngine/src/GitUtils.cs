@@ -12,8 +12,7 @@ public static class GitUtils
     /// </summary>
     public static string GetBranchName()
     {
-        string name = RunGitCommand("rev-parse --abbrev-ref HEAD");
-        return name;
+        return RunGitCommand("rev-parse --abbrev-ref HEAD");
     }
 
     /// <summary>
