@@ -296,11 +296,11 @@ namespace CardEngine
             {
                 // One-shot listener: it removes itself once called, so onComplete runs only for
                 // this playback.
-                uiEffectTweener.onComplete.AddListener(Bar);
-                void Bar()
+                uiEffectTweener.onComplete.AddListener(CompleteOnce);
+                void CompleteOnce()
                 {
                     onComplete?.Invoke();
-                    uiEffectTweener.onComplete.RemoveListener(Bar);
+                    uiEffectTweener.onComplete.RemoveListener(CompleteOnce);
                 }
             }
         }
@@ -314,11 +314,11 @@ namespace CardEngine
             uiEffectTweener.PlayForward(true);
             if (onComplete != null)
             {
-                uiEffectTweener.onComplete.AddListener(Bar);
-                void Bar()
+                uiEffectTweener.onComplete.AddListener(CompleteOnce);
+                void CompleteOnce()
                 {
                     onComplete?.Invoke();
-                    uiEffectTweener.onComplete.RemoveListener(Bar);
+                    uiEffectTweener.onComplete.RemoveListener(CompleteOnce);
                 }
             }
         }
@@ -332,11 +332,11 @@ namespace CardEngine
             uiEffectTweener.PlayReverse(true);
             if (onComplete != null)
             {
-                uiEffectTweener.onComplete.AddListener(Bar);
-                void Bar()
+                uiEffectTweener.onComplete.AddListener(CompleteOnce);
+                void CompleteOnce()
                 {
                     onComplete?.Invoke();
-                    uiEffectTweener.onComplete.RemoveListener(Bar);
+                    uiEffectTweener.onComplete.RemoveListener(CompleteOnce);
                 }
             }
         }
@@ -421,9 +421,9 @@ namespace CardEngine
                     var validUsers = cardInstance.GetValidUsers();
                     foreach (var character in validUsers)
                     {
-                        var gameObject = Instantiate(badgesTemplate, heroBadgesLayout.transform);
-                        gameObject.GetComponentInChildren<LocalizeStringEvent>(true).StringReference = character.GetCharacterName();
-                        gameObject.SetActive(true);
+                        var badge = Instantiate(badgesTemplate, heroBadgesLayout.transform);
+                        badge.GetComponentInChildren<LocalizeStringEvent>(true).StringReference = character.GetCharacterName();
+                        badge.SetActive(true);
                     }
                     heroBadgesLayout.SetActive(true);
                     weaponIconsLayout.SetActive(false);
@@ -506,9 +506,9 @@ namespace CardEngine
             {
                 var weaponIcon = Instantiate(weaponIconTemplate, weaponIconsLayout.transform);
                 // Expects the template's first child to carry the Image.
-                var iconToggle = weaponIcon.transform.GetChild(0).GetComponent<Image>();
+                var iconImage = weaponIcon.transform.GetChild(0).GetComponent<Image>();
                 
-                iconToggle.sprite = icon;
+                iconImage.sprite = icon;
             }
 
             // The number of icons placed. Zero lets the caller hide the row.
