@@ -22,9 +22,8 @@ namespace CardEngine.CardCondition
 
         public bool IsFullfillForCardUser(EVROLIN.ICharacter cardUser, Battle.BattleManagerBase battleManager)
         {
-            DeckID deckId;
             // The default DeckID is passed when the check is not limited to the user's deck.
-            deckId = default;
+            DeckID deckId = default;
             if (checkOnlyCardUserDeck)
             {
                 if (cardUser != null && cardUser.OriginalCharacter is Hero hero)
