@@ -120,10 +120,10 @@ namespace EVROLIN.GameUI
 			if (popupParameters.showCardUpgradePreviewButton && upgradeCardPreviewPopupPrefab != null)
 			{
 				var button = Instantiate(customNeutralButtonTemplate, buttonsRow.transform);
-				if (button.TryGetComponent<Button>(out var b))
+				if (button.TryGetComponent<Button>(out var buttonComponent))
 				{
 					button.GetComponentInChildren<LocalizeStringEvent>().StringReference = previewUpgradeButtonString;
-					b.onClick.AddListener(OnPreviewUpgradeClicked);
+					buttonComponent.onClick.AddListener(OnPreviewUpgradeClicked);
 				}
 			}
 
@@ -151,11 +151,11 @@ namespace EVROLIN.GameUI
 					if (buttonTemplate != null)
 					{
 						var button = Instantiate(buttonTemplate, buttonsRow.transform);
-						if (button.TryGetComponent<Button>(out var b))
+						if (button.TryGetComponent<Button>(out var buttonComponent))
 						{
-							b.interactable = buttonConfig.interactable;
+							buttonComponent.interactable = buttonConfig.interactable;
 							button.GetComponentInChildren<LocalizeStringEvent>().StringReference = buttonConfig.buttonText;
-							b.onClick.AddListener(() => buttonConfig.onClick.Invoke(this));
+							buttonComponent.onClick.AddListener(() => buttonConfig.onClick.Invoke(this));
 						}
 					}
 					else
@@ -203,7 +203,7 @@ namespace EVROLIN.GameUI
 					localizedLabel.StringReference.RefreshString();
 				}
 
-				if (buttonObj.TryGetComponent<Button>(out var b))
+				if (buttonObj.TryGetComponent<Button>(out var buttonComponent))
 				{
 					// CategoryFlags.None means no weapon limit, so every hero qualifies.
 					bool addToHeroDeck = filter == HeroWeapon.CategoryFlags.None;
@@ -214,12 +214,12 @@ namespace EVROLIN.GameUI
 
 					if (addToHeroDeck)
 					{
-						b.interactable = true;
-						b.onClick.AddListener(() => onButtonClick(heroData.deckId));
+						buttonComponent.interactable = true;
+						buttonComponent.onClick.AddListener(() => onButtonClick(heroData.deckId));
 					}
 					else
 					{
-						b.interactable = false;
+						buttonComponent.interactable = false;
 					}
 				}
 			}

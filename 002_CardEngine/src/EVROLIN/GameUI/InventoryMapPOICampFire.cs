@@ -25,22 +25,22 @@ namespace EVROLIN.GameUI
         {
             if (didStart)
             {
-                Initialized();
+                RefreshIcon();
             }
         }
 
         private void Start()
         {
-            Initialized();
+            RefreshIcon();
         }
         
-        private void Initialized()
+        private void RefreshIcon()
         {
             InventoryMapPoi poi = GetComponent<InventoryMapPoi>();
-            CampFire c = poi.MarkerData.contentRef.PoiPrefab.GetComponentInChildren<CampFire>();
-            if (c)
+            CampFire campFire = poi.MarkerData.contentRef.PoiPrefab.GetComponentInChildren<CampFire>();
+            if (campFire)
             {
-                if (c.CampFireType == CampFireType.CampingHeroes && (SaveDataSingleton<RunSaveData>.ActiveSave == null ||
+                if (campFire.CampFireType == CampFireType.CampingHeroes && (SaveDataSingleton<RunSaveData>.ActiveSave == null ||
                     SaveDataSingleton<RunSaveData>.ActiveSave.recruitedCampFires.Contains(poi.MarkerData.coordinates) == false))
                 {
                     campFireIcon.sprite = withHeroIcon;

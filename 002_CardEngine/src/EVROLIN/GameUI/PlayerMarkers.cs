@@ -64,12 +64,12 @@ namespace EVROLIN.GameUI
 		private void OnUnMarked(MarkerData markerData)
 		{
 			// Returning right after Remove keeps the loop from continuing over a changed list.
-			foreach (PlayerMarker poi in activeMarkers)
+			foreach (PlayerMarker marker in activeMarkers)
 			{
-				if (poi.MarkedCoordinates == markerData.coordinates)
+				if (marker.MarkedCoordinates == markerData.coordinates)
 				{
-					activeMarkers.Remove(poi);
-					GaoHelpers.DestroyGao(poi);
+					activeMarkers.Remove(marker);
+					GaoHelpers.DestroyGao(marker);
 					return;
 				}
 			}
@@ -83,18 +83,18 @@ namespace EVROLIN.GameUI
 			// Distance checks only run while the camera moves, so stationary markers stay.
 			if (cameraManager.CameraController.IsMoving() && activeMarkers.Count > 0)
 			{
-				foreach (var poi in activeMarkers)
+				foreach (var marker in activeMarkers)
 				{
 					// Distance in tile units, compared against autoUnmarkDist.
-					var dist = Vector2.Distance(playerTileCoords, poi.MarkedCoordinates);
+					var dist = Vector2.Distance(playerTileCoords, marker.MarkedCoordinates);
 
-					Sector sector = worldMap.GetSector(poi.MarkedCoordinates);
+					Sector sector = worldMap.GetSector(marker.MarkedCoordinates);
 
-					if (dist < autoUnmarkDist || (poi.MarkerData.contentRef == null && poi.MarkerData.isCustomMarker == false && SaveDataSingleton<RunSaveData>.ActiveSave.IsSectorCharted(sector)))
+					if (dist < autoUnmarkDist || (marker.MarkerData.contentRef == null && marker.MarkerData.isCustomMarker == false && SaveDataSingleton<RunSaveData>.ActiveSave.IsSectorCharted(sector)))
 					{
 						// notify the player only if tile is reached
 						// and marker is irrelevant (no empty sector was chartered, destination reached without being a custom marker or a content reference)
-						if (poi.MarkerData.contentRef == null && !poi.MarkerData.isCustomMarker)
+						if (marker.MarkerData.contentRef == null && !marker.MarkerData.isCustomMarker)
 						{
 							NotificationManager notificationManager =
 								GameManagers.TryGetManager<NotificationManager>();
@@ -105,7 +105,7 @@ namespace EVROLIN.GameUI
 						}
 						
 						// unmark the marker
-						playersMarkersManager.RemoveMarker(poi.MarkerData);
+						playersMarkersManager.RemoveMarker(marker.MarkerData);
 						// RemoveMarker can change activeMarkers through onUnMarked, so at most one
 						// marker is removed per frame.
 						break;
