@@ -24,7 +24,7 @@ namespace EVROLIN.Progression
     {
         private const string startingWeaponTabGroup = "Starting Weapons";
         private const string saveDataTabGroup = "Save Data";
-        private const string prefabTagGroup = "Prefabs";
+        private const string prefabTabGroup = "Prefabs";
         private const string heroesTabGroup = "Heroes";
         private const string lootTableTabGroup = "Loot Tables";
         
@@ -317,9 +317,9 @@ namespace EVROLIN.Progression
                 inventoryManager.AddWeapon(weaponInstance);
             }
 
-            foreach (var perCategory in GlobalSaveData.unlockedStartingWeapons)
+            foreach (var weaponPrefabId in GlobalSaveData.unlockedStartingWeapons)
             {
-                var weaponPrefab = SaveManager.Instance.FindPrefab(perCategory).GetComponent<HeroWeapon>();
+                var weaponPrefab = SaveManager.Instance.FindPrefab(weaponPrefabId).GetComponent<HeroWeapon>();
 
                 // check if its not already an equipped weapon
                 if (mainHero.IsEquippedWithWeapon(weaponPrefab))
