@@ -142,10 +142,10 @@ namespace EVROLIN
                 }
                 else
                 {
-                    using (ListPool<ICharacter>.Get(out var candidates2))
+                    using (ListPool<ICharacter>.Get(out var lineOfSightCandidates))
                     {
-                        CollectElectrocutionCandidates(navigationNode, electricityPropagationRange, damageFilter, candidates2);
-                        foreach (var character in candidates2)
+                        CollectElectrocutionCandidates(navigationNode, electricityPropagationRange, damageFilter, lineOfSightCandidates);
+                        foreach (var character in lineOfSightCandidates)
                         {
                             // Deferred hops are resolved in Update with a null preview context, so
                             // a preview only records hops applied right here.
@@ -248,12 +248,12 @@ namespace EVROLIN
             {
                 for (var i = pendingElectricityEffects.Count - 1; i >= 0; --i)
                 {
-                    var pendingElectirycity = pendingElectricityEffects[i];
-                    if (Time.time > pendingElectirycity.destroyTime)
+                    var pendingEffect = pendingElectricityEffects[i];
+                    if (Time.time > pendingEffect.destroyTime)
                     {
-                        if (pendingElectirycity.electricityFxInstance != null)
+                        if (pendingEffect.electricityFxInstance != null)
                         {
-                            GaoHelpers.DestroyGao(pendingElectirycity.electricityFxInstance);
+                            GaoHelpers.DestroyGao(pendingEffect.electricityFxInstance);
                         }
 
                         pendingElectricityEffects.RemoveAt(i);
@@ -271,12 +271,12 @@ namespace EVROLIN
         protected override void ApplyElectricDamage(ICharacter character, int electricDamage)
         {
             base.ApplyElectricDamage(character, electricDamage);
-            var g = prefabPools.GetFromPool(elelectricityFxPrefab);
-            g.transform.position = GetElectricityOrigin(character);
+            var electricityFx = prefabPools.GetFromPool(elelectricityFxPrefab);
+            electricityFx.transform.position = GetElectricityOrigin(character);
             pendingElectricityEffects.Add(new()
             {
                 destroyTime = Time.time + electricityDuration,
-                electricityFxInstance = g,
+                electricityFxInstance = electricityFx,
             });
         }
     }

@@ -14,8 +14,7 @@ namespace EVROLIN
         private Battle.BattleManagerBase battleManager;
 
         /// <summary>
-        /// Cell flags a subclass may treat as burning or blocking fire; the shown code does not
-        /// read them.
+        /// Cell flags a subclass may treat as burning or blocking fire; nothing reads them yet.
         /// </summary>
         protected virtual CellFlags FlammableCellFlags => CellFlags.Vegetation;
 
@@ -54,7 +53,7 @@ namespace EVROLIN
                 {
                     target.cell.FindAnchorsWithComponent(charactersInCell);
 
-                    bool particleParent = target.cell.HasFlag(CellFlags.ShallowWater);
+                    bool isWaterCell = target.cell.HasFlag(CellFlags.ShallowWater);
 
                     foreach (var character in charactersInCell)
                     {
@@ -62,7 +61,7 @@ namespace EVROLIN
                         electrifiedCharacters.Add(character);
                         // Characters in the struck cell take an extra hit here only when it is
                         // water; on dry cells they are just marked so the chain skips them.
-                        if (particleParent)
+                        if (isWaterCell)
                         {
                             characterDamaged?.Add(character);
                             ApplyElectricDamage(character, damageContext.damageValue);
@@ -269,10 +268,10 @@ namespace EVROLIN
                 }
                 else
                 {
-                    using (ListPool<ICharacter>.Get(out var candidates2))
+                    using (ListPool<ICharacter>.Get(out var lineOfSightCandidates))
                     {
-                        CollectElectrocutionCandidates(navigationNode, electricityPropagationDistance, damageFilter, candidates2);
-                        foreach (var character in candidates2)
+                        CollectElectrocutionCandidates(navigationNode, electricityPropagationDistance, damageFilter, lineOfSightCandidates);
+                        foreach (var character in lineOfSightCandidates)
                         {
                             DoPropagateElectricDamage(character, electricDamage, damageFilter, characterDamaged, previewContext);
                         }
