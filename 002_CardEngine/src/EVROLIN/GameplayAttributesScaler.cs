@@ -30,9 +30,9 @@ namespace EVROLIN
 
         void Awake()
         {
-            if (attributesProvider is IAttributesProvider attributesProvider2)
+            if (attributesProvider is IAttributesProvider provider)
             {
-                if (attributesProvider2.AttributesComponent is AttributesComponent attributesComponent)
+                if (provider.AttributesComponent is AttributesComponent attributesComponent)
                 {
                     // Listens only when the provider exposes a concrete AttributesComponent;
                     // otherwise scale is set only on enable.
@@ -43,7 +43,7 @@ namespace EVROLIN
 
         void OnDestroy()
         {
-            if (attributesProvider is IAttributesProvider attributesProvider2 && attributesProvider2.AttributesComponent is AttributesComponent attributesComponent)
+            if (attributesProvider is IAttributesProvider provider && provider.AttributesComponent is AttributesComponent attributesComponent)
             {
                 attributesComponent.RemoveCurrentValueChangedListener(attributes, OnAttributeChange);
             }
@@ -74,15 +74,15 @@ namespace EVROLIN
 
         float GetAttributeValue()
         {
-            if (attributesProvider is IAttributesProvider attributesProvider2)
+            if (attributesProvider is IAttributesProvider provider)
             {
                 if (attributes is IntAttribute intAttribute)
                 {
-                    return attributesProvider2.AttributesComponent.GetCurrentValue(intAttribute);
+                    return provider.AttributesComponent.GetCurrentValue(intAttribute);
                 }
                 else if (attributes is FloatAttribute floatAttribute)
                 {
-                    return attributesProvider2.AttributesComponent.GetCurrentValue(floatAttribute);
+                    return provider.AttributesComponent.GetCurrentValue(floatAttribute);
                 }
                 else
                 {

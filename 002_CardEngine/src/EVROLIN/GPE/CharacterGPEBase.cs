@@ -27,8 +27,8 @@ namespace EVROLIN.GPE {
             }
 
             // The icon is raised to the character's height, with x and z unchanged.
-            if (icon != null && interactionComponent.TryGetComponent(out CharacterBounds cb)) {
-                float characterHeight = cb.GetCharacterHeight();
+            if (icon != null && interactionComponent.TryGetComponent(out CharacterBounds characterBounds)) {
+                float characterHeight = characterBounds.GetCharacterHeight();
                 icon.transform.localPosition = new Vector3(icon.transform.localPosition.x, characterHeight, icon.transform.localPosition.z);
             }
         }

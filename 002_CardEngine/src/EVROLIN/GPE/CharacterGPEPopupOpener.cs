@@ -5,7 +5,7 @@ namespace EVROLIN.GPE {
     [RequireComponent(typeof(PopupOpener))]
     public class CharacterGPEPopupOpener : CharacterGPEBase {
         protected override void OnStartInteraction(GameObject gao) {
-            base.GetComponent<global::GameUI.PopupOpener>().OpenPopup();
+            GetComponent<PopupOpener>().OpenPopup();
         }
 
     }
