@@ -157,8 +157,8 @@ namespace CardEngine.CardEffect
                 Vector3 startingCenterPos = currentNavigationNode.GetPosition();
                 Vector3 centralLineDirection = currentNavigationNode.GetDirection((EVROLIN.Navigation.GridNode.Direction)cardUserDirection);
 
-                Vector3 leftoverDirection = Vector3.Cross( centralLineDirection, Vector3.up).normalized;
-                Vector3 righttoverDirection = Vector3.Cross(Vector3.up, centralLineDirection).normalized;
+                Vector3 leftDirection = Vector3.Cross( centralLineDirection, Vector3.up).normalized;
+                Vector3 rightDirection = Vector3.Cross(Vector3.up, centralLineDirection).normalized;
 
                 // center line
                 CollectCellsInLine(startingCenterPos, centralLineDirection, range, adjancentCells);
@@ -169,8 +169,8 @@ namespace CardEngine.CardEffect
                 for (int i= 0; i < range/2; i++)
                 {
                     var numberInLine = range - (i * 2 + 1);
-                    CollectCellsInLine(startingCenterPos + (i * navigationGridComponent.CellSize * centralLineDirection) + (i + 1) * leftoverDirection * navigationGridComponent.CellSize, centralLineDirection, numberInLine, adjancentCells); // left line
-                    CollectCellsInLine(startingCenterPos + (i * navigationGridComponent.CellSize * centralLineDirection) + (i + 1) * righttoverDirection * navigationGridComponent.CellSize, centralLineDirection, numberInLine, adjancentCells); // right line
+                    CollectCellsInLine(startingCenterPos + (i * navigationGridComponent.CellSize * centralLineDirection) + (i + 1) * leftDirection * navigationGridComponent.CellSize, centralLineDirection, numberInLine, adjancentCells); // left line
+                    CollectCellsInLine(startingCenterPos + (i * navigationGridComponent.CellSize * centralLineDirection) + (i + 1) * rightDirection * navigationGridComponent.CellSize, centralLineDirection, numberInLine, adjancentCells); // right line
                 }
             }
             
@@ -183,7 +183,6 @@ namespace CardEngine.CardEffect
                 if (cell.IsWaypoint())
                 {
                     using var pooledCells = UnityEngine.Pool.CollectionPool<List<EVROLIN.Navigation.NavigationNode>, EVROLIN.Navigation.NavigationNode>.Get(out var list);
-                    cell = adjancentCells[i];
                     cell.GetUnderlyingCells(list);
                     foreach (var linkCell in list)
                     {
