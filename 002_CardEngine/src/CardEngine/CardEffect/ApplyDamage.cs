@@ -475,10 +475,8 @@ namespace CardEngine.CardEffect
                             // the last character found in this cell, not the target's value. It
                             // gets no weapon, and it gets no additions merged from prepare-attack
                             // triggers.
-                            int rangeTargetDamage = targetDamage;
-                            DamageType rangeTargetDamageType = damageType;
                             damagePropagationManager.PropagateDamage(rangeTarget,
-                                new DamageContext(rangeTargetDamage, effectContext.CardUser, null, rangeTargetDamageType),
+                                new DamageContext(targetDamage, effectContext.CardUser, null, damageType),
                                 effectContext.characterDamaged, previewContext);
                         }
                     }
