@@ -64,7 +64,7 @@ namespace CardEngine.CardEffect
                             BoolModifier ephemeral = new BoolModifier(GlobalSettings.GameplayAttributes.ephemeral, true, GameplayAttributes.Modifier.Target.CurrentValue, GameplayAttributes.LifeSpan.NumberOfBattles, 1);
                             card.AttributesComponent.AddModifier(ephemeral);
                         }
-                    }, cancellationToken: cancellationToken); ;
+                    }, cancellationToken: cancellationToken);
                 }
                 else
                 {
