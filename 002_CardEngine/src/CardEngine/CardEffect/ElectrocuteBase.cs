@@ -106,7 +106,7 @@ namespace CardEngine.CardEffect {
 
             // An empty rangeToken turns off the range argument.
             if (previewContext != null && !string.IsNullOrEmpty(rangeToken)) {
-                previewContext?.SetSmartStringArg(rangeToken, biggestSmartStringRange);
+                previewContext.SetSmartStringArg(rangeToken, biggestSmartStringRange);
             }
         }
     }
