@@ -26,41 +26,40 @@ namespace CardEngine.CardEffect
 
         protected override async UniTask OnApplyEffect(CardEffectContext effectContext, PreviewContext previewContext, CancellationToken cancellationToken = default)
         {
-            using var pool = UnityEngine.Pool.CollectionPool<List<EVROLIN.Navigation.NavigationNode>, EVROLIN.Navigation.NavigationNode>.Get(out var spawnTarget);
+            using var unspawnTargetPool = UnityEngine.Pool.CollectionPool<List<EVROLIN.Navigation.NavigationNode>, EVROLIN.Navigation.NavigationNode>.Get(out var unspawnTarget);
 
-            using var p2 = UnityEngine.Pool.CollectionPool<List<EVROLIN.Navigation.NavigationNode>, EVROLIN.Navigation.NavigationNode>.Get(out var unspawnTarget);
+            using var spawnTargetPool = UnityEngine.Pool.CollectionPool<List<EVROLIN.Navigation.NavigationNode>, EVROLIN.Navigation.NavigationNode>.Get(out var spawnTarget);
             
             if (tryConnectToExistingVegetation)
             {
-                // The lists are passed in reverse order of the parameter names, so
-                // CollectTargetCells fills spawnTarget with cells to clear and unspawnTarget with
+                // CollectTargetCells fills unspawnTarget with cells to clear and spawnTarget with
                 // cells to grow.
-                CollectTargetCells(effectContext, spawnTarget, unspawnTarget);
+                CollectTargetCells(effectContext, unspawnTarget, spawnTarget);
             }
             else if (effectContext.targets != null)
             {
                 foreach (var target in effectContext.targets.targets)
                 {
-                    // Here too spawnTarget holds the cells that already have vegetation, and those
+                    // Here too unspawnTarget holds the cells that already have vegetation, and those
                     // are removed below.
                     if (target.cell.HasFlag(CellFlags.Vegetation))
                     {
-                        spawnTarget.Add(target.cell);
+                        unspawnTarget.Add(target.cell);
                     }
                     else
                     {
-                        unspawnTarget.Add(target.cell);
+                        spawnTarget.Add(target.cell);
                     }
                 }
             }
 
             if (previewContext != null)
             {
-                foreach (var node in spawnTarget)
+                foreach (var node in unspawnTarget)
                 {
                     previewContext.AddRangePreview(node);
                 }
-                foreach (var node in unspawnTarget)
+                foreach (var node in spawnTarget)
                 {
                     previewContext.AddRangePreview(node);
                 }
@@ -71,7 +70,7 @@ namespace CardEngine.CardEffect
                 {
                     // Removal expects a vegetation anchor on each cell that can go back to its
                     // pool.
-                    foreach (var target in spawnTarget)
+                    foreach (var target in unspawnTarget)
                     {
                         var vegetationAnchor = target.FindFirstAnchorsWithComponent<VegetationComponent>();
                         if (vegetationAnchor.TryGetComponent(out PoolablePrefab poolable))
@@ -85,7 +84,7 @@ namespace CardEngine.CardEffect
                     }
 
                     var worldMap = GameManagers.WorldMap.GetComponent<WorldMapComponent>();
-                    foreach (var target in unspawnTarget)
+                    foreach (var target in spawnTarget)
                     {
                         worldMap.AddPrefabToWorldMap(vegetationPrefab, target.GetPosition(), target.GetRotation(), true);
                         // A quarter-second pause between spawns makes growth appear one cell after
