@@ -22,16 +22,16 @@ namespace CardEngine.CardEffect
 
             // Triggered effects only get a preview context when the preview asks for effects;
             // otherwise they run without one.
-            PreviewContext previewEffectRange = null;
+            PreviewContext triggerPreviewContext = null;
             if(previewContext != null && previewContext.PreviewEffect)
             {
-                previewEffectRange = previewContext;
+                triggerPreviewContext = previewContext;
             }
 
             var takeDamageTrigger = Triggers.TriggerPool.Acquire<Triggers.OnCharacterTakeDamage>().Init(effectContext.CardUser, damageContext, isLethal: true);
             try
             {
-                await effectContext.BattleManager.ApplyTriggeredEffects(takeDamageTrigger, effectContext, cancellationToken, previewEffectRange);
+                await effectContext.BattleManager.ApplyTriggeredEffects(takeDamageTrigger, effectContext, cancellationToken, triggerPreviewContext);
             }
             finally
             {
@@ -43,7 +43,7 @@ namespace CardEngine.CardEffect
             var dieTrigger = Triggers.TriggerPool.Acquire<Triggers.OnCharacterDie>().Init(effectContext.CardUser, damageContext);
             try
             {
-                await effectContext.BattleManager.ApplyTriggeredEffects(dieTrigger, effectContext, cancellationToken, previewEffectRange);
+                await effectContext.BattleManager.ApplyTriggeredEffects(dieTrigger, effectContext, cancellationToken, triggerPreviewContext);
             }
             finally
             {
