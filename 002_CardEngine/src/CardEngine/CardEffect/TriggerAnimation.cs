@@ -56,7 +56,6 @@ namespace CardEngine.CardEffect
                     }
                     if (effectContext.targets is  not null
                         && targetCell != NavigationNode.invalid 
-                        && targetCell != NavigationNode.invalid 
                         && effectContext.CardUser.TryGetComponent<LocomotionComponent>(out var locomotionComponent))
                     {
                         // Waits until the remaining angle returned by RotateToward drops to 0.1 or
@@ -106,11 +105,11 @@ namespace CardEngine.CardEffect
 
             if (activateWeaponTrails)
             {
-                foreach (var characterWeapons in gao.GetComponentsInChildren<CharacterWeapon>())
+                foreach (var characterWeapon in gao.GetComponentsInChildren<CharacterWeapon>())
                 {
                     // Trails stay on for the whole delay below and are switched off only after it
                     // ends.
-                    characterWeapons.ActivateTrail(true);
+                    characterWeapon.ActivateTrail(true);
                 }
             }
             
@@ -133,9 +132,9 @@ namespace CardEngine.CardEffect
                     // The weapons get the same action id so their animation stays in step with the
                     // character's.
                     animationController.RequestAction(actionId);
-                    foreach (var characterWeapons in gao.GetComponentsInChildren<CharacterWeapon>())
+                    foreach (var characterWeapon in gao.GetComponentsInChildren<CharacterWeapon>())
                     {
-                        characterWeapons.RequestAction(actionId);
+                        characterWeapon.RequestAction(actionId);
                     }
                 }
                 else
@@ -150,9 +149,9 @@ namespace CardEngine.CardEffect
             
             if (activateWeaponTrails)
             {
-                foreach (var characterWeapons in gao.GetComponentsInChildren<CharacterWeapon>())
+                foreach (var characterWeapon in gao.GetComponentsInChildren<CharacterWeapon>())
                 {
-                    characterWeapons.ActivateTrail(false);
+                    characterWeapon.ActivateTrail(false);
                 }
             }
         }
