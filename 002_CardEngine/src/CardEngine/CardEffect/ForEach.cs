@@ -102,7 +102,7 @@ namespace CardEngine.CardEffect
             }
             else if (previewContext != null)
             {
-                effectContext.AddAdditionalExpressionVariables(CurrentCharacterVariableName, (ICharacter)null);
+                effectContext.AddAdditionalExpressionVariables(CurrentCharacterVariableName, null);
                 
                 var singleTargetEffectContext = effectContext.CloneWithSingleTarget(null);
 
@@ -119,7 +119,7 @@ namespace CardEngine.CardEffect
             // if effect is applied, treat it as a zero target situation.
             if (!effectApplied || !context.HasTargets())
             {
-                context.AddAdditionalExpressionVariables(CurrentCharacterVariableName, (ICharacter)null);
+                context.AddAdditionalExpressionVariables(CurrentCharacterVariableName, null);
                 
                 foreach (var cardEffect in effects)
                 {
@@ -185,7 +185,7 @@ namespace CardEngine.CardEffect
         {
             if (!effectApplied)
             {
-                context.AddAdditionalExpressionVariables(CurrentCharacterVariableName, (ICharacter)null);
+                context.AddAdditionalExpressionVariables(CurrentCharacterVariableName, null);
                 
                 foreach (var cardEffect in effects)
                 {
@@ -242,7 +242,7 @@ namespace CardEngine.CardEffect
             // if effect is applied, treat it as a zero target situation.
             if (!effectApplied || !context.HasTargets())
             {
-                context.AddAdditionalExpressionVariables(CurrentCharacterVariableName, (ICharacter)null);
+                context.AddAdditionalExpressionVariables(CurrentCharacterVariableName, null);
                 
                 foreach (var cardEffect in effects)
                 {
