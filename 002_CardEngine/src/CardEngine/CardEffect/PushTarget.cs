@@ -138,7 +138,7 @@ namespace CardEngine.CardEffect
                 {
                     try
                     {
-                        previewContext?.SetSmartStringArg(cellAmountToken, cellAmount.Evaluate(() => new CardTargetExpressionContext(effectContext, Target.nullTarget)));
+                        previewContext.SetSmartStringArg(cellAmountToken, cellAmount.Evaluate(() => new CardTargetExpressionContext(effectContext, Target.nullTarget)));
                     }
                     catch(CardEffectContext.BlackBoardValueNotFoundException)
                     {
